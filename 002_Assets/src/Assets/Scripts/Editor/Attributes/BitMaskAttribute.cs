@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+public class BitMaskAttribute : PropertyAttribute
+{
+	public System.Type propType;
+	public BitMaskAttribute(System.Type aType)
+	{
+		propType = aType;
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace OBREZA.UI {
+
+	public class OtherVillageGui : MonoBehaviour {
+		public void OnGoHome() {
+			LevelLoader.LoadLevel("Main", true);
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class TroopCountDisplayWidget : MonoBehaviour {
+    [SerializeField]
+    UIGrid grid;
+
+    void Start()
+    {
+
+    }
+}

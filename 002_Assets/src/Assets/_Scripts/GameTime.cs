@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GameTime
+{
+    public static float scale = 1f;
+
+    public static float deltaTime
+    {
+        get { return Time.deltaTime * scale; }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AutoClientLoader : MonoBehaviour 
+{
+	void Start()
+	{
+		if( LevelLoader.instance == null ) {
+			Application.LoadLevelAdditive( "LoadingGui" );
+		}
+	}
+}
