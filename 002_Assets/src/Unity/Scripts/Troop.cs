@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Apex;
 using Apex.Services;
 using Apex.WorldGeometry;
-using ApexSteering;
 
 using PathologicalGames;
 

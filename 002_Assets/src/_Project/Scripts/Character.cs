@@ -10,7 +10,6 @@ using Apex.Steering;
 using Apex.Steering.Components;
 using Apex.Units;
 using Apex.WorldGeometry;
-using Apex.Utilities;
 using OBREZA;
 
 public class Character : Targeter, IUnitInstance,

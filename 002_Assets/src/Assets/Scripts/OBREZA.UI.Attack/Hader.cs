@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Apex.Services;
-using Teebow;
 
 
 namespace OBREZA.UI.Attack

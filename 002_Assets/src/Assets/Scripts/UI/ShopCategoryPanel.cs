@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UnityEngine.UI;
 using OBREZA;
 
 public class ShopCategoryPanel : AnimatedPanel {

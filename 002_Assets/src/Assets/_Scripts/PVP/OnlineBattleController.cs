@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using LeTai.Asset.TranslucentImage;
 using OBREZA;
 using System.Collections;
 using System.Collections.Generic;

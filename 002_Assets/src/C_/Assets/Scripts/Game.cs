@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Apex.Services;
-using Apex.MessageBus;
 using SimpleJSON;
 using System;
 using GameSparks.Core;

@@ -4,7 +4,6 @@ using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using GameSparks.Api.Messages;
 using GameSparks.Platform;
-using GameSparks.RT;
 
 
 namespace GameSparks.Api.Requests{

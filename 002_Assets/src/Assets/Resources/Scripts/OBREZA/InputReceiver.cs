@@ -1,14 +1,9 @@
 using UnityEngine;
 
 using PathologicalGames;
-using Apex.AI;
 using Apex.Input;
-using Apex.LoadBalancing;
 using Apex.Steering;
-using Apex.Utilities;
-using Voronoi2;
 
-using UnityEngine.EventSystems;
 
 namespace OBREZA
 {

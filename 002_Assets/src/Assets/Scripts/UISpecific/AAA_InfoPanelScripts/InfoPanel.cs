@@ -8,7 +8,6 @@ using OBREZA.UI.Main.Shop;
 using OBREZA.UI.Main.Info;
 
 using Apex;
-using AssetBundles;
 using GameSparks.Api.Requests;
 
 public class InfoPanel : AnimatedPanel

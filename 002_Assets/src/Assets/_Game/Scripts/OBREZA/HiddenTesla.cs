@@ -2,7 +2,6 @@ using UnityEngine;
 using PathologicalGames;
 using Apex;
 using Apex.Units;
-using Apex.Abilities;
 
 namespace OBREZA {
 	public class HiddenTesla : Targeter {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using PathologicalGames;
-using Apex.Abilities;
 using Apex.Units;
 
 namespace OBREZA {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Apex;
 using Apex.Units;
-using Apex.Abilities;
 using PathologicalGames;
 
 namespace OBREZA {
