@@ -33,16 +33,24 @@ namespace GamePlayer
             if (replace) Host.UnloadScene(name);
             Host.BeginBuild();
             var made = new List<GameObject>();
-            foreach (var t in types)
+            foreach (var entry in types)
             {
-                var go = new GameObject(t == typeof(Camera) ? "Main Camera" : t.Name);
-                if (t == typeof(Camera)) go.tag = "MainCamera";
-                go.AddComponent(t);
-                made.Add(go);
+                var root = Make(entry[0], null);
+                made.Add(root);
+                foreach (var t in entry.Skip(1)) made.Add(Make(t, root.transform));
             }
             foreach (var go in made) Wiring.Wire(go, true);
             Host.EndBuild();
             return true;
+        }
+
+        static GameObject Make(System.Type t, Transform parent)
+        {
+            var go = new GameObject(t == typeof(Camera) ? "Main Camera" : t.Name);
+            if (t == typeof(Camera)) go.tag = "MainCamera";
+            if (parent != null) go.transform.SetParent(parent, false);
+            go.AddComponent(t);
+            return go;
         }
 
         public void Frames(int n)
@@ -115,11 +123,17 @@ namespace GamePlayer
             return t.GetField(member, BindingFlags.Public | BindingFlags.Instance)?.GetValue(c);
         }
 
-        /// <summary>A tap on the object at PATH (its OnClick handlers), else on the IMGUI button with that caption.</summary>
+        /// <summary>A tap on the object at PATH (its OnClick handlers); else, for OBJECT/Method, on the button that the editor
+        /// wired to that public method of a script on OBJECT; else on the IMGUI button with that caption.</summary>
         public void Click(string path)
         {
             var go = Find(path);
             if (go != null) { go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); Frames(1); return; }
+            int cut = path.LastIndexOf('/');
+            var owner = cut > 0 ? Find(path.Substring(0, cut)) : null;
+            var handler = (owner?.GetComponents<MonoBehaviour>() ?? new MonoBehaviour[0])
+                .Select(c => (c, m: c.GetType().GetMethod(path.Substring(cut + 1), System.Type.EmptyTypes))).FirstOrDefault(x => x.m != null);
+            if (handler.m != null) { handler.m.Invoke(handler.c, null); Frames(1); return; }
             GUI.PendingClick = path;
             Frames(1);
             if (GUI.PendingClick != null) { GUI.PendingClick = null; output.WriteLine("nothing to click at " + path); }

@@ -19,6 +19,8 @@ namespace DarkTonic.MasterAudio
 			if (mixer != null && mixer.mixerMuted) return;
 			soundsPlayed.Add(sType);
 		}
+
+		public static void StopAllOfSound(string sType) { }
 	}
 
 	[Serializable]

@@ -16,6 +16,7 @@ namespace UnityEngine
         public Renderer renderer => owner.GetComponent<Renderer>();
         public Rigidbody rigidbody => owner.GetComponent<Rigidbody>();
         public Animation animation => owner.GetComponent<Animation>();
+        public Camera camera => owner.GetComponent<Camera>();
 
         public T GetComponent<T>() => owner.GetComponent<T>();
         public Component GetComponent(Type type) => owner.GetComponent(type);

@@ -50,6 +50,7 @@ namespace UnityEngine
         public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        public Component AddComponent(string className) => AddComponent(Host.FindType(className));
         public Component AddComponent(Type type)
         {
             var c = (Component)Activator.CreateInstance(type, true);

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources, ScriptableObject and TextAsset. Resources.Load reads the game's shipped data under
 // Resources/ (copied next to the program): `<path>.json` fills a ScriptableObject's serialized fields (or describes a prefab:
-// {"name": "...", "components": ["GameComponent", …]}); `<path>.txt`/`.bytes`/`.json` is a TextAsset. Art and anything else
+// {"name": "...", "components": ["GameComponent", …], "fields": {"GameComponent": {field values}}}); `<path>.txt`/`.bytes`/`.json`
+// is a TextAsset (a TextAsset field in such data names one). Art and anything else
 // it cannot have comes back as a blank placeholder of the asked type.
 using System;
 using System.Collections;
@@ -118,7 +119,7 @@ namespace UnityEngine
                 var go = e.ValueKind == JsonValueKind.Object ? Prefab(e) : Placeholder(e.GetString(), typeof(GameObject)) as GameObject;
                 return u == typeof(GameObject) ? go : go.GetComponent(u) ?? go.AddComponent(u);
             }
-            if (typeof(ScriptableObject).IsAssignableFrom(u) && e.ValueKind == JsonValueKind.String) return Resources.Load(e.GetString(), u);
+            if ((typeof(ScriptableObject).IsAssignableFrom(u) || u == typeof(TextAsset)) && e.ValueKind == JsonValueKind.String) return Resources.Load(e.GetString(), u);
             if (typeof(Object).IsAssignableFrom(u)) return Placeholder(e.ValueKind == JsonValueKind.String ? e.GetString() : u.Name, u);
             var obj = Activator.CreateInstance(u, true);
             Fill(obj, e);
@@ -139,6 +140,9 @@ namespace UnityEngine
                     if (t == null) Debug.LogWarning("Prefab " + go.name + ": no component type " + c.GetString());
                     else if (go.GetComponent(t) == null) go.AddComponent(t);
                 }
+            if (e.TryGetProperty("fields", out var fields))
+                foreach (var f in fields.EnumerateObject())
+                    if (Host.FindType(f.Name) is Type t && go.GetComponent(t) is Component c) Fill(c, f.Value);
             Wiring.Wire(go, false);
             return go;
         }

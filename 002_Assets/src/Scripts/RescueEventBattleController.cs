@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using OBREZA;
 using OBREZA.UI.Attack;
-using OBREZA.Networking;
 using GameSparks.Api.Responses;
 
 public class RescueEventBattleController : BattleControllerBase, IVillageInfoSource {

@@ -13,7 +13,9 @@ public enum UnitUpgradeRequirementType {
     GoldStorage,
     Walls,
     Spells,
-    Quantity
+    Quantity,
+    TownHallLevel,
+    LaboratoryLevel
 }
 
 public enum UnitPropertyType {
@@ -23,7 +25,23 @@ public enum UnitPropertyType {
     Health,
     HousingValue,
     MovementSpeed,
-    MaximumQuantity
+    MaximumQuantity,
+    Hitpoints,
+    Damage,
+    AreaDamage,
+    DamageArea,
+    Capacity,
+    CapacityCost,
+    ProductionRate,
+    BoostCost,
+    RearmCost,
+    Builders,
+    ExperienceGained,
+    StorageCapacityGold,
+    StorageCapacityElixir,
+    StorageCapacityDarkElixir,
+    TrainingCapacity,
+    TroopCapacity
 }
 
 public enum UnitType {
@@ -36,7 +54,14 @@ public enum UnitCategory {
     Resource = 0,
     Military = 1,
     Defense = 2,
-    Wall = 3
+    Wall = 3,
+    ResourceBuildings,
+    ArmyBuildings,
+    DefensiveBuildings,
+    DecorationBuildings,
+    TroopTier1,
+    TroopTier2,
+    TroopTier3
 }
 
 [System.Serializable]
@@ -219,7 +244,7 @@ public class UnitDefinition {
         return levels[level];
     }
 
-    public int GetRequirementValue(UnitUpgradeRequirementType reqType, int level) {
+    public int GetRequirementValue(UnitUpgradeRequirementType reqType, int level = 1) {
         if(level <= 0 || level > levels.Length) return 0;
 
         foreach(UnitUpgradeRequirement requirement in levels[level - 1].upgradeRequirements) {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using OBREZA;
 using OBREZA.UI.Attack;
-using OBREZA.UI.BattleSpeech;
 using SimpleJSON;
 
 public class WeeklyEventBattleController : BattleControllerBase, IVillageInfoSource

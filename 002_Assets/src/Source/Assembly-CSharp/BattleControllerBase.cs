@@ -11,7 +11,7 @@ namespace OBREZA
 		/* Streaming Recordings */
 		protected JSONClass battleInstance { get; private set; }
 
-		protected void StartRecording(string playerId, string enemyId, bool npc)
+		protected void StartRecording(string playerId, string enemyId, bool npc = true)
 		{
 			battleInstance = new JSONClass();
 			if (battleInstance != null && Game.instance.map != null)

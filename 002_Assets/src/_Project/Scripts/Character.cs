@@ -623,7 +623,7 @@ public class Character : Targeter, IUnitInstance,
 		{
 			Vector3 pos = transform.position;
 			Vector3 dest = homeTransform.position;
-			float dist = (pos - dest).SqrMagnitude();
+			float dist = (pos - dest).sqrMagnitude;
 			if (dist > 1 && !movingHome)
 			{
 				if (animator && animator.GetFloat(animSpeedHash) == 0)

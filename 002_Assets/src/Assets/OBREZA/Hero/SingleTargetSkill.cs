@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using PathologicalGames;
 
 using OBREZA;
-using OBREZA.Simulation;
-using OBREZA.GridLogic;
-using OBREZA.GridLogic.Behaviors;
 using OBREZA.UI.Attack;
 
 public class SingleTargetSkill : BaseHeroSkill

@@ -235,7 +235,7 @@ public partial class Game : IVillageInfoSource, ITroopSource, IAltarHeroSource, 
     public int divisionBonusElixir;
     public int divisionBonusDarkElixir;
 
-    public delegate void TroopDeployedHandler(Unit troop);
+    public delegate void TroopDeployedHandler(OBREZA.Troop troop);
 
     IVillageInfoSource _villageInfoSource = null;
     public IVillageInfoSource villageInfoSource

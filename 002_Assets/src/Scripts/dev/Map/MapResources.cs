@@ -35,7 +35,7 @@ namespace OBREZA {
 			float elixir = 0;
 			float darkElixir = 0;
 
-			foreach (var mapObject in MapEditorController.instance.map) {
+			foreach (MapObject mapObject in MapEditorController.instance.map) {
 				gold += mapObject["gold"];
 				elixir += mapObject["elixir"];
 				darkElixir += mapObject["darkElixir"];

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Apex;
 using UnityEngine;
+using OBREZA.UI.Main.Home;
 
 [RequireComponent(typeof(UIPanel))]
 public class PanelController : MonoBehaviour

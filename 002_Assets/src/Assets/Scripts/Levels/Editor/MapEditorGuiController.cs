@@ -113,7 +113,7 @@ namespace OBREZA
 						changeXBowModeButton.gameObject.SetActive(true);
 						UILabel buttonLabel = changeXBowModeButton.GetComponentInChildren<UILabel>();
 						if( buttonLabel ){
-							if( selectedObjects[0].mapObject.XbowMode == XBow.XbowMode.GROUND ){
+							if( selectedObjects[0].mapObject.XbowMode == XBow.Mode.Ground ){
 								buttonLabel.text = "地上対象";
 							} else {
 								buttonLabel.text = "地上空中対象";
@@ -128,7 +128,7 @@ namespace OBREZA
 						changeInfernoModeButton.gameObject.SetActive(true);
 						UILabel buttonLabel = changeInfernoModeButton.GetComponentInChildren<UILabel>();
 						if (buttonLabel){
-							if(selectedObjects[0].mapObject.infernoMode == InfernoTower.InfernoMode.SINGLE_TARGET){
+							if(selectedObjects[0].mapObject.infernoMode == InfernoTower.Mode.SingleTarget){
 								buttonLabel.text = "単体対象";
 							}else{
 								buttonLabel.text = "複数対象";
@@ -219,7 +219,7 @@ namespace OBREZA
 
 			UILabel buttonLabel = changeInfernoModeButton.GetComponentInChildren<UILabel>();
 			if (buttonLabel) {
-				if (infernoTower.mode == InfernoTower.InfernoMode.SINGLE_TARGET) {
+				if (infernoTower.mode == InfernoTower.Mode.SingleTarget) {
 					buttonLabel.text = "単体対象";
 				} else {
 					buttonLabel.text = "複数対象";
@@ -242,7 +242,7 @@ namespace OBREZA
 
 			UILabel buttonLabel = changeXBowModeButton.GetComponentInChildren<UILabel> ();
 			if (buttonLabel) {
-				if (xBowTower.mode == XBow.XbowMode.GROUND) {
+				if (xBowTower.mode == XBow.Mode.Ground) {
 					buttonLabel.text = "地上対象";
 				} else {
 					buttonLabel.text = "地上空中対象";

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using OBREZA;
-using OBREZA.UI.Main.Shop;
 using OBREZA.UI.Main.Info;
 
 using Apex;

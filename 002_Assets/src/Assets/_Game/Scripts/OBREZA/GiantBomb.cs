@@ -31,7 +31,7 @@ namespace OBREZA {
 				float cost = 0f;
 				if (gridObject) {
 					int level = gridObject.mapObject ? gridObject.mapObject.level : 1;
-					cost = gridObject.unitDefinition.GetProperty(Apex.Units.UnitPropertyType.RearmCost, level);
+					cost = gridObject.unitDefinition.GetProperty(UnitPropertyType.RearmCost, level);
 				} 
 				return cost;
 			}

@@ -29,7 +29,7 @@ namespace OBREZA {
 			get {
 				float cost = 0f;
 				if (gridObject) {
-					cost = Mathf.Ceil((1 - (rounds / maxRounds)) * gridObject.unitDefinition.GetProperty(Apex.Units.UnitPropertyType.RearmCost, level));
+					cost = Mathf.Ceil((1 - (rounds / maxRounds)) * gridObject.unitDefinition.GetProperty(UnitPropertyType.RearmCost, level));
 				} 
 				return cost;
 			}

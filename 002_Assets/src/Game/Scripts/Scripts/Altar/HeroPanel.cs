@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using OBREZA;
-using OBREZAServerTypes;
 
 using GameSparks.Api.Responses;
 

@@ -35,13 +35,13 @@ namespace OBREZA.UI.Main.Info
 						var level = _data.level;
 						var maxLevel = property.values.Length - 1;
 						var maxValue = property.GetValueForLevel(maxLevel);
-						var value = property.GetValueForLevel(level);
+						var levelValue = property.GetValueForLevel(level);
 						var nextValue = property.GetValueForLevel(level + 1);
-						var upgradeValue = nextValue - value;
+						var upgradeValue = nextValue - levelValue;
 						var showUpgrade = _data.showUpgrade && upgradeValue != 0;
-						label.text = property.name + (int)value + (showUpgrade ? "+" + (int)upgradeValue : string.Empty);
+						label.text = property.name + (int)levelValue + (showUpgrade ? "+" + (int)upgradeValue : string.Empty);
 						if (currentLevelProgressBar) {
-							currentLevelProgressBar.value = value / maxValue;
+							currentLevelProgressBar.value = levelValue / maxValue;
 						}
 						if (nextLevelProgressBar) {
 							if (_data.showUpgrade) {

@@ -145,7 +145,7 @@ public class Tutorial : AnimatedPanel {
 		arrowTween.PlayReverse();
 	}
 	
-	public static IEnumerator ShowTutorialArrow(UIButton button, Vector3 offset, float rotation){
+	public static IEnumerator ShowTutorialArrow(UIButton button, Vector3 offset, float rotation = 0){
 		_instance._ShowTutorialArrow(button, offset, rotation);
 		
 		while(_instance.tutorialButton != null){
@@ -165,7 +165,7 @@ public class Tutorial : AnimatedPanel {
 		return _instance.StartCoroutine(_instance._DoTutorial());
 	}
 	
-	public static Coroutine DoTutorialSeries(string prefix, int count) {
+	public static Coroutine DoTutorialSeries(string prefix, int count = 1) {
 		ShowTutorial(string.Empty);
 		return _instance.StartCoroutine(_instance._DoTutorialSeries(prefix, count));
 	}

@@ -1,0 +1,5 @@
+// Marks a display of one troop count (TroopDisplay).
+namespace OBREZA {
+    public interface ITroopResourceDisplay {
+    }
+}
