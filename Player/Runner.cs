@@ -33,24 +33,21 @@ namespace GamePlayer
             if (replace) Host.UnloadScene(name);
             Host.BeginBuild();
             var made = new List<GameObject>();
-            foreach (var entry in types)
-            {
-                var root = Make(entry[0], null);
-                made.Add(root);
-                foreach (var t in entry.Skip(1)) made.Add(Make(t, root.transform));
-            }
+            foreach (var entry in types) Make(entry, null, made);
             foreach (var go in made) Wiring.Wire(go, true);
             Host.EndBuild();
             return true;
         }
 
-        static GameObject Make(System.Type t, Transform parent)
+        static void Make(SceneObject spec, Transform parent, List<GameObject> made)
         {
-            var go = new GameObject(t == typeof(Camera) ? "Main Camera" : t.Name);
-            if (t == typeof(Camera)) go.tag = "MainCamera";
+            var first = spec.Components[0];
+            var go = new GameObject(first == typeof(Camera) ? "Main Camera" : first.Name);
+            if (first == typeof(Camera)) go.tag = "MainCamera";
             if (parent != null) go.transform.SetParent(parent, false);
-            go.AddComponent(t);
-            return go;
+            foreach (var t in spec.Components) go.AddComponent(t);
+            made.Add(go);
+            foreach (var child in spec.Children) Make(child, go.transform, made);
         }
 
         public void Frames(int n)

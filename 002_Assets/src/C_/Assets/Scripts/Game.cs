@@ -451,7 +451,7 @@ public partial class Game : IVillageInfoSource, ITroopSource, IAltarHeroSource, 
         if(data.GetObject("map") == null)
         {
             Debug.LogError("No Map Data!");
-            LoadMap();
+            Load();
             return;
         }
 
