@@ -32,7 +32,8 @@ namespace Game.Tests
             Player.Boot();
             Assert.NotNull(Object.FindObjectOfType<DownloadObb>());
             Player.Frames(2);
-            Assert.Contains(Host.Errors, e => e.Contains("Scene 'LoadingGui'"));
+            Assert.Equal("LoadingGui", Application.loadedLevelName);
+            Assert.NotNull(LevelLoader.instance);
         }
     }
 }
