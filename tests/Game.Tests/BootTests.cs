@@ -31,7 +31,7 @@ namespace Game.Tests
         {
             Player.Boot();
             Assert.NotNull(Object.FindObjectOfType<DownloadObb>());
-            Player.Frames(2);
+            Player.Frames(1);
             Assert.Equal("LoadingGui", Application.loadedLevelName);
             Assert.NotNull(LevelLoader.instance);
         }
