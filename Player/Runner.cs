@@ -32,21 +32,21 @@ namespace GamePlayer
             if (!Scenes.Table.TryGetValue(name, out var types)) return false;
             if (replace) Host.UnloadScene(name);
             Host.BeginBuild();
-            var made = new List<GameObject>();
+            var made = new List<(GameObject, SceneObject)>();
             foreach (var entry in types) Make(entry, null, made);
-            foreach (var go in made) Wiring.Wire(go, true);
+            foreach (var (go, spec) in made) Wiring.Wire(go, true, spec.LeftEmpty);
             Host.EndBuild();
             return true;
         }
 
-        static void Make(SceneObject spec, Transform parent, List<GameObject> made)
+        static void Make(SceneObject spec, Transform parent, List<(GameObject, SceneObject)> made)
         {
             var first = spec.Components[0];
             var go = new GameObject(first == typeof(Camera) ? "Main Camera" : first.Name);
             if (first == typeof(Camera)) go.tag = "MainCamera";
             if (parent != null) go.transform.SetParent(parent, false);
             foreach (var t in spec.Components) go.AddComponent(t);
-            made.Add(go);
+            made.Add((go, spec));
             foreach (var child in spec.Children) Make(child, go.transform, made);
         }
 

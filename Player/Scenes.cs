@@ -12,8 +12,11 @@ namespace GamePlayer
     {
         public readonly Type[] Components;
         public SceneObject[] Children = new SceneObject[0];
+        public string[] LeftEmpty = new string[0];
         public SceneObject(Type[] components) { Components = components; }
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
+        /// <summary>Serialized fields that the scene leaves empty (state the code fills at run time), so no wiring.</summary>
+        public SceneObject Empty(params string[] fields) { LeftEmpty = fields; return this; }
     }
 
     public static class Scenes
@@ -34,7 +37,7 @@ namespace GamePlayer
             ["TutorialIntro"] = new[] { O(typeof(TutorialIntroController)) },
             ["Main"] = new[]
             {
-                O(typeof(Camera), typeof(CameraPan)), O(typeof(GameController)), O(typeof(Grid)), O(typeof(GridCursor)),
+                O(typeof(Camera), typeof(CameraPan)), O(typeof(GameController)), O(typeof(Grid)), O(typeof(GridCursor)).Empty("gridObject"),
                 O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
             },
             ["Gui"] = new[]

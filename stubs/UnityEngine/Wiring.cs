@@ -15,8 +15,9 @@ namespace UnityEngine
 
         public static bool IsLibraryType(Type t) => t.Assembly == typeof(Object).Assembly;
 
-        public static void Wire(GameObject go, bool gameTypes) => Wire(go, gameTypes, 0);
-        static void Wire(GameObject go, bool gameTypes, int depth)
+        /// <summary>Wires the object's scripts; the fields named in leftEmpty stay empty, as the scene left them.</summary>
+        public static void Wire(GameObject go, bool gameTypes, ICollection<string> leftEmpty = null) => Wire(go, gameTypes, 0, leftEmpty);
+        static void Wire(GameObject go, bool gameTypes, int depth, ICollection<string> leftEmpty = null)
         {
             foreach (var c in go.components.ToList())
             {
@@ -24,7 +25,7 @@ namespace UnityEngine
                 var fields = Serialized.Fields(c.GetType()).ToList();
                 foreach (var f in fields)
                 {
-                    if (f.GetValue(c) is object v && !(v is Object o && !o)) continue;
+                    if (f.GetValue(c) is object v && !(v is Object o && !o) || leftEmpty?.Contains(f.Name) == true) continue;
                     var t = f.FieldType;
                     object value = null;
                     if (t == typeof(GameObject)) value = Child(go, f.Name, null, depth, gameTypes, true)?.gameObject;
