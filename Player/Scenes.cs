@@ -12,8 +12,11 @@ namespace GamePlayer
     {
         public readonly Type[] Components;
         public SceneObject[] Children = new SceneObject[0];
+        public Action<GameObject> Setup;
         public SceneObject(Type[] components) { Components = components; }
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
+        /// <summary>Inspector values the scene file keeps for this object, set once it is built and wired.</summary>
+        public SceneObject Then(Action<GameObject> setup) { Setup += setup; return this; }
     }
 
     public static class Scenes
@@ -43,10 +46,41 @@ namespace GamePlayer
                     typeof(VillagePanel), typeof(ShopPanel), typeof(HeroPanel), typeof(HeroSynthPanel), typeof(GachaPanel), typeof(GachaResultPanel), typeof(TrainingPanel),
                     typeof(OBREZA.ResearchPanel), typeof(InfoPanel), typeof(LeaderPanel), typeof(LeaguePanel), typeof(PlayerProfilePanel),
                     typeof(RankingPanel), typeof(RankingPointEventPanel), typeof(MissionPanel), typeof(MailPanel), typeof(EventPanel),
-                    typeof(VillageAttackedMessagesPanel), typeof(ClanPanel), typeof(BattlePanel))),
+                    typeof(VillageAttackedMessagesPanel), typeof(ClanPanel), typeof(BattlePanel), typeof(WeeklyEventPanel), typeof(AdventEventPanel))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)),
             },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },
+            ["CampaignMap"] = new[]
+            {
+                O(typeof(OBREZA.UI.Quest.QuestUI)).Then(AttackButton), O(typeof(OBREZA.UI.Quest.Overlay)),
+                O(typeof(OBREZA.UI.Quest.Map), typeof(OBREZA.SingleplayerMap)).With(QuestNode(1), QuestNode(2), QuestNode(3)),
+            },
+            ["RescueEventMap"] = new[]
+            {
+                O(typeof(OBREZA.UI.Quest.QuestUI)).Then(AttackButton), O(typeof(OBREZA.UI.Quest.Overlay)),
+                O(typeof(OBREZA.UI.Quest.Map)).With(O(typeof(LoadEventMap), typeof(EventMap)).With(O(typeof(EventMapNode), typeof(UIToggle)).With(O(typeof(BreadcrumbTrail))).Then(Node))),
+            },
+            ["SingleplayerAttack"] = new[] { O(typeof(SingleplayerController)) },
         };
+
+        // The quest map's attack button runs the overlay's OnAttack.
+        static void AttackButton(GameObject go) =>
+            go.transform.Find("attackButton").GetComponent<UIButton>().onClick.Add(new EventDelegate(UnityEngine.Object.FindObjectOfType<OBREZA.UI.Quest.Overlay>(), "OnAttack"));
+
+        static SceneObject QuestNode(int index) => O(typeof(ScenarioNode), typeof(UIToggle)).With(O(typeof(BreadcrumbTrail)))
+            .Then(go => { go.name = "Node" + index; go.GetComponent<ScenarioNode>().scenarioIndex = index; Node(go); go.GetComponent<ScenarioNode>().UpdateSprites(); });
+
+        // A map node as its prefab holds it: its sprite for each state, three stars on its score, one of a toggle group.
+        static void Node(GameObject go)
+        {
+            var node = go.GetComponents<MonoBehaviour>()[0];
+            GameObject Child(string name) => go.transform.Find(name).gameObject;
+            foreach (var state in new[] { "locked", "unlocked", "cleared" })
+                node.GetType().GetField(state + "Objects").SetValue(node, new[] { Child(state + "Sprite") });
+            var stars = Enumerable.Range(1, 3).Select(i => new GameObject("star" + i, typeof(UISprite))).ToArray();
+            foreach (var star in stars) star.transform.SetParent(Child("Score").transform, false);
+            node.GetType().GetField("stars").SetValue(node, stars.Select(star => star.GetComponent<UISprite>()).ToArray());
+            go.GetComponent<UIToggle>().group = 1;
+        }
     }
 }

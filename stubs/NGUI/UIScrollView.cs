@@ -3,6 +3,7 @@
 // the other way, as NGUI does) and disables itself on arrival.
 using UnityEngine;
 
+[RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour
 {
     Vector3 mStartPos;

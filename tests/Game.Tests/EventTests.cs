@@ -1,0 +1,113 @@
+// Issue 13: the event panel, the weekly / advent / ranking-point events and their buttons, the rescue event map, the quest map.
+using System;
+using System.IO;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EventTests : PlayerTest, IDisposable
+    {
+        const string Events = """
+            {"GET_ACTIVE_EVENTS":{"scriptData":{"type":"GET_ACTIVE_EVENTS","events":[
+             {"_id":{"$oid":"s1"},"type":"Rescue","name":"rescue1","mapIDs":["rescue_1","rescue_2"],"mapNames":["Forest gate","Deep forest"],"mapDescriptions":["Free the villagers","The boss waits"],"spriteUrl":["file:///rescue.png"],"endDate":"2099-01-01"},
+             {"_id":{"$oid":"w1"},"type":"Weekly","name":"weekly1","mapIDs":["weekly_1"],"spriteUrl":["file:///weekly.png"],"endDate":"2099-01-01"},
+             {"_id":{"$oid":"r1"},"type":"Ranking","name":"ranking1","mapIDs":["ranking_1"],"spriteUrl":["file:///ranking.png"],"endDate":"2099-01-01","pointRewards":[{"points":100,"items":[]}],"rankRewards":[{"rank":10,"items":[]}]}]}}}
+            """;
+        readonly string[] env = { "GS_ANSWERS", "GS_DOWNLOADABLES", "GS_LOG" };
+        readonly string[] saved;
+
+        public EventTests()
+        {
+            saved = Array.ConvertAll(env, Environment.GetEnvironmentVariable);
+            GameConfig.eventMap = GameConfig.eventType = string.Empty;
+            var downloads = Path.Combine(DataFolder, "dl");
+            Directory.CreateDirectory(downloads);
+            foreach (var map in new[] { "rescue_1", "rescue_2", "weekly_1" }) File.WriteAllText(Path.Combine(downloads, map + ".json"), "{\"mapObjects\":[]}");
+            File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"), """
+                {"displayName":"Tester","scriptData":{"flags":{"tutorialIntro":"true","CampaignTutorial":"true"},"rankingEventPoint":{"ranking1":120},
+                 "heroes":[{"uniqueId":1,"altarId":0,"experience":0,"level":1,"synthCount":0,"characterId":"shiitake","health":400,"leaderType":"Secretary"}]}}
+                """);
+            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), Events);
+            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
+            Environment.SetEnvironmentVariable("GS_DOWNLOADABLES", downloads);
+            Environment.SetEnvironmentVariable("GS_LOG", Path.Combine(DataFolder, "gs.log"));
+            Player.Boot();
+            Run("frames 30");
+        }
+
+        void IDisposable.Dispose()
+        {
+            for (int i = 0; i < env.Length; i++) Environment.SetEnvironmentVariable(env[i], saved[i]);
+            Dispose();
+        }
+
+        string Log => File.ReadAllText(Path.Combine(DataFolder, "gs.log"));
+        static string Text(string path) => Runner.Find(path).GetComponent<UILabel>().text;
+
+        [Fact]
+        public void EventPanelShowsTheTextAtItsUrl()
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "event.txt"), "Double gold this week!");
+            Run("set EventPanel textFileUrl file://" + Path.Combine(DataFolder, "event.txt"), "click EventPanel/DoDownload", "frames 2");
+            Assert.Equal("Double gold this week!", Text("EventPanel/downloadedTextLabel"));
+        }
+
+        [Fact]
+        public void WeeklyEventButtonDownloadsItsMapAndStartsTheEventBattle()
+        {
+            Run("click WeeklyEventPanel/Show", "frames 10");
+            Assert.Equal("file:///weekly.png", Runner.Find("WeeklyEventPanel/grid/eventButton(Clone)/downloadTexture").GetComponent<DownloadTexture>().url);
+            Run("click WeeklyEventPanel/grid/eventButton(Clone)", "frames 5");
+            Assert.Contains("\"GetDownloadableRequest\",\"shortCode\":\"weekly_1\"", Log);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "weekly_1.json")));
+            Assert.Equal(("Weekly", "weekly_1", "weekly1"), (GameConfig.eventType, GameConfig.eventMap, GameConfig.eventName));
+        }
+
+        [Fact]
+        public void AdventEventPanelListsTheRescueAndRankingEvents()
+        {
+            Run("click AdventEventPanel/Show", "frames 10");
+            Assert.Equal(2, Runner.Find("AdventEventPanel/grid").GetComponentsInChildren<AdEventButton>().Length);
+            Assert.NotNull(Runner.Find("AdventEventPanel/grid/btn_ShowRankingPointEventInfo"));
+        }
+
+        [Fact]
+        public void RankingPointEventPanelShowsTheRankingAndRewards()
+        {
+            Run("click AdventEventPanel/ShowRankingPointPanel", "frames 10");
+            Assert.Contains("\"LeaderboardDataRequest\",\"entryCount\":100,\"leaderboardShortCode\":\"LB_RANKING_EVENT.RANKING_EVENT_ID.r1\"", Log);
+            Assert.Equal("100pt", Text("pointRewardsGrid/RankingRewardEntry00/titleLabel"));
+            Assert.Equal("1位〜10位", Text("rankRewardsGrid/RankingRewardEntry00/titleLabel"));
+        }
+
+        [Fact]
+        public void RescueEventMapShowsTheEventsMapsAndSelectsOne()
+        {
+            Run("click AdventEventPanel/Show", "frames 10", "click AdventEventPanel/grid/eventButton(Clone)", "frames 5", "scene RescueEventMap", "frames 10");
+            Assert.Equal(("Forest gate", "rescue_1"), (Text("Overlay/titleLabel"), GameConfig.eventMap));
+            Assert.NotNull(Runner.Find("EventMapNode/unlockedSprite"));
+            Assert.NotNull(Runner.Find("EventMapNode(Clone)/lockedSprite"));
+            Run("click EventMapNode(Clone)");
+            Assert.Equal(("Deep forest", "rescue_2"), (Text("Overlay/titleLabel"), GameConfig.eventMap));
+        }
+
+        [Fact]
+        public void QuestMapShowsItsScenariosAndAttacksTheChosenOne()
+        {
+            Run("click BattlePanel/Quest", "frames 20", "screen");
+            Assert.Contains("Map/Node1/unlockedSprite  [UISprite spriteName=stage_battle]", Output.ToString());
+            Assert.Contains("Map/Node2/lockedSprite  [UISprite spriteName=stage_battle_disable]", Output.ToString());
+            Run("click Node1", "click attackButton", "frames 10");
+            Assert.Equal(("SingleplayerAttack", 1), (Application.loadedLevelName, PlayerPrefs.GetInt("singleplayerMap")));
+        }
+
+        [Fact]
+        public void QuestMapRefusesToAttackALockedScenario()
+        {
+            Run("click BattlePanel/Quest", "frames 20", "click Node2", "click attackButton", "frames 10");
+            Assert.Equal(("タマデル", "CampaignMap"), (Text("Overlay/titleLabel"), Application.loadedLevelName));
+        }
+    }
+}
