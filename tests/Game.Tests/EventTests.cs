@@ -29,10 +29,14 @@ namespace Game.Tests
                 {"displayName":"Tester","scriptData":{"flags":{"tutorialIntro":"true","CampaignTutorial":"true"},"rankingEventPoint":{"ranking1":120},
                  "heroes":[{"uniqueId":1,"altarId":0,"experience":0,"level":1,"synthCount":0,"characterId":"shiitake","health":400,"leaderType":"Secretary"}]}}
                 """);
-            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), Events);
             Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
             Environment.SetEnvironmentVariable("GS_DOWNLOADABLES", downloads);
             Environment.SetEnvironmentVariable("GS_LOG", Path.Combine(DataFolder, "gs.log"));
+        }
+
+        void Boot(string answers = Events)
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), answers);
             Player.Boot();
             Run("frames 30");
         }
@@ -49,6 +53,7 @@ namespace Game.Tests
         [Fact]
         public void EventPanelShowsTheTextAtItsUrl()
         {
+            Boot();
             File.WriteAllText(Path.Combine(DataFolder, "event.txt"), "Double gold this week!");
             Run("set EventPanel textFileUrl file://" + Path.Combine(DataFolder, "event.txt"), "click EventPanel/DoDownload", "frames 2");
             Assert.Equal("Double gold this week!", Text("EventPanel/downloadedTextLabel"));
@@ -57,6 +62,7 @@ namespace Game.Tests
         [Fact]
         public void WeeklyEventButtonDownloadsItsMapAndStartsTheEventBattle()
         {
+            Boot();
             Run("click WeeklyEventPanel/Show", "frames 10");
             Assert.Equal("file:///weekly.png", Runner.Find("WeeklyEventPanel/grid/eventButton(Clone)/downloadTexture").GetComponent<DownloadTexture>().url);
             Run("click WeeklyEventPanel/grid/eventButton(Clone)", "frames 5");
@@ -66,8 +72,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEndedEventIsRefused()
+        {
+            Boot(Events.Replace("weekly.png\"],\"endDate\":\"2099", "weekly.png\"],\"endDate\":\"2020"));
+            Run("click WeeklyEventPanel/Show", "frames 10", "click WeeklyEventPanel/grid/eventButton(Clone)", "frames 5");
+            Assert.Equal("eventEnded", Text("AlertPanel/titleLabel"));
+            Assert.DoesNotContain("GetDownloadableRequest", Log);
+            Assert.Equal(string.Empty, GameConfig.eventMap);
+        }
+
+        [Fact]
         public void AdventEventPanelListsTheRescueAndRankingEvents()
         {
+            Boot();
             Run("click AdventEventPanel/Show", "frames 10");
             Assert.Equal(2, Runner.Find("AdventEventPanel/grid").GetComponentsInChildren<AdEventButton>().Length);
             Assert.NotNull(Runner.Find("AdventEventPanel/grid/btn_ShowRankingPointEventInfo"));
@@ -76,6 +93,7 @@ namespace Game.Tests
         [Fact]
         public void RankingPointEventPanelShowsTheRankingAndRewards()
         {
+            Boot();
             Run("click AdventEventPanel/ShowRankingPointPanel", "frames 10");
             Assert.Contains("\"LeaderboardDataRequest\",\"entryCount\":100,\"leaderboardShortCode\":\"LB_RANKING_EVENT.RANKING_EVENT_ID.r1\"", Log);
             Assert.Equal("100pt", Text("pointRewardsGrid/RankingRewardEntry00/titleLabel"));
@@ -85,6 +103,7 @@ namespace Game.Tests
         [Fact]
         public void RescueEventMapShowsTheEventsMapsAndSelectsOne()
         {
+            Boot();
             Run("click AdventEventPanel/Show", "frames 10", "click AdventEventPanel/grid/eventButton(Clone)", "frames 5", "scene RescueEventMap", "frames 10");
             Assert.Equal(("Forest gate", "rescue_1"), (Text("Overlay/titleLabel"), GameConfig.eventMap));
             Assert.NotNull(Runner.Find("EventMapNode/unlockedSprite"));
@@ -96,6 +115,7 @@ namespace Game.Tests
         [Fact]
         public void QuestMapShowsItsScenariosAndAttacksTheChosenOne()
         {
+            Boot();
             Run("click BattlePanel/Quest", "frames 20", "screen");
             Assert.Contains("Map/Node1/unlockedSprite  [UISprite spriteName=stage_battle]", Output.ToString());
             Assert.Contains("Map/Node2/lockedSprite  [UISprite spriteName=stage_battle_disable]", Output.ToString());
@@ -106,6 +126,7 @@ namespace Game.Tests
         [Fact]
         public void QuestMapRefusesToAttackALockedScenario()
         {
+            Boot();
             Run("click BattlePanel/Quest", "frames 20", "click Node2", "click attackButton", "frames 10");
             Assert.Equal(("タマデル", "CampaignMap"), (Text("Overlay/titleLabel"), Application.loadedLevelName));
         }
