@@ -67,6 +67,7 @@ namespace GamePlayer
         static void AttackButton(GameObject go) =>
             go.transform.Find("attackButton").GetComponent<UIButton>().onClick.Add(new EventDelegate(UnityEngine.Object.FindObjectOfType<OBREZA.UI.Quest.Overlay>(), "OnAttack"));
 
+        // The quest map's node for scenario `index`, its sprites named as the editor's UpdateSprites left them.
         static SceneObject QuestNode(int index) => O(typeof(ScenarioNode), typeof(UIToggle)).With(O(typeof(BreadcrumbTrail)))
             .Then(go => { go.name = "Node" + index; go.GetComponent<ScenarioNode>().scenarioIndex = index; Node(go); go.GetComponent<ScenarioNode>().UpdateSprites(); });
 
