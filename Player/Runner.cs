@@ -35,6 +35,7 @@ namespace GamePlayer
             var made = new List<(GameObject, SceneObject)>();
             foreach (var entry in types) Make(entry, null, made);
             foreach (var (go, spec) in made) Wiring.Wire(go, true, spec.LeftEmpty);
+            foreach (var (go, spec) in made) spec.Setup?.Invoke(go);
             Host.EndBuild();
             return true;
         }
