@@ -42,7 +42,7 @@ namespace GamePlayer
         static void Make(SceneObject spec, Transform parent, List<GameObject> made)
         {
             var first = spec.Components[0];
-            var go = new GameObject(first == typeof(Camera) ? "Main Camera" : first.Name);
+            var go = new GameObject(spec.Name ?? (first == typeof(Camera) ? "Main Camera" : first.Name));
             if (first == typeof(Camera)) go.tag = "MainCamera";
             if (parent != null) go.transform.SetParent(parent, false);
             foreach (var t in spec.Components) go.AddComponent(t);
@@ -174,6 +174,7 @@ namespace GamePlayer
         {
             if (t == typeof(string)) return value;
             if (t.IsEnum) return Enum.Parse(t, value, true);
+            if (typeof(UnityEngine.Object).IsAssignableFrom(t)) return t == typeof(GameObject) ? Find(value, true) : Find(value, true)?.GetComponent(t);
             if (t.IsArray) return value.Split(',').Select(v => Convert(v.Trim(), t.GetElementType())).ToArray() is var items
                 ? ToArray(items, t.GetElementType()) : null;
             return System.Convert.ChangeType(value, t, CultureInfo.InvariantCulture);

@@ -12,6 +12,8 @@ namespace GamePlayer
     {
         public readonly Type[] Components;
         public SceneObject[] Children = new SceneObject[0];
+        public string Name;
+        public SceneObject Named(string name) { Name = name; return this; }
         public SceneObject(Type[] components) { Components = components; }
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
     }
@@ -42,8 +44,10 @@ namespace GamePlayer
                 O(typeof(GuiController)).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation))).With(Each(typeof(HeaderPanel),
                     typeof(VillagePanel), typeof(ShopPanel), typeof(HeroPanel), typeof(HeroSynthPanel), typeof(GachaPanel), typeof(GachaResultPanel), typeof(TrainingPanel),
                     typeof(OBREZA.ResearchPanel), typeof(InfoPanel), typeof(LeaderPanel), typeof(LeaguePanel), typeof(PlayerProfilePanel),
-                    typeof(RankingPanel), typeof(RankingPointEventPanel), typeof(MissionPanel), typeof(MailPanel), typeof(EventPanel),
-                    typeof(VillageAttackedMessagesPanel), typeof(ClanPanel), typeof(BattlePanel))),
+                    typeof(RankingPanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
+                    typeof(VillageAttackedMessagesPanel), typeof(ClanPanel), typeof(BattlePanel)))
+                    .With(O(typeof(MissionPanel)).With(O(typeof(UIGrid)).Named("grid"), O(typeof(Widget_MissionEntry)).Named("widget_MissionEntry")
+                        .With(O(typeof(UISprite)).Named("level1"), O(typeof(UISprite)).Named("level2"), O(typeof(UISprite)).Named("level3")))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)),
             },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },

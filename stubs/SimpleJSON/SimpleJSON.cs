@@ -24,8 +24,8 @@ namespace SimpleJSON
         public int AsInt { get { double.TryParse(Value, NumberStyles.Float, Inv, out var v); return (int)v; } }
         public float AsFloat { get { float.TryParse(Value, NumberStyles.Float, Inv, out var v); return v; } }
         public bool AsBool { get { var s = Value; return bool.TryParse(s, out var b) ? b : !string.IsNullOrEmpty(s) && s != "0"; } }
-        public JSONArray AsArray => this as JSONArray;
-        public JSONClass AsObject => this as JSONClass;
+        public virtual JSONArray AsArray => this as JSONArray;
+        public virtual JSONClass AsObject => this as JSONClass;
 
         public override string ToString() { var sb = new StringBuilder(); Write(sb); return sb.ToString(); }
         internal virtual void Write(StringBuilder sb) => sb.Append("null");
@@ -252,6 +252,8 @@ namespace SimpleJSON
             m_Node.Add(m_Key, aVal);
             m_Node = null;
         }
+        public override JSONArray AsArray { get { var a = new JSONArray(); Set(a); return a; } }
+        public override JSONClass AsObject { get { var c = new JSONClass(); Set(c); return c; } }
         public override JSONNode this[int aIndex] => new JSONLazyCreator(this, null);
         public override JSONNode this[string aKey] { get => new JSONLazyCreator(this, aKey); set { var c = new JSONClass(); c.Add(aKey, value); Set(c); } }
         public override void Add(string aKey, JSONNode aItem)
