@@ -23,6 +23,8 @@ namespace GamePlayer
         public const string Boot = "Boot";
         static SceneObject O(params Type[] components) => new SceneObject(components);
         static SceneObject[] Each(params Type[] components) => Array.ConvertAll(components, c => O(c));
+        static SceneObject[] Named(Type component, Type other, params string[] names) =>
+            Array.ConvertAll(names, n => (other == null ? O(component) : O(component, other)).Named(n));
 
         public static readonly Dictionary<string, SceneObject[]> Table = new Dictionary<string, SceneObject[]>
         {
@@ -43,11 +45,13 @@ namespace GamePlayer
             {
                 O(typeof(GuiController)).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation))).With(Each(typeof(HeaderPanel),
                     typeof(VillagePanel), typeof(ShopPanel), typeof(HeroPanel), typeof(HeroSynthPanel), typeof(GachaPanel), typeof(GachaResultPanel), typeof(TrainingPanel),
-                    typeof(OBREZA.ResearchPanel), typeof(InfoPanel), typeof(LeaderPanel), typeof(LeaguePanel), typeof(PlayerProfilePanel),
-                    typeof(RankingPanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
+                    typeof(OBREZA.ResearchPanel), typeof(InfoPanel), typeof(LeaderPanel), typeof(PlayerProfilePanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
                     typeof(VillageAttackedMessagesPanel), typeof(ClanPanel), typeof(BattlePanel)))
                     .With(O(typeof(MissionPanel)).With(O(typeof(UIGrid)).Named("grid"), O(typeof(Widget_MissionEntry)).Named("widget_MissionEntry")
-                        .With(O(typeof(UISprite)).Named("level1"), O(typeof(UISprite)).Named("level2"), O(typeof(UISprite)).Named("level3")))),
+                        .With(O(typeof(UISprite)).Named("level1"), O(typeof(UISprite)).Named("level2"), O(typeof(UISprite)).Named("level3"))))
+                    .With(O(typeof(RankingPanel)).With(Named(typeof(Widget_RankEntry), typeof(UIButton), "myRankEntry", "firstEntry", "top1", "top2", "top3")))
+                    .With(O(typeof(LeaguePanel)).With(O(typeof(UIGrid)).Named("leagueGrid")).With(Named(typeof(Widget_LeagueEntry), null, "playerLeagueEntry",
+                        "bronzeLeagueEntry", "silverLeagueEntry", "goldLeagueEntry", "eliteLeagueEntry", "challengerLeagueEntry", "expertLeagueEntry"))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)),
             },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },
