@@ -45,14 +45,15 @@ namespace GamePlayer
             {
                 O(typeof(GuiController)).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation))).With(Each(typeof(HeaderPanel),
                     typeof(VillagePanel), typeof(ShopPanel), typeof(HeroPanel), typeof(HeroSynthPanel), typeof(GachaPanel), typeof(GachaResultPanel), typeof(TrainingPanel),
-                    typeof(OBREZA.ResearchPanel), typeof(InfoPanel), typeof(LeaderPanel), typeof(PlayerProfilePanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
-                    typeof(VillageAttackedMessagesPanel), typeof(BattlePanel))).With(O(typeof(ClanPanel)).With(O(typeof(ChatPanel))))
+                    typeof(OBREZA.ResearchPanel), typeof(InfoPanel), typeof(LeaderPanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
+                    typeof(VillageAttackedMessagesPanel), typeof(BattlePanel), typeof(OptionsPanel))).With(O(typeof(ClanPanel)).With(O(typeof(ChatPanel))))
                     .With(O(typeof(MissionPanel)).With(O(typeof(UIGrid)).Named("grid"), O(typeof(Widget_MissionEntry)).Named("widget_MissionEntry")
                         .With(O(typeof(UISprite)).Named("level1"), O(typeof(UISprite)).Named("level2"), O(typeof(UISprite)).Named("level3"))))
+                    .With(O(typeof(PlayerProfilePanel)).With(O(typeof(UIScrollView), typeof(UIPanel)).Named("scrollView")))
                     .With(O(typeof(RankingPanel)).With(Named(typeof(Widget_RankEntry), typeof(UIButton), "myRankEntry", "firstEntry", "top1", "top2", "top3")))
                     .With(O(typeof(LeaguePanel)).With(O(typeof(UIGrid)).Named("leagueGrid")).With(Named(typeof(Widget_LeagueEntry), null, "playerLeagueEntry",
                         "bronzeLeagueEntry", "silverLeagueEntry", "goldLeagueEntry", "eliteLeagueEntry", "challengerLeagueEntry", "expertLeagueEntry"))),
-                O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)),
+                O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)), O(typeof(DarkTonic.MasterAudio.MasterAudio), typeof(DarkTonic.MasterAudio.PlaylistController)),
             },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },
         };
