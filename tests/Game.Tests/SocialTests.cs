@@ -1,6 +1,7 @@
 // Issue 12: mail, missions, ranking, league, clan and chat, options, profile, player name; answers fed to the server stand-in.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +18,8 @@ namespace Game.Tests
             answers = Path.Combine(DataFolder, "answers.json");
             Environment.SetEnvironmentVariable("GS_ANSWERS", answers);
             Environment.SetEnvironmentVariable("GS_LOG", Path.Combine(DataFolder, "log"));
+            // a new session: the game's static event subscriptions of earlier tests' objects are gone, as in a fresh process
+            ((System.Collections.IDictionary)typeof(GameClient).GetField("subscriptionList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }
 
         void Start(string answersJson, string scriptData = "")
@@ -53,6 +56,22 @@ namespace Game.Tests
             Run("click GuiController/MailPanel/Show", "click MailPanel/GetAllGifts", "frames 1");
             Assert.Contains("gift1\\\"},{\\\"mailId\\\":\\\"gift2", Log);
             Assert.DoesNotContain("widgetGiftMailEntry(Clone)", Shown);
+        }
+
+        [Fact]
+        public void AttacksWhileAwayAreShownAndLeadToTheDefenseLog()
+        {
+            Start("{'MAIL_GET':{'scriptData':{'type':'MAIL_GET','playerMails':[{'category':'CombatMessage','information':{'combatType':'defense','enemyDisplayName':'Raider'," +
+                "'enemySecretary':'shiitake','trophies':-12,'gold':300,'victory':false,'stars':2,'damagePercent':0.6,'heroes':[{'characterId':'shiitake','level':4}],'troops':{'barbarian':5}}}]}," +
+                "'messages':[{'data':{'type':'Mail','mailType':'CombatMessage','message':{'combatType':'defense','enemyDisplayName':'Raider','enemyLeagueName':'Silver','trophies':-12}}}," +
+                "{'data':{'type':'Mail','mailType':'CombatMessage','message':{'combatType':'defense','enemyDisplayName':'Looter','trophies':-8}}}]}}",
+                ",'heroes':[{'uniqueId':7,'altarId':0,'experience':0,'level':3,'synthCount':0,'characterId':'shiitake','health':400,'leaderType':'Secretary'}]");
+            Run("click EventPanel/HidePanel");
+            Assert.Contains("VillageAttackedMessagesPanel/trophiesResultLabel  [UILabel text=-20]", Shown);
+            Assert.Contains("entryGrid/rootEntry(Clone)/nameLabel  [UILabel text=Looter]", Shown);
+            Run("click VillageAttackedMessagesPanel/GoToDefenseMails");
+            Assert.Contains("defenseLogGrid/widgetMailEntry(Clone)/goldLabel  [UILabel text=300]", Shown);
+            Assert.Contains("defenseLogGrid/widgetMailEntry(Clone)/damagePercentLabelLose  [UILabel text=60%]", Shown);
         }
 
         [Fact]
