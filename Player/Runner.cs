@@ -42,8 +42,8 @@ namespace GamePlayer
         static void Make(SceneObject spec, Transform parent, List<GameObject> made)
         {
             var first = spec.Components[0];
-            var go = new GameObject(first == typeof(Camera) ? "Main Camera" : first.Name);
-            if (first == typeof(Camera)) go.tag = "MainCamera";
+            var go = new GameObject(spec.Name ?? (first == typeof(Camera) ? "Main Camera" : first.Name));
+            if (first == typeof(Camera)) { go.tag = "MainCamera"; go.transform.rotation = Quaternion.Euler(30f, 45f, 0f); } // looks down on the map, as the scene's camera
             if (parent != null) go.transform.SetParent(parent, false);
             foreach (var t in spec.Components) go.AddComponent(t);
             made.Add(go);

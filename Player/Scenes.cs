@@ -12,6 +12,7 @@ namespace GamePlayer
     {
         public readonly Type[] Components;
         public SceneObject[] Children = new SceneObject[0];
+        public string Name;
         public SceneObject(Type[] components) { Components = components; }
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
     }
@@ -20,6 +21,7 @@ namespace GamePlayer
     {
         public const string Boot = "Boot";
         static SceneObject O(params Type[] components) => new SceneObject(components);
+        static SceneObject N(string name, params Type[] components) => new SceneObject(components) { Name = name };
         static SceneObject[] Each(params Type[] components) => Array.ConvertAll(components, c => O(c));
 
         public static readonly Dictionary<string, SceneObject[]> Table = new Dictionary<string, SceneObject[]>
@@ -35,15 +37,17 @@ namespace GamePlayer
             ["Main"] = new[]
             {
                 O(typeof(Camera), typeof(CameraPan)), O(typeof(GameController)), O(typeof(Grid)), O(typeof(GridCursor)),
-                O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
+                O(typeof(PopupHudRoot)), O(typeof(BuildingPool)), O(typeof(PopupPurchasePanel)),
             },
             ["Gui"] = new[]
             {
                 O(typeof(GuiController)).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation))).With(Each(typeof(HeaderPanel),
-                    typeof(VillagePanel), typeof(ShopPanel), typeof(HeroPanel), typeof(HeroSynthPanel), typeof(GachaPanel), typeof(GachaResultPanel), typeof(TrainingPanel),
+                    typeof(VillagePanel), typeof(HeroPanel), typeof(HeroSynthPanel), typeof(GachaPanel), typeof(GachaResultPanel), typeof(TrainingPanel),
                     typeof(OBREZA.ResearchPanel), typeof(InfoPanel), typeof(LeaderPanel), typeof(LeaguePanel), typeof(PlayerProfilePanel),
                     typeof(RankingPanel), typeof(RankingPointEventPanel), typeof(MissionPanel), typeof(MailPanel), typeof(EventPanel),
-                    typeof(VillageAttackedMessagesPanel), typeof(ClanPanel), typeof(BattlePanel))),
+                    typeof(VillageAttackedMessagesPanel), typeof(ClanPanel), typeof(BattlePanel)))
+                    .With(O(typeof(ShopPanel)).With(N("firstButton", typeof(ShopButton)), N("gsItemButtonPrefab", typeof(ShopButton)), N("shieldButtonPrefab", typeof(ShopButton)),
+                        N("itemPanel", typeof(AnimatedPanel)), N("treasurePanel", typeof(AnimatedPanel)), N("shieldPanel", typeof(AnimatedPanel)))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)),
             },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },

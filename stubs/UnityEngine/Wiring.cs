@@ -37,7 +37,7 @@ namespace UnityEngine
                     }
                     else if (gameTypes && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericType)
                     {
-                        value = Host.AllGameObjects().Where(g => !g.destroyed).Select(g => g.GetComponent(t)).FirstOrDefault(x => x != null && x != c)
+                        value = go.transform.Find(f.Name)?.GetComponent(t) ?? Host.AllGameObjects().Where(g => !g.destroyed).Select(g => g.GetComponent(t)).FirstOrDefault(x => x != null && x != c)
                                 ?? Child(go, f.Name, t, depth, gameTypes, false)?.GetComponent(t);
                     }
                     else if (gameTypes && typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract)
