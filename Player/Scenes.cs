@@ -46,7 +46,8 @@ namespace GamePlayer
                     typeof(OBREZA.ResearchPanel), typeof(InfoPanel), typeof(LeaderPanel), typeof(LeaguePanel), typeof(PlayerProfilePanel),
                     typeof(RankingPanel), typeof(RankingPointEventPanel), typeof(MissionPanel), typeof(MailPanel), typeof(EventPanel),
                     typeof(VillageAttackedMessagesPanel), typeof(ClanPanel), typeof(BattlePanel)))
-                    .With(O(typeof(ShopPanel)).With(N("firstButton", typeof(ShopButton)), N("gsItemButtonPrefab", typeof(ShopButton)), N("shieldButtonPrefab", typeof(ShopButton)),
+                    .With(O(typeof(ShopPanel)).With(N("firstButton", typeof(ShopButton)), N("gsItemButtonPrefab", typeof(ShopButton), typeof(UIDragScrollView)),
+                        N("shieldButtonPrefab", typeof(ShopButton), typeof(UIDragScrollView)),
                         N("itemPanel", typeof(AnimatedPanel)), N("treasurePanel", typeof(AnimatedPanel)), N("shieldPanel", typeof(AnimatedPanel)))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)),
             },

@@ -1,64 +1,75 @@
+// Issue 10: the village GUI (home, village, context and info panels, shop, training, research) driven from the Player.
 using System;
 using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-    public class VillageGuiTests : PlayerTest
+    public class VillageGuiTests : PlayerTest, IDisposable
     {
         static dynamic G => GameController.instance.game;
-        readonly ITestOutputHelper log;
-        public VillageGuiTests(ITestOutputHelper log) { this.log = log; }
 
-        void Village(string money = "")
+        // Boots into Main + Gui with an account holding gold, elixir and gems (currency1, 2, 4), and goes to the village.
+        void Village(int gold, int elixir, int gems)
         {
-            File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"), "{\"displayName\":\"Tester\"," + money + "\"scriptData\":{\"flags\":{\"tutorialIntro\":\"true\"}}}");
+            File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"), $"{{\"displayName\":\"Tester\",\"currency1\":{gold},\"currency2\":{elixir},\"currency4\":{gems},\"scriptData\":{{\"flags\":{{\"tutorialIntro\":\"true\"}}}}}}");
             Player.Boot();
-            Run("frames 30");
+            Run("frames 30", "click GuiController/GoVillage", "frames 5");
         }
 
-        string Lines(string part) => Player.Screen().Split('\n').Where(l => l.Contains(part) && l.Contains("[")).Aggregate("", (a, b) => a + b + "\n");
+        string Shown(string path) => Player.Screen().Split('\n').FirstOrDefault(l => l.StartsWith(path + "  ["));
 
         [Fact]
-        public void ProbeShop()
+        public void TappingABuildingShowsItsContextAndInfoPanel()
         {
-            Village("\"currency1\":3000,\"currency2\":3000,\"currency4\":100,");
-            Run("click GuiController/GoVillage", "frames 5", "click ShopPanel/ShowArmy", "frames 5");
-            log.WriteLine(Lines("ShopPanel"));
-            Run("click ShopPanel/firstButton/OnBuy", "frames 5");
-            log.WriteLine($"cursor={GridCursor.instance.gridObject} res g={G.gold} e={G.elixir} gems={G.gems} builders={G.builders}");
-            Run("click PopupPurchasePanel/Ok", "frames 5");
-            log.WriteLine($"cursor={GridCursor.instance.gridObject} res g={G.gold} e={G.elixir} gems={G.gems} map={G.map.mapObjects.Count}");
-            log.WriteLine(Lines("Grid/"));
-            log.WriteLine(string.Join("\n", GamePlayer.Runner.Find("Grid").transform.Cast<Transform>().Select(t => t.name)));
-            Run("wait 3", "click Grid/army_camp(Clone)", "frames 3");
-            log.WriteLine(Lines("ContextWidget") + Lines("Popup_"));
-            Run("click ContextWidget/FinishNow", "frames 3");
-            log.WriteLine(Lines("AlertPanel"));
-            Run("click AlertPanel/okButton", "frames 3");
-            log.WriteLine($"gems={G.gems}" + Lines("ContextWidget"));
-            Run("click ContextWidget/Upgrade", "frames 3");
-            log.WriteLine(Lines("InfoPanel"));
-            Run("click InfoPanel/OnAction", "frames 3", "wait 2");
-            log.WriteLine($"gold={G.gold} e={G.elixir}" + Lines("ContextWidget") + Lines("Popup_"));
+            Village(0, 0, 0);
+            Run("click Grid/town_hall(Clone) #0", "frames 3");
+            Assert.Contains("text=town_hall (Lv. 1)", Shown("ContextWidget/buildingName"));
+            Run("click ContextWidget/Info", "frames 3");
+            Assert.Same(GuiController.instance.infoPanel, GuiController.instance.currentPanel);
+            Assert.Contains("text=town_hall Lv1", Shown("GuiController/InfoPanel/nameLabel"));
         }
 
         [Fact]
-        public void Probe()
+        public void BoughtBarracksIsBuiltThenUpgradedAndFinishedWithGems()
         {
-            Village();
-            var th = GamePlayer.Runner.Find("Grid/town_hall(Clone) #0");
-            var go = th.GetComponent<GridObject>();
-            log.WriteLine($"go={go} sel={go?.selectable} canDetach={GridCursor.instance.canDetach} grid={GridCursor.instance.gridObject} panel={GuiController.instance.currentPanel}");
-            Run("click GuiController/GoVillage", "frames 30", "click Grid/town_hall(Clone) #0", "frames 5");
-            log.WriteLine($"cursor={GridCursor.instance.gridObject} panel={GuiController.instance.currentPanel} tut={Tutorial.instance?.alpha}");
-            log.WriteLine(Player.Screen().Split('\n').Where(l => l.Contains("[")).Aggregate("", (a, b) => a + b + "\n"));
-            Run("click ContextWidget/Info", "frames 10");
-            log.WriteLine($"panel={GuiController.instance.currentPanel}");
-            log.WriteLine(Player.Screen().Split('\n').Where(l => l.Contains("InfoPanel") && l.Contains("[")).Aggregate("", (a, b) => a + b + "\n"));
+            Village(3000, 3000, 100);
+            Run("click ShopPanel/ShowArmy", "frames 3", "click ShopPanel/buttonGrid/firstButton(Clone)/OnBuy", "frames 3", "click PopupPurchasePanel/Ok", "frames 3");
+            Assert.Contains("MAP_ADD_UNIT", File.ReadAllText(Log));
+            Run("wait 11", "click Grid/barracks(Clone)", "frames 3");
+            Assert.Contains("text=barracks (Lv. 1)", Shown("ContextWidget/buildingName"));
+            Run("click ContextWidget/Upgrade", "frames 3", "click InfoPanel/OnAction", "wait 2");
+            Assert.Contains("text=14m5", Shown("PopupHudRoot/Popup_Timer002/timerLabel"));
+            Run("click ContextWidget/FinishNow", "frames 3", "click AlertPanel/okButton", "frames 3");
+            Assert.Equal(96f, (float)G.gems);
+            Assert.Contains("text=barracks (Lv. 2)", Shown("ContextWidget/buildingName"));
+        }
+
+        string Log => Path.Combine(DataFolder, "gs.log");
+
+        public VillageGuiTests() { Environment.SetEnvironmentVariable("GS_LOG", Log); }
+        public new void Dispose() { Environment.SetEnvironmentVariable("GS_LOG", null); Environment.SetEnvironmentVariable("GS_ANSWERS", null); base.Dispose(); }
+
+        [Fact]
+        public void RealMoneyGemsAreRefusedByBilling()
+        {
+            var answers = Path.Combine(DataFolder, "answers.json");
+            File.WriteAllText(answers, "{\"ListVirtualGoodsRequest\":{\"virtualGoods\":[{\"shortCode\":\"gem_500\",\"name\":\"500 gems\",\"tags\":\"TreasureStore\"}]}}");
+            Environment.SetEnvironmentVariable("GS_ANSWERS", answers);
+            Village(0, 0, 0);
+            Run("click ShopPanel/ShowTreasure", "frames 3", "click GS_buttonGrid/002gem_500/OnBuy", "wait 1");
+            Assert.Equal(0f, (float)G.gems);
+            Assert.DoesNotContain("GooglePlayBuyGoodsRequest", File.ReadAllText(Log));
+        }
+
+        [Fact]
+        public void BuyingWithTooFewResourcesShowsTheGameMessage()
+        {
+            Village(0, 0, 0);
+            Run("click ShopPanel/ShowArmy", "frames 3", "click ShopPanel/firstButton/OnBuy", "frames 3", "click PopupPurchasePanel/Ok", "frames 3");
+            Assert.Contains("text=buildResourceInsufficient", Shown("LevelLoader/AlertPanel/titleLabel"));
+            Assert.DoesNotContain("MAP_ADD_UNIT", File.ReadAllText(Log));
         }
     }
 }
