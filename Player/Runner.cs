@@ -41,11 +41,12 @@ namespace GamePlayer
 
         static void Make(SceneObject spec, Transform parent, List<GameObject> made)
         {
-            var first = spec.Components[0];
+            var first = spec.Components.FirstOrDefault();
             var go = new GameObject(spec.Name ?? (first == typeof(Camera) ? "Main Camera" : first.Name));
             if (first == typeof(Camera)) { go.tag = "MainCamera"; go.transform.rotation = Quaternion.Euler(30f, 45f, 0f); } // looks down on the map, as the scene's camera
             if (parent != null) go.transform.SetParent(parent, false);
             foreach (var t in spec.Components) go.AddComponent(t);
+            spec.Init?.Invoke(go);
             made.Add(go);
             foreach (var child in spec.Children) Make(child, go.transform, made);
         }
@@ -69,6 +70,7 @@ namespace GamePlayer
                 case "wait": Frames((int)Math.Ceiling(float.Parse(rest, CultureInfo.InvariantCulture) / Host.FixedStep)); break;
                 case "screen": output.Write(Screen()); break;
                 case "click": Click(rest); break;
+                case "press": Press(words[1], words.Length > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : 0.1f); break;
                 case "type": Type(words[1], rest.Substring(words[1].Length).Trim()); break;
                 case "touch": Touch(P(words[1], words[2]), P(words[1], words[2]), 1); break;
                 case "drag": Touch(P(words[1], words[2]), P(words[3], words[4]), words.Length > 5 ? int.Parse(words[5]) : 10); break;
@@ -125,6 +127,8 @@ namespace GamePlayer
         public void Click(string path)
         {
             var go = Find(path);
+            int space = path.LastIndexOf(' ');
+            if (go == null && space > 0 && ClickWith(path.Substring(0, space), path.Substring(space + 1))) return;
             if (go != null) { go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); Frames(1); return; }
             int cut = path.LastIndexOf('/');
             var owner = cut > 0 ? Find(path.Substring(0, cut)) : null;
@@ -134,6 +138,31 @@ namespace GamePlayer
             GUI.PendingClick = path;
             Frames(1);
             if (GUI.PendingClick != null) { GUI.PendingClick = null; output.WriteLine("nothing to click at " + path); }
+        }
+
+        /// <summary>OBJECT/Method ARG: the button that the editor wired to that method with the object at ARG as argument.</summary>
+        bool ClickWith(string path, string arg)
+        {
+            int cut = path.LastIndexOf('/');
+            var owner = cut > 0 ? Find(path.Substring(0, cut)) : null;
+            var handler = (owner?.GetComponents<MonoBehaviour>() ?? new MonoBehaviour[0]).SelectMany(c => c.GetType().GetMethods()
+                .Where(m => m.Name == path.Substring(cut + 1) && m.GetParameters().Length == 1).Select(m => (c, m))).FirstOrDefault();
+            var value = handler.m == null ? null : Find(arg)?.GetComponent(handler.m.GetParameters()[0].ParameterType);
+            if (value == null) return false;
+            handler.m.Invoke(handler.c, new object[] { value });
+            Frames(1);
+            return true;
+        }
+
+        /// <summary>Holds a press on the object at PATH for SECONDS (NGUI OnPress down, then up).</summary>
+        public void Press(string path, float seconds)
+        {
+            var go = Find(path);
+            if (go == null) { output.WriteLine("nothing to press at " + path); return; }
+            go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+            Frames(Math.Max(1, (int)Math.Ceiling(seconds / Host.FixedStep)));
+            go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+            Frames(1);
         }
 
         /// <summary>Types TEXT into the input at PATH and submits it.</summary>

@@ -13,6 +13,7 @@ namespace GamePlayer
         public readonly Type[] Components;
         public SceneObject[] Children = new SceneObject[0];
         public string Name;
+        public Action<GameObject> Init; // the values the scene file holds for its components
         public SceneObject(Type[] components) { Components = components; }
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
     }
@@ -22,6 +23,8 @@ namespace GamePlayer
         public const string Boot = "Boot";
         static SceneObject O(params Type[] components) => new SceneObject(components);
         static SceneObject N(string name, params Type[] components) => new SceneObject(components) { Name = name };
+        static SceneObject Troop(string id) => new SceneObject(new[] { typeof(OBREZA.UI.Main.Training.TroopButton), typeof(Animation), typeof(BoxCollider) })
+            { Name = id, Init = go => go.GetComponent<OBREZA.UI.Main.Training.TroopButton>().troopId = id };
         static SceneObject[] Each(params Type[] components) => Array.ConvertAll(components, c => O(c));
 
         public static readonly Dictionary<string, SceneObject[]> Table = new Dictionary<string, SceneObject[]>
@@ -41,9 +44,11 @@ namespace GamePlayer
             },
             ["Gui"] = new[]
             {
-                O(typeof(GuiController)).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation))).With(Each(typeof(HeaderPanel),
-                    typeof(VillagePanel), typeof(HeroPanel), typeof(HeroSynthPanel), typeof(GachaPanel), typeof(GachaResultPanel), typeof(TrainingPanel),
-                    typeof(OBREZA.ResearchPanel), typeof(InfoPanel), typeof(LeaderPanel), typeof(LeaguePanel), typeof(PlayerProfilePanel),
+                O(typeof(GuiController)).With(O(typeof(TrainingPanel)).With(N("troopButtons").With(Troop("buna"), Troop("eno"))))
+                    .With(O(typeof(OBREZA.ResearchPanel)).With(new SceneObject(new[] { typeof(OBREZA.ResearchButton) })
+                        { Name = "buna", Init = go => go.GetComponent<OBREZA.ResearchButton>().troopId = "buna" })).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation))).With(Each(typeof(HeaderPanel),
+                    typeof(VillagePanel), typeof(HeroPanel), typeof(HeroSynthPanel), typeof(GachaPanel), typeof(GachaResultPanel),
+                    typeof(InfoPanel), typeof(LeaderPanel), typeof(LeaguePanel), typeof(PlayerProfilePanel),
                     typeof(RankingPanel), typeof(RankingPointEventPanel), typeof(MissionPanel), typeof(MailPanel), typeof(EventPanel),
                     typeof(VillageAttackedMessagesPanel), typeof(ClanPanel), typeof(BattlePanel)))
                     .With(O(typeof(ShopPanel)).With(N("firstButton", typeof(ShopButton)), N("gsItemButtonPrefab", typeof(ShopButton), typeof(UIDragScrollView)),
