@@ -11,9 +11,16 @@ namespace Game.Tests
         static dynamic G => GameController.instance.game;
 
         // Boots into Main + Gui with an account holding gold, elixir and gems (currency1, 2, 4), and goes to the village.
-        void Village(int gold, int elixir, int gems)
+        // The server's copy of the village (as Map.ToJSON writes it): town hall 3, barracks, army camp, laboratory.
+        const string ArmyMap = ",\"map\":{\"width\":40,\"height\":40,\"metadata\":{},\"heroes\":[],\"mapObjects\":[" +
+            "{\"idString\":\"town_hall\",\"level\":3,\"x\":20,\"y\":20,\"uniqueId\":0,\"properties\":[],\"metadata\":{}}," +
+            "{\"idString\":\"barracks\",\"level\":1,\"x\":10,\"y\":10,\"uniqueId\":1,\"properties\":[],\"metadata\":{}}," +
+            "{\"idString\":\"army_camp\",\"level\":1,\"x\":10,\"y\":20,\"uniqueId\":2,\"properties\":[],\"metadata\":{}}," +
+            "{\"idString\":\"laboratory\",\"level\":1,\"x\":26,\"y\":10,\"uniqueId\":3,\"properties\":[],\"metadata\":{}}]}";
+
+        void Village(int gold, int elixir, int gems, string map = "")
         {
-            File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"), $"{{\"displayName\":\"Tester\",\"currency1\":{gold},\"currency2\":{elixir},\"currency4\":{gems},\"scriptData\":{{\"flags\":{{\"tutorialIntro\":\"true\"}}}}}}");
+            File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"), $"{{\"displayName\":\"Tester\",\"currency1\":{gold},\"currency2\":{elixir},\"currency4\":{gems},\"scriptData\":{{\"flags\":{{\"tutorialIntro\":\"true\"}}{map}}}}}");
             Player.Boot();
             Run("frames 30", "click GuiController/GoVillage", "frames 5");
         }
@@ -70,6 +77,32 @@ namespace Game.Tests
             Run("click ShopPanel/ShowArmy", "frames 3", "click ShopPanel/firstButton/OnBuy", "frames 3", "click PopupPurchasePanel/Ok", "frames 3");
             Assert.Contains("text=buildResourceInsufficient", Shown("LevelLoader/AlertPanel/titleLabel"));
             Assert.DoesNotContain("MAP_ADD_UNIT", File.ReadAllText(Log));
+        }
+    
+
+        [Fact]
+        public void TwoKindsOfTroopsTrainInTheBarracksQueueAndJoinTheArmyCamp()
+        {
+            Village(0, 5000, 0, ArmyMap);
+            Run("click Grid/barracks(Clone) #1", "frames 3", "click VillagePanel/PushPanel TrainingPanel", "press troopButtons/buna", "press troopButtons/eno", "frames 3");
+            Assert.Contains("text=2/20", Shown("GuiController/TrainingPanel/trainingCapacityLabel"));
+            Assert.Contains("ENQUEUE_TROOP_DATA\":{\"uniqueId\":1,\"troopType\":\"eno\"", File.ReadAllText(Log));
+            Run("wait 41");
+            Assert.Contains("text=2/20", Shown("GuiController/TrainingPanel/storageCapacityLabel"));
+            Assert.Contains("text=0/20", Shown("GuiController/TrainingPanel/trainingCapacityLabel"));
+            Assert.Equal(new[] { "buna", "eno" }, GamePlayer.Runner.Find("Troops").transform.Cast<UnityEngine.Transform>().Select(t => t.name).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void LaboratoryResearchesATroopUpgrade()
+        {
+            Village(0, 60000, 0, ArmyMap);
+            float elixir = G.elixir;
+            Run("click Grid/laboratory(Clone) #3", "frames 3", "click ContextWidget/Research", "click ResearchPanel/Confirm ResearchPanel/buna", "click ResearchPanel/Research", "wait 2");
+            Assert.Contains("text=bunaをLv2にアップグレード中", Shown("GuiController/ResearchPanel/unitLabel"));
+            Assert.Contains("text=59m57s", Shown("PopupHudRoot/Popup_Timer002/timerLabel"));
+            Assert.True((float)G.elixir < elixir);
+            Assert.Contains("\"eventKey\":\"LAB_RESEARCH\"", File.ReadAllText(Log));
         }
     }
 }
