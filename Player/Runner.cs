@@ -1,4 +1,4 @@
-// The Player's commands (see README): scene, wait, frames, screen, click, type, touch, drag, set, editor, quit.
+// The Player's commands (see README): scene, wait, frames, screen, click, press, type, touch, drag, set, editor, quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
