@@ -12,14 +12,12 @@ namespace GamePlayer
     {
         public readonly Type[] Components;
         public SceneObject[] Children = new SceneObject[0];
-        public string[] LeftEmpty = new string[0];
         public Action<GameObject> Setup;
         public string Name;
+        public Action<GameObject> Init; // the values the scene file holds for its components
         public SceneObject Named(string name) { Name = name; return this; }
         public SceneObject(Type[] components) { Components = components; }
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
-        /// <summary>Serialized fields that the scene leaves empty (state the code fills at run time), so no wiring.</summary>
-        public SceneObject Empty(params string[] fields) { LeftEmpty = fields; return this; }
         /// <summary>Inspector values the scene file keeps for this object, set once it is built and wired.</summary>
         public SceneObject Then(Action<GameObject> setup) { Setup += setup; return this; }
     }
@@ -28,6 +26,9 @@ namespace GamePlayer
     {
         public const string Boot = "Boot";
         static SceneObject O(params Type[] components) => new SceneObject(components);
+        static SceneObject N(string name, params Type[] components) => new SceneObject(components) { Name = name };
+        static SceneObject Troop(string id) => new SceneObject(new[] { typeof(OBREZA.UI.Main.Training.TroopButton), typeof(Animation), typeof(BoxCollider) })
+            { Name = id, Init = go => go.GetComponent<OBREZA.UI.Main.Training.TroopButton>().troopId = id };
         static SceneObject[] Each(params Type[] components) => Array.ConvertAll(components, c => O(c));
         static SceneObject[] Named(Type component, Type other, params string[] names) =>
             Array.ConvertAll(names, n => (other == null ? O(component) : O(component, other)).Named(n));
@@ -44,21 +45,27 @@ namespace GamePlayer
             ["TutorialIntro"] = new[] { O(typeof(TutorialIntroController)) },
             ["Main"] = new[]
             {
-                O(typeof(Camera), typeof(CameraPan)), O(typeof(GameController)), O(typeof(Grid)), O(typeof(GridCursor)).Empty("gridObject"),
-                O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
+                O(typeof(Camera), typeof(CameraPan)), O(typeof(GameController)), O(typeof(Grid)), O(typeof(GridCursor)),
+                O(typeof(PopupHudRoot)), O(typeof(BuildingPool)), O(typeof(PopupPurchasePanel)),
             },
             ["Gui"] = new[]
             {
-                O(typeof(GuiController)).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation))).With(Each(typeof(HeaderPanel),
-                    typeof(VillagePanel), typeof(ShopPanel), typeof(HeroPanel), typeof(HeroSynthPanel), typeof(GachaPanel), typeof(GachaResultPanel), typeof(TrainingPanel),
-                    typeof(OBREZA.ResearchPanel), typeof(InfoPanel), typeof(LeaderPanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
-                    typeof(VillageAttackedMessagesPanel), typeof(BattlePanel), typeof(OptionsPanel), typeof(WeeklyEventPanel), typeof(AdventEventPanel))).With(O(typeof(ClanPanel)).With(O(typeof(ChatPanel))))
+                O(typeof(GuiController)).With(O(typeof(TrainingPanel)).With(N("troopButtons").With(Troop("buna"), Troop("eno"))))
+                    .With(O(typeof(OBREZA.ResearchPanel)).With(new SceneObject(new[] { typeof(OBREZA.ResearchButton) })
+                        { Name = "buna", Init = go => go.GetComponent<OBREZA.ResearchButton>().troopId = "buna" })).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation)))
+                    .With(Each(typeof(HeaderPanel), typeof(VillagePanel), typeof(HeroPanel), typeof(HeroSynthPanel), typeof(GachaPanel), typeof(GachaResultPanel),
+                        typeof(InfoPanel), typeof(LeaderPanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
+                        typeof(VillageAttackedMessagesPanel), typeof(BattlePanel), typeof(OptionsPanel), typeof(WeeklyEventPanel), typeof(AdventEventPanel)))
+                    .With(O(typeof(ClanPanel)).With(O(typeof(ChatPanel))))
                     .With(O(typeof(MissionPanel)).With(O(typeof(UIGrid)).Named("grid"), O(typeof(Widget_MissionEntry)).Named("widget_MissionEntry")
                         .With(O(typeof(UISprite)).Named("level1"), O(typeof(UISprite)).Named("level2"), O(typeof(UISprite)).Named("level3"))))
                     .With(O(typeof(PlayerProfilePanel)).With(O(typeof(UIScrollView), typeof(UIPanel)).Named("scrollView")))
                     .With(O(typeof(RankingPanel)).With(Named(typeof(Widget_RankEntry), typeof(UIButton), "myRankEntry", "firstEntry", "top1", "top2", "top3")))
                     .With(O(typeof(LeaguePanel)).With(O(typeof(UIGrid)).Named("leagueGrid")).With(Named(typeof(Widget_LeagueEntry), null, "playerLeagueEntry",
-                        "bronzeLeagueEntry", "silverLeagueEntry", "goldLeagueEntry", "eliteLeagueEntry", "challengerLeagueEntry", "expertLeagueEntry"))),
+                        "bronzeLeagueEntry", "silverLeagueEntry", "goldLeagueEntry", "eliteLeagueEntry", "challengerLeagueEntry", "expertLeagueEntry")))
+                    .With(O(typeof(ShopPanel)).With(N("firstButton", typeof(ShopButton)), N("gsItemButtonPrefab", typeof(ShopButton), typeof(UIDragScrollView)),
+                        N("shieldButtonPrefab", typeof(ShopButton), typeof(UIDragScrollView)),
+                        N("itemPanel", typeof(AnimatedPanel)), N("treasurePanel", typeof(AnimatedPanel)), N("shieldPanel", typeof(AnimatedPanel)))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)), O(typeof(DarkTonic.MasterAudio.MasterAudio), typeof(DarkTonic.MasterAudio.PlaylistController)),
             },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },

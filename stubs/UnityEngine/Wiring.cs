@@ -15,9 +15,8 @@ namespace UnityEngine
 
         public static bool IsLibraryType(Type t) => t.Assembly == typeof(Object).Assembly;
 
-        /// <summary>Wires the object's scripts; the fields named in leftEmpty stay empty, as the scene left them.</summary>
-        public static void Wire(GameObject go, bool gameTypes, ICollection<string> leftEmpty = null) => Wire(go, gameTypes, 0, leftEmpty);
-        static void Wire(GameObject go, bool gameTypes, int depth, ICollection<string> leftEmpty = null)
+        public static void Wire(GameObject go, bool gameTypes) => Wire(go, gameTypes, 0);
+        static void Wire(GameObject go, bool gameTypes, int depth)
         {
             foreach (var c in go.components.ToList())
             {
@@ -25,7 +24,7 @@ namespace UnityEngine
                 var fields = Serialized.Fields(c.GetType()).ToList();
                 foreach (var f in fields)
                 {
-                    if (f.GetValue(c) is object v && !(v is Object o && !o) || leftEmpty?.Contains(f.Name) == true) continue;
+                    if (f.IsDefined(typeof(HideInInspector), true) || f.GetValue(c) is object v && !(v is Object o && !o)) continue;
                     var t = f.FieldType;
                     object value = null;
                     if (t == typeof(GameObject)) value = Child(go, f.Name, null, depth, gameTypes, true)?.gameObject;
@@ -38,7 +37,7 @@ namespace UnityEngine
                     }
                     else if (gameTypes && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericType)
                     {
-                        value = Host.AllGameObjects().Where(g => !g.destroyed).Select(g => g.GetComponent(t)).FirstOrDefault(x => x != null && x != c)
+                        value = go.transform.Find(f.Name)?.GetComponent(t) ?? Host.AllGameObjects().Where(g => !g.destroyed).Select(g => g.GetComponent(t)).FirstOrDefault(x => x != null && x != c)
                                 ?? Child(go, f.Name, t, depth, gameTypes, false)?.GetComponent(t);
                     }
                     else if (gameTypes && typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract)
