@@ -46,6 +46,12 @@ namespace GamePlayer
                     typeof(VillageAttackedMessagesPanel), typeof(ClanPanel), typeof(BattlePanel))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)),
             },
+            ["OtherVillage"] = new[]
+            {
+                O(typeof(Camera), typeof(CameraPan)), O(typeof(OtherVillageSceneController)), O(typeof(Grid)), O(typeof(GridCursor)),
+                O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
+            },
+            ["OtherVillageGui"] = new[] { O(typeof(OBREZA.UI.OtherVillageGui)) },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },
         };
     }
