@@ -35,9 +35,12 @@ namespace GamePlayer
             var made = new List<GameObject>();
             foreach (var entry in types) Make(entry, null, made);
             foreach (var go in made) Wiring.Wire(go, true);
+            foreach (var (go, spec) in made.Zip(Flatten(types))) spec.Setup?.Invoke(go);
             Host.EndBuild();
             return true;
         }
+
+        static IEnumerable<SceneObject> Flatten(IEnumerable<SceneObject> specs) => specs.SelectMany(s => Flatten(s.Children).Prepend(s));
 
         static void Make(SceneObject spec, Transform parent, List<GameObject> made)
         {

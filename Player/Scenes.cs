@@ -12,8 +12,11 @@ namespace GamePlayer
     {
         public readonly Type[] Components;
         public SceneObject[] Children = new SceneObject[0];
+        public Action<GameObject> Setup;
         public SceneObject(Type[] components) { Components = components; }
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
+        /// <summary>Inspector values the scene file keeps for this object, set once it is built and wired.</summary>
+        public SceneObject Then(Action<GameObject> setup) { Setup += setup; return this; }
     }
 
     public static class Scenes
@@ -52,7 +55,15 @@ namespace GamePlayer
                 O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
             },
             ["OtherVillageGui"] = new[] { O(typeof(OBREZA.UI.OtherVillageGui)) },
+            ["MapEditor"] = new[]
+            {
+                O(typeof(Camera), typeof(CameraPan)), O(typeof(OBREZA.MapEditorController)), O(typeof(Grid)).Then(go => go.GetComponent<Grid>().gridSize = new Vector2(40, 40)), O(typeof(GridCursor)),
+                O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
+            },
+            ["MapEditorGui"] = new[] { O(typeof(OBREZA.MapEditorGuiController)).With(Each(typeof(OBREZA.Tray), typeof(OBREZA.MapName), typeof(OBREZA.NPCSettings))) },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },
+            ["SingleplayerAttack"] = new[] { O(typeof(SingleplayerController)) },
+            ["BattleReplay"] = new[] { O(typeof(BattleReplayController)) },
         };
     }
 }

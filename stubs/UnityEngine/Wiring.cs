@@ -24,7 +24,7 @@ namespace UnityEngine
                 var fields = Serialized.Fields(c.GetType()).ToList();
                 foreach (var f in fields)
                 {
-                    if (f.GetValue(c) is object v && !(v is Object o && !o)) continue;
+                    if (f.IsDefined(typeof(HideInInspector), true) || f.GetValue(c) is object v && !(v is Object o && !o)) continue;
                     var t = f.FieldType;
                     object value = null;
                     if (t == typeof(GameObject)) value = Child(go, f.Name, null, depth, gameTypes, true)?.gameObject;
