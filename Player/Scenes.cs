@@ -60,10 +60,18 @@ namespace GamePlayer
                 O(typeof(Camera), typeof(CameraPan)), O(typeof(OBREZA.MapEditorController)), O(typeof(Grid)).Then(go => go.GetComponent<Grid>().gridSize = new Vector2(40, 40)), O(typeof(GridCursor)),
                 O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
             },
-            ["MapEditorGui"] = new[] { O(typeof(OBREZA.MapEditorGuiController)).With(Each(typeof(OBREZA.Tray), typeof(OBREZA.MapName), typeof(OBREZA.NPCSettings))) },
+            ["MapEditorGui"] = new[]
+            {
+                O(typeof(OBREZA.MapEditorGuiController)).With(Each(typeof(OBREZA.Tray), typeof(OBREZA.MapName), typeof(OBREZA.NPCSettings)))
+                    .With(TroopCounter("armyTroops", false), TroopCounter("armyHouseTroops", true)),
+            },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },
             ["SingleplayerAttack"] = new[] { O(typeof(SingleplayerController)) },
             ["BattleReplay"] = new[] { O(typeof(BattleReplayController)) },
         };
+
+        // A troop counter of the map editor, as its inspector sets it: the troop it counts, for the map's army or the selected army house.
+        static SceneObject TroopCounter(string name, bool armyHouse) => O(typeof(OBREZA.MapEditTroopCounter)).Then(go =>
+            { go.name = name; var c = go.GetComponent<OBREZA.MapEditTroopCounter>(); c.unitId = "buna"; c.isSetTroopForEnemyArmyHouse = armyHouse; });
     }
 }
