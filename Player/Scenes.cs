@@ -37,6 +37,7 @@ namespace GamePlayer
             ["TutorialIntro"] = new[] { O(typeof(TutorialIntroController)) },
             ["Main"] = new[]
             {
+                O(typeof(OBREZA.Cheater)),
                 O(typeof(Camera), typeof(CameraPan)), O(typeof(GameController)), O(typeof(Grid)), O(typeof(GridCursor)),
                 O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
             },
@@ -64,6 +65,7 @@ namespace GamePlayer
             {
                 O(typeof(OBREZA.MapEditorGuiController)).With(Each(typeof(OBREZA.Tray), typeof(OBREZA.MapName), typeof(OBREZA.NPCSettings)))
                     .With(TroopCounter("armyTroops", false), TroopCounter("armyHouseTroops", true)),
+                O(typeof(FramesPerSecondLabel), typeof(UILabel)), O(typeof(HPSliderWidget), typeof(TweenAlpha)),
             },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },
             ["SingleplayerAttack"] = new[] { O(typeof(SingleplayerController)) },

@@ -6,7 +6,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace Game.Tests
+namespace GameTests
 {
     public abstract class PlayerTest : IDisposable
     {
@@ -14,10 +14,28 @@ namespace Game.Tests
         protected readonly string DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         protected readonly Runner Player;
 
-        protected PlayerTest() { Player = new Runner(DataFolder, Output); }
+        protected PlayerTest()
+        {
+            Player = new Runner(DataFolder, Output);
+            Game.Reset();
+        }
 
         protected void Run(params string[] lines) { foreach (var l in lines) Player.Run(l); }
 
-        public void Dispose() { try { Directory.Delete(DataFolder, true); } catch (IOException) { } }
+        /// <summary>Boots a signed-up player (the server stand-in's account has done the intro) into the village.</summary>
+        protected void BootToVillage(string scriptData = "{\"flags\":{\"tutorialIntro\":\"true\"}}")
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"), "{\"displayName\":\"Tester\",\"scriptData\":" + scriptData + "}");
+            Player.Boot();
+            for (int i = 0; i < 300 && GameController.instance?.grid?.GetGridObjects().Length is null or 0; i++) Player.Frames(1);
+            Player.Frames(5);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("GS_LOG", null);
+            Environment.SetEnvironmentVariable("GS_ANSWERS", null);
+            try { Directory.Delete(DataFolder, true); } catch (IOException) { }
+        }
     }
 }

@@ -1,0 +1,146 @@
+// Issue 16: other village visit, map editor, tutorial, editor aids, debug widgets.
+using System;
+using System.IO;
+using System.Linq;
+using OBREZA;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests
+{
+    public class MiscTests : PlayerTest, IDisposable
+    {
+        // The map editor leaves its mode and test map in statics, as the game keeps them between scenes.
+        public MiscTests() { Game.editorMode = false; MapEditorGuiController._testMap = null; }
+        public new void Dispose() { Game.editorMode = false; base.Dispose(); }
+
+        const string Building = "{{\"idString\":\"{0}\",\"level\":1,\"x\":{1},\"y\":{2},\"uniqueId\":{3},\"properties\":[],\"metadata\":{{}}}}";
+        static string Map(params string[] objects) => "{\"width\":40,\"height\":40,\"metadata\":{},\"heroes\":[],\"mapObjects\":[" + string.Join(",", objects) + "]}";
+        static string B(string id, int x, int y, int uid) => string.Format(Building, id, x, y, uid);
+
+        void Account() => File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"), "{\"displayName\":\"Tester\",\"scriptData\":{\"flags\":{\"tutorialIntro\":\"true\"}}}");
+
+        void OpenEditor()
+        {
+            Account();
+            var map = Map(B("town_hall", 18, 18, 0), B("crossbow", 10, 10, 1), B("inferno_tower", 26, 10, 2), B("army_camp", 10, 26, 3));
+            File.WriteAllText(Path.Combine(DataFolder, "PlayerPrefs.json"), "{\"MapEditorMap\":" + System.Text.Json.JsonSerializer.Serialize(map) + "}");
+            Player.Boot();
+            Run("frames 30", "scene MapEditor", "frames 30");
+        }
+
+        MapObject Placed(string id) => MapEditorController.instance.map.mapObjects.FirstOrDefault(m => m.idString == id);
+
+        [Fact]
+        public void NewPlayerAgreesStepsThroughTheTutorialAndNamesTheVillage()
+        {
+            Player.Boot();
+            Run("frames 20", "set SetPlayerInfoPanel tutorial true", "click UseAgreementController/Agree", "frames 5");
+            Assert.Equal("TutorialIntro", Application.loadedLevelName);
+            for (int i = 0; i < 14; i++) Run("click Tutorial/Dismiss", "frames 3");
+            Run("frames 20", "type SetPlayerInfoPanel/displayName Mushville", "click SetPlayerInfoPanel/Register", "frames 10");
+            for (int i = 0; i < 4; i++) Run("click Tutorial/Dismiss", "frames 3");
+            Run("frames 30");
+            Assert.Equal("Main", Application.loadedLevelName);
+            Assert.Equal("true", Game.instance.GetFlag("tutorialIntro"));
+            Assert.Contains("\"displayName\":\"Mushville\"", File.ReadAllText(Path.Combine(DataFolder, "gs_account.json")));
+        }
+
+        [Fact]
+        public void VisitsAnotherVillageSeesItsBuildingsAndGoesHome()
+        {
+            Account();
+            string answers = Path.Combine(DataFolder, "answers.json"), log = Path.Combine(DataFolder, "gs.log");
+            File.WriteAllText(answers, "{\"MAP_VISIT_PLAYER\":{\"scriptData\":{\"playerMap\":" + Map(B("town_hall", 20, 20, 0), B("turret", 10, 12, 1)) + "}}}");
+            Environment.SetEnvironmentVariable("GS_ANSWERS", answers);
+            Environment.SetEnvironmentVariable("GS_LOG", log);
+            Player.Boot();
+            Run("frames 30", "scene OtherVillage", "frames 20", "screen");
+            Assert.Contains("Grid/town_hall(Clone) #0", Output.ToString());
+            Assert.Contains("Grid/turret(Clone) #1", Output.ToString());
+            Assert.Contains("\"eventKey\":\"MAP_VISIT_PLAYER\"", File.ReadAllText(log));
+            Run("click OtherVillageGui/OnGoHome", "frames 20");
+            Assert.Equal("Main", Application.loadedLevelName);
+        }
+
+        [Fact]
+        public void MapEditorSetsTheModesOfTheSelectedBuildingAndRemovesIt()
+        {
+            OpenEditor();
+            Run("click Grid/crossbow(Clone)", "click MapEditorGuiController/ChangeXBowMode", "click MapEditorGuiController/ChangeTakenoko",
+                "click Grid/inferno_tower(Clone)", "click MapEditorGuiController/ChangeInfernoMode", "frames 2", "screen");
+            Assert.Equal(XBow.Mode.Ground, Placed("crossbow").XbowMode);
+            Assert.True(Placed("crossbow").isTakenoko);
+            Assert.Equal(InfernoTower.Mode.MultiTarget, Placed("inferno_tower").infernoMode);
+            Assert.Contains("MapEditorGuiController/changeInfernoModeButton", Output.ToString());
+            Run("click MapEditorGuiController/DeleteSelection", "frames 2");
+            Assert.Null(Placed("inferno_tower"));
+            Assert.Null(Runner("Grid/inferno_tower(Clone)"));
+        }
+
+        static GameObject Runner(string path) => GamePlayer.Runner.Find(path);
+
+        [Fact]
+        public void MapEditorSetsTroopsForTheMapAndTheArmyHouseThenTestsTheMap()
+        {
+            OpenEditor();
+            Run("click Grid/army_camp(Clone)", "click armyHouseTroops/Up", "click armyHouseTroops/Up", "click armyTroops/Up", "frames 2", "screen");
+            Assert.Contains("armyHouseTroops/numberLabel  [UILabel text=002]", Output.ToString());
+            Assert.Equal("2", Placed("army_camp").metadata["buna"]);
+            Assert.Equal("1", MapEditorController.instance.map.metadata["buna"]);
+            Run("click MapEditorGuiController/TestMap", "frames 10");
+            Assert.Equal("SingleplayerAttack", Application.loadedLevelName);
+            Assert.Equal("2", MapEditorGuiController.testMap.mapObjects.Single(m => m.idString == "army_camp").metadata["buna"]);
+        }
+
+        [Fact]
+        public void MapEditorStartsANewMapAndReplays()
+        {
+            OpenEditor();
+            Run("click MapEditorGuiController/NewMap", "frames 2");
+            Assert.Empty(MapEditorController.instance.map.mapObjects);
+            Assert.Null(Runner("Grid/town_hall(Clone)"));
+            Run("click MapEditorGuiController/Replay", "frames 10");
+            Assert.Equal("BattleReplay", Application.loadedLevelName);
+        }
+
+        [Fact]
+        public void HPSliderShowsAndLowersTheSelectedBuildingsHealth()
+        {
+            OpenEditor();
+            Run("click Grid/army_camp(Clone)", "frames 2", "click HPSliderWidget/Down", "frames 2", "screen");
+            Assert.Contains("HPSliderWidget/hpLabel  [UILabel text=HP: 249]", Output.ToString());
+            Assert.Equal(249f, Placed("army_camp").health);
+        }
+
+        [Fact]
+        public void FramesPerSecondLabelShowsTheFrameRate()
+        {
+            OpenEditor();
+            Run("screen");
+            Assert.Contains("FramesPerSecondLabel  [UILabel text=fps 30.00]", Output.ToString());
+        }
+
+        [Theory]
+        [InlineData("on", 5)]
+        [InlineData("off", 0)]
+        public void CheaterSetsTroopsOnlyInTheEditor(string editor, int barbarians)
+        {
+            Player.Boot();
+            Run("frames 20", "scene Main", "set Cheater barbarians 5", "editor " + editor, "frames 5");
+            Assert.Equal(barbarians, Game.instance.GetTroops(UnitDatabase.instance.GetUnitById("buna")));
+        }
+
+        [Fact]
+        public void TimeCheckLogsTheTimeBetweenStartAndStop()
+        {
+            var check = new TimeCheck();
+            var err = Console.Error;
+            var captured = new StringWriter();
+            Console.SetError(captured);
+            try { check.Start(); Run("frames 3"); check.Stop("load: "); }
+            finally { Console.SetError(err); }
+            Assert.Contains("load: 0.1", captured.ToString());
+        }
+    }
+}
