@@ -74,6 +74,7 @@ namespace GamePlayer
                 case "click": Click(rest); break;
                 case "type": Type(words[1], rest.Substring(words[1].Length).Trim()); break;
                 case "touch": Touch(P(words[1], words[2]), P(words[1], words[2]), 1); break;
+                case "drag" when !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _): DragObject(words[1], P(words[2], words[3])); break;
                 case "drag": Touch(P(words[1], words[2]), P(words[3], words[4]), words.Length > 5 ? int.Parse(words[5]) : 10); break;
                 case "set": Set(words[1], words[2], rest.Substring(words[1].Length).Trim().Substring(words[2].Length).Trim()); break;
                 case "editor": Host.IsEditor = rest == "on"; break;
@@ -156,6 +157,30 @@ namespace GamePlayer
             Frames(1);
             for (int i = 1; i <= frames; i++) { Input.Feed(Vector3.Lerp(from, to, i / (float)frames), 0, null); Frames(1); }
             Input.Feed(to, 0, false);
+            Frames(1);
+        }
+
+        /// <summary>Drags the object at PATH (NGUI press, drag, release) from where it shows on screen to a screen point, where it
+        /// drops on what NGUI finds there: the world (UICamera.fallThrough).</summary>
+        public void DragObject(string path, Vector3 to)
+        {
+            var go = Find(path);
+            if (go == null) { output.WriteLine("nothing to drag at " + path); return; }
+            Vector3 from = Camera.main.WorldToScreenPoint(go.transform.position), at = from;
+            UICamera.lastTouchPosition = from;
+            go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+            go.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+            for (int i = 1; i <= 10; i++)
+            {
+                var next = Vector3.Lerp(from, to, i / 10f);
+                UICamera.lastTouchPosition = next;
+                go.SendMessage("OnDrag", new Vector2(next.x - at.x, next.y - at.y), SendMessageOptions.DontRequireReceiver);
+                at = next;
+                Frames(1);
+            }
+            UICamera.hoveredObject = UICamera.fallThrough;
+            go.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+            go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
             Frames(1);
         }
 

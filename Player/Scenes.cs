@@ -58,12 +58,15 @@ namespace GamePlayer
             ["OtherVillageGui"] = new[] { O(typeof(OBREZA.UI.OtherVillageGui)) },
             ["MapEditor"] = new[]
             {
-                O(typeof(Camera), typeof(CameraPan)), O(typeof(OBREZA.MapEditorController)), O(typeof(Grid)).Then(go => go.GetComponent<Grid>().gridSize = new Vector2(40, 40)), O(typeof(GridCursor)),
+                O(typeof(Camera), typeof(CameraPan)).Then(LooksAtTheMap), O(typeof(OBREZA.MapEditorController)),
+                O(typeof(Grid), typeof(BoxCollider)).Then(go => { go.GetComponent<Grid>().gridSize = new Vector2(40, 40); var c = go.GetComponent<BoxCollider>(); c.center = new Vector3(20, 0, 20); c.size = new Vector3(40, 0, 40); }),
+                O(typeof(GridCursor)),
                 O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
             },
             ["MapEditorGui"] = new[]
             {
-                O(typeof(OBREZA.MapEditorGuiController)).With(Each(typeof(OBREZA.Tray), typeof(OBREZA.MapName), typeof(OBREZA.NPCSettings)))
+                O(typeof(OBREZA.MapEditorGuiController)).With(Each(typeof(OBREZA.MapName), typeof(OBREZA.NPCSettings)))
+                    .With(O(typeof(OBREZA.Tray)).Then(go => go.transform.Find("firstItem").gameObject.SetActive(true)))
                     .With(TroopCounter("armyTroops", false), TroopCounter("armyHouseTroops", true)),
                 O(typeof(FramesPerSecondLabel), typeof(UILabel)), O(typeof(HPSliderWidget), typeof(TweenAlpha)),
             },
@@ -71,6 +74,17 @@ namespace GamePlayer
             ["SingleplayerAttack"] = new[] { O(typeof(SingleplayerController)) },
             ["BattleReplay"] = new[] { O(typeof(BattleReplayController)) },
         };
+
+        // The scene's camera looks down on the middle of the 40 by 40 map and shows it whole.
+        static void LooksAtTheMap(GameObject go)
+        {
+            go.transform.rotation = Quaternion.Euler(30f, 45f, 0f);
+            go.transform.position = new Vector3(20, 0, 20) - go.transform.forward * 50f;
+            go.GetComponent<Camera>().orthographicSize = 20f;
+            var pan = go.GetComponent<CameraPan>();
+            pan.minPosition = go.transform.position - new Vector3(20, 0, 20);
+            pan.maxPosition = go.transform.position + new Vector3(20, 0, 20);
+        }
 
         // A troop counter of the map editor, as its inspector sets it: the troop it counts, for the map's army or the selected army house.
         static SceneObject TroopCounter(string name, bool armyHouse) => O(typeof(OBREZA.MapEditTroopCounter)).Then(go =>

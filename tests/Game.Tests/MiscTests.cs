@@ -94,6 +94,18 @@ namespace GameTests
         }
 
         [Fact]
+        public void MapEditorPlacesABuildingFromTheTrayAndMovesIt()
+        {
+            OpenEditor();
+            Vector3 a = Camera.main.WorldToScreenPoint(new Vector3(32, 0, 32)), b = Camera.main.WorldToScreenPoint(new Vector3(4, 0, 34));
+            Run("click MapEditorGuiController/NewMap", $"drag Tray/firstItem {a.x} {a.y}", "frames 2");
+            var placed = MapEditorController.instance.map.mapObjects.Single();
+            Assert.Equal(("town_hall", 30f, 30f), (placed.idString, placed.x, placed.y));
+            Run("click Grid/town_hall(Clone)", $"drag Grid/town_hall(Clone) {b.x} {b.y}", "frames 2");
+            Assert.Equal((2f, 32f), (placed.x, placed.y));
+        }
+
+        [Fact]
         public void MapEditorStartsANewMapAndReplays()
         {
             OpenEditor();
