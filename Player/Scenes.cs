@@ -34,7 +34,7 @@ namespace GamePlayer
                     typeof(SetPlayerInfoPanel), typeof(AlertPanel), typeof(BusyPanel), typeof(TouchBlockerPanel), typeof(Tutorial))),
             },
             ["UseAgreement"] = new[] { O(typeof(UseAgreementController)) },
-            ["TutorialIntro"] = new[] { O(typeof(TutorialIntroController)) },
+            ["TutorialIntro"] = new[] { O(typeof(TutorialIntroController)).With(O(typeof(SetPlayerInfoPanel)).Then(TutorialRegistration)) },
             ["Main"] = new[]
             {
                 O(typeof(OBREZA.Cheater)),
@@ -74,6 +74,14 @@ namespace GamePlayer
             ["SingleplayerAttack"] = new[] { O(typeof(SingleplayerController)) },
             ["BattleReplay"] = new[] { O(typeof(BattleReplayController)) },
         };
+
+        // The intro's own registration panel, in its tutorial mode, is the one its controller shows.
+        static void TutorialRegistration(GameObject go)
+        {
+            var panel = go.GetComponent<SetPlayerInfoPanel>();
+            typeof(SetPlayerInfoPanel).GetField("tutorial", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(panel, true);
+            go.transform.parent.GetComponent<TutorialIntroController>().playerInfoPanel = panel;
+        }
 
         // The scene's camera looks down on the middle of the 40 by 40 map and shows it whole.
         static void LooksAtTheMap(GameObject go)

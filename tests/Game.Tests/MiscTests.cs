@@ -35,10 +35,10 @@ namespace GameTests
         public void NewPlayerAgreesStepsThroughTheTutorialAndNamesTheVillage()
         {
             Player.Boot();
-            Run("frames 20", "set SetPlayerInfoPanel tutorial true", "click UseAgreementController/Agree", "frames 5");
+            Run("frames 20", "click UseAgreementController/Agree", "frames 5");
             Assert.Equal("TutorialIntro", Application.loadedLevelName);
             for (int i = 0; i < 14; i++) Run("click Tutorial/Dismiss", "frames 3");
-            Run("frames 20", "type SetPlayerInfoPanel/displayName Mushville", "click SetPlayerInfoPanel/Register", "frames 10");
+            Run("frames 20", "type TutorialIntroController/SetPlayerInfoPanel/displayName Mushville", "click TutorialIntroController/SetPlayerInfoPanel/Register", "frames 10");
             for (int i = 0; i < 4; i++) Run("click Tutorial/Dismiss", "frames 3");
             Run("frames 30");
             Assert.Equal("Main", Application.loadedLevelName);
