@@ -42,9 +42,10 @@ namespace GamePlayer
                     typeof(SetPlayerInfoPanel), typeof(AlertPanel), typeof(BusyPanel), typeof(TouchBlockerPanel), typeof(Tutorial))),
             },
             ["UseAgreement"] = new[] { O(typeof(UseAgreementController)) },
-            ["TutorialIntro"] = new[] { O(typeof(TutorialIntroController)) },
+            ["TutorialIntro"] = new[] { O(typeof(TutorialIntroController)).With(O(typeof(SetPlayerInfoPanel)).Then(TutorialRegistration)) },
             ["Main"] = new[]
             {
+                O(typeof(OBREZA.Cheater)),
                 O(typeof(Camera), typeof(CameraPan)), O(typeof(GameController)), O(typeof(Grid)), O(typeof(GridCursor)),
                 O(typeof(PopupHudRoot)), O(typeof(BuildingPool)), O(typeof(PopupPurchasePanel)),
             },
@@ -68,6 +69,26 @@ namespace GamePlayer
                         N("itemPanel", typeof(AnimatedPanel)), N("treasurePanel", typeof(AnimatedPanel)), N("shieldPanel", typeof(AnimatedPanel)))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)), O(typeof(DarkTonic.MasterAudio.MasterAudio), typeof(DarkTonic.MasterAudio.PlaylistController)),
             },
+            ["OtherVillage"] = new[]
+            {
+                O(typeof(Camera), typeof(CameraPan)), O(typeof(OtherVillageSceneController)), O(typeof(Grid)), O(typeof(GridCursor)),
+                O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
+            },
+            ["OtherVillageGui"] = new[] { O(typeof(OBREZA.UI.OtherVillageGui)) },
+            ["MapEditor"] = new[]
+            {
+                O(typeof(Camera), typeof(CameraPan)).Then(LooksAtTheMap), O(typeof(OBREZA.MapEditorController)),
+                O(typeof(Grid), typeof(BoxCollider)).Then(go => { go.GetComponent<Grid>().gridSize = new Vector2(40, 40); var c = go.GetComponent<BoxCollider>(); c.center = new Vector3(20, 0, 20); c.size = new Vector3(40, 0, 40); }),
+                O(typeof(GridCursor)),
+                O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
+            },
+            ["MapEditorGui"] = new[]
+            {
+                O(typeof(OBREZA.MapEditorGuiController)).With(Each(typeof(OBREZA.MapName), typeof(OBREZA.NPCSettings)))
+                    .With(O(typeof(OBREZA.Tray)).Then(go => go.transform.Find("firstItem").gameObject.SetActive(true)))
+                    .With(TroopCounter("armyTroops", false), TroopCounter("armyHouseTroops", true)),
+                O(typeof(FramesPerSecondLabel), typeof(UILabel)), O(typeof(HPSliderWidget), typeof(TweenAlpha)),
+            },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },
             ["CampaignMap"] = new[]
             {
@@ -80,6 +101,7 @@ namespace GamePlayer
                 O(typeof(OBREZA.UI.Quest.Map)).With(O(typeof(LoadEventMap), typeof(EventMap)).With(O(typeof(EventMapNode), typeof(UIToggle)).With(O(typeof(BreadcrumbTrail))).Then(Node))),
             },
             ["SingleplayerAttack"] = new[] { O(typeof(SingleplayerController)) },
+            ["BattleReplay"] = new[] { O(typeof(BattleReplayController)) },
         };
 
         // The quest map's attack button runs the overlay's OnAttack.
@@ -102,5 +124,28 @@ namespace GamePlayer
             node.GetType().GetField("stars").SetValue(node, stars.Select(star => star.GetComponent<UISprite>()).ToArray());
             go.GetComponent<UIToggle>().group = 1;
         }
+
+        // The intro's own registration panel, in its tutorial mode, is the one its controller shows.
+        static void TutorialRegistration(GameObject go)
+        {
+            var panel = go.GetComponent<SetPlayerInfoPanel>();
+            typeof(SetPlayerInfoPanel).GetField("tutorial", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(panel, true);
+            go.transform.parent.GetComponent<TutorialIntroController>().playerInfoPanel = panel;
+        }
+
+        // The scene's camera looks down on the middle of the 40 by 40 map and shows it whole.
+        static void LooksAtTheMap(GameObject go)
+        {
+            go.transform.rotation = Quaternion.Euler(30f, 45f, 0f);
+            go.transform.position = new Vector3(20, 0, 20) - go.transform.forward * 50f;
+            go.GetComponent<Camera>().orthographicSize = 20f;
+            var pan = go.GetComponent<CameraPan>();
+            pan.minPosition = go.transform.position - new Vector3(20, 0, 20);
+            pan.maxPosition = go.transform.position + new Vector3(20, 0, 20);
+        }
+
+        // A troop counter of the map editor, as its inspector sets it: the troop it counts, for the map's army or the selected army house.
+        static SceneObject TroopCounter(string name, bool armyHouse) => O(typeof(OBREZA.MapEditTroopCounter)).Then(go =>
+            { go.name = name; var c = go.GetComponent<OBREZA.MapEditTroopCounter>(); c.unitId = "buna"; c.isSetTroopForEnemyArmyHouse = armyHouse; });
     }
 }
