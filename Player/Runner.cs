@@ -46,6 +46,7 @@ namespace GamePlayer
             if (first == typeof(Camera)) go.tag = "MainCamera";
             if (parent != null) go.transform.SetParent(parent, false);
             foreach (var t in spec.Components) go.AddComponent(t);
+            spec.Setup?.Invoke(go);
             made.Add(go);
             foreach (var child in spec.Children) Make(child, go.transform, made);
         }
@@ -63,7 +64,7 @@ namespace GamePlayer
             string rest = line.Trim().Substring(words[0].Length).Trim();
             switch (words[0])
             {
-                case "quit": return false;
+                case "quit": foreach (var go in Host.AllGameObjects().Where(g => g.activeInHierarchy).ToList()) go.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver); return false;
                 case "scene": Host.LoadScene(rest, false); break;
                 case "frames": Frames(int.Parse(rest)); break;
                 case "wait": Frames((int)Math.Ceiling(float.Parse(rest, CultureInfo.InvariantCulture) / Host.FixedStep)); break;
@@ -146,14 +147,37 @@ namespace GamePlayer
             Frames(1);
         }
 
-        /// <summary>Presses at one screen point, moves over the frames, releases at the other.</summary>
+        /// <summary>Presses at one screen point, moves over the frames, releases at the other; as NGUI's UICamera, sends the
+        /// object under the touch (its collider, else UICamera.fallThrough) OnPress, OnDrag, OnDragEnd or OnClick.</summary>
         public void Touch(Vector3 from, Vector3 to, int frames)
         {
+            var cam = Camera.main;
+            var target = cam != null && Physics.Raycast(cam.ScreenPointToRay(from), out var hit) ? hit.collider.gameObject : UICamera.fallThrough;
+            UICamera.hoveredObject = target;
+            UICamera.lastTouchPosition = from;
             Input.Feed(from, 0, true);
+            target?.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
             Frames(1);
-            for (int i = 1; i <= frames; i++) { Input.Feed(Vector3.Lerp(from, to, i / (float)frames), 0, null); Frames(1); }
+            bool dragged = false;
+            for (int i = 1; i <= frames; i++)
+            {
+                var p = Vector3.Lerp(from, to, i / (float)frames);
+                var delta = new Vector2(p.x, p.y) - UICamera.lastTouchPosition;
+                UICamera.lastTouchPosition = p;
+                Input.Feed(p, 0, null);
+                if (target != null && delta.magnitude > 0)
+                {
+                    if (!dragged) target.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+                    dragged = true;
+                    target.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+                }
+                Frames(1);
+            }
             Input.Feed(to, 0, false);
+            target?.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+            target?.SendMessage(dragged ? "OnDragEnd" : "OnClick", SendMessageOptions.DontRequireReceiver);
             Frames(1);
+            UICamera.hoveredObject = null;
         }
 
         /// <summary>Sets a serialized field (or property) of a component on the object at PATH, as the inspector would.</summary>

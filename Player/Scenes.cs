@@ -14,6 +14,9 @@ namespace GamePlayer
         public SceneObject[] Children = new SceneObject[0];
         public SceneObject(Type[] components) { Components = components; }
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
+        /// <summary>Inspector values of the scene object, set before it wakes.</summary>
+        public Action<GameObject> Setup;
+        public SceneObject Set(Action<GameObject> setup) { Setup += setup; return this; }
     }
 
     public static class Scenes
@@ -34,7 +37,17 @@ namespace GamePlayer
             ["TutorialIntro"] = new[] { O(typeof(TutorialIntroController)) },
             ["Main"] = new[]
             {
-                O(typeof(Camera), typeof(CameraPan)), O(typeof(GameController)), O(typeof(Grid)), O(typeof(GridCursor)),
+                // Isometric orthographic camera looking down at the grid's centre (20, 0, 20), panning over the 40x40 grid.
+                O(typeof(Camera), typeof(CameraPan)).Set(go =>
+                {
+                    go.transform.rotation = Quaternion.Euler(45, -45, 0); // as FaceCamera and GridObject turn the sprites to it
+                    go.transform.position = new Vector3(20, 0, 20) - go.transform.forward * 40;
+                    go.GetComponent<Camera>().orthographicSize = 10;
+                    var pan = go.GetComponent<CameraPan>();
+                    pan.minPosition = go.transform.position - new Vector3(20, 0, 20);
+                    pan.maxPosition = go.transform.position + new Vector3(20, 0, 20);
+                }),
+                O(typeof(GameController)), O(typeof(Grid)).Set(go => go.GetComponent<Grid>().gridSize = new Vector2(40, 40)), O(typeof(GridCursor)),
                 O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
             },
             ["Gui"] = new[]

@@ -21,7 +21,7 @@ namespace UnityEngine
             foreach (var c in go.components.ToList())
             {
                 if (IsLibraryType(c.GetType())) continue;
-                var fields = Serialized.Fields(c.GetType()).ToList();
+                var fields = Serialized.Fields(c.GetType()).Where(f => !f.IsDefined(typeof(HideInInspector), true)).ToList();
                 foreach (var f in fields)
                 {
                     if (f.GetValue(c) is object v && !(v is Object o && !o)) continue;
