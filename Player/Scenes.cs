@@ -48,7 +48,7 @@ namespace GamePlayer
                     pan.maxPosition = go.transform.position + new Vector3(20, 0, 20);
                 }),
                 O(typeof(GameController)), O(typeof(Grid)).Set(go => go.GetComponent<Grid>().gridSize = new Vector2(40, 40)), O(typeof(GridCursor)),
-                O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
+                O(typeof(PopupHudRoot)), O(typeof(BuildingPool)), O(typeof(OBREZA.InputReceiver)).With(O(typeof(Apex.Input.SelectionRectangleComponent))),
             },
             ["Gui"] = new[]
             {
