@@ -41,6 +41,7 @@ namespace Game.Tests
             Boot();
             var game = GameController.instance.game;
             Assert.Equal(new[] { "town_hall", "clan_castle", "builders_hut" }, game.map.mapObjects.Select(m => m.idString));
+            Assert.False(PlayerPrefs.HasKey("savedMap"));
             Run("quit");
             game.LoadMap();
             Assert.Equal(new[] { "town_hall 1 20 20", "clan_castle 0 15 20", "builders_hut 1 26 20" }, game.map.mapObjects.Select(m => $"{m.idString} {m.level} {m.x} {m.y}"));
