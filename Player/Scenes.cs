@@ -20,6 +20,8 @@ namespace GamePlayer
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
         /// <summary>Inspector values the scene file keeps for this object, set once it is built and wired.</summary>
         public SceneObject Then(Action<GameObject> setup) { Setup += setup; return this; }
+        /// <summary>Inspector values of the scene object, set before it is wired and wakes.</summary>
+        public SceneObject Set(Action<GameObject> setup) { Init += setup; return this; }
     }
 
     public static class Scenes
@@ -46,8 +48,18 @@ namespace GamePlayer
             ["Main"] = new[]
             {
                 O(typeof(OBREZA.Cheater)),
-                O(typeof(Camera), typeof(CameraPan)), O(typeof(GameController)), O(typeof(Grid)), O(typeof(GridCursor)),
-                O(typeof(PopupHudRoot)), O(typeof(BuildingPool)), O(typeof(PopupPurchasePanel)),
+                // Isometric orthographic camera looking down at the grid's centre (20, 0, 20), panning over the 40x40 grid.
+                O(typeof(Camera), typeof(CameraPan)).Set(go =>
+                {
+                    go.transform.rotation = Quaternion.Euler(45, -45, 0); // as FaceCamera and GridObject turn the sprites to it
+                    go.transform.position = new Vector3(20, 0, 20) - go.transform.forward * 40;
+                    go.GetComponent<Camera>().orthographicSize = 10;
+                    var pan = go.GetComponent<CameraPan>();
+                    pan.minPosition = go.transform.position - new Vector3(20, 0, 20);
+                    pan.maxPosition = go.transform.position + new Vector3(20, 0, 20);
+                }),
+                O(typeof(GameController)), O(typeof(Grid)).Set(go => go.GetComponent<Grid>().gridSize = new Vector2(40, 40)), O(typeof(GridCursor)),
+                O(typeof(PopupHudRoot)), O(typeof(BuildingPool)), O(typeof(PopupPurchasePanel)), O(typeof(OBREZA.InputReceiver)).With(O(typeof(Apex.Input.SelectionRectangleComponent))),
             },
             ["Gui"] = new[]
             {
