@@ -42,7 +42,7 @@ namespace GamePlayer
         static void Make(SceneObject spec, Transform parent, List<GameObject> made)
         {
             var first = spec.Components[0];
-            var go = new GameObject(first == typeof(Camera) ? "Main Camera" : first.Name);
+            var go = new GameObject(spec.Name ?? (first == typeof(Camera) ? "Main Camera" : first.Name));
             if (first == typeof(Camera)) go.tag = "MainCamera";
             if (parent != null) go.transform.SetParent(parent, false);
             foreach (var t in spec.Components) go.AddComponent(t);
@@ -131,9 +131,31 @@ namespace GamePlayer
             var handler = (owner?.GetComponents<MonoBehaviour>() ?? new MonoBehaviour[0])
                 .Select(c => (c, m: c.GetType().GetMethod(path.Substring(cut + 1), System.Type.EmptyTypes))).FirstOrDefault(x => x.m != null);
             if (handler.m != null) { handler.m.Invoke(handler.c, null); Frames(1); return; }
+            if (ClickWith(path)) return;
             GUI.PendingClick = path;
             Frames(1);
             if (GUI.PendingClick != null) { GUI.PendingClick = null; output.WriteLine("nothing to click at " + path); }
+        }
+
+        /// <summary>For `OBJECT/Method ARG`: the button that the editor wired to a method taking one object (as NGUI's EventDelegate
+        /// passes one), given the component of that type on the object at path ARG.</summary>
+        bool ClickWith(string line)
+        {
+            int space = line.LastIndexOf(' '), cut = space > 0 ? line.LastIndexOf('/', space) : -1;
+            var owner = cut > 0 ? Find(line.Substring(0, cut)) : null;
+            var arg = owner != null ? Find(line.Substring(space + 1)) : null;
+            if (arg == null) return false;
+            foreach (var c in owner.GetComponents<MonoBehaviour>())
+                foreach (var m in c.GetType().GetMethods().Where(m => m.Name == line.Substring(cut + 1, space - cut - 1) && m.GetParameters().Length == 1))
+                {
+                    var t = m.GetParameters()[0].ParameterType;
+                    object value = t == typeof(GameObject) ? arg : arg.GetComponent(t);
+                    if (value == null) continue;
+                    m.Invoke(c, new[] { value });
+                    Frames(1);
+                    return true;
+                }
+            return false;
         }
 
         /// <summary>Types TEXT into the input at PATH and submits it.</summary>
@@ -164,17 +186,24 @@ namespace GamePlayer
                 for (var t = c.GetType(); t != null; t = t.BaseType)
                 {
                     var f = t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                    if (f != null) { f.SetValue(c, Convert(value, f.FieldType)); return; }
+                    if (f != null) { f.SetValue(c, Convert(value, f.FieldType, go)); return; }
                     var p = t.GetProperty(field, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                    if (p != null && p.CanWrite) { p.SetValue(c, Convert(value, p.PropertyType)); return; }
+                    if (p != null && p.CanWrite) { p.SetValue(c, Convert(value, p.PropertyType, go)); return; }
                 }
             output.WriteLine("nothing to set: " + path + " " + field);
         }
-        static object Convert(string value, System.Type t)
+        /// <summary>A component value is the one on the object at that path, else on a new child of that name (a widget the inspector points at).</summary>
+        static object Convert(string value, System.Type t, GameObject owner)
         {
             if (t == typeof(string)) return value;
+            if (typeof(Component).IsAssignableFrom(t))
+            {
+                var at = Find(value, true);
+                if (at == null) { at = new GameObject(value); at.transform.SetParent(owner.transform, false); }
+                return at.GetComponent(t) ?? at.AddComponent(t);
+            }
             if (t.IsEnum) return Enum.Parse(t, value, true);
-            if (t.IsArray) return value.Split(',').Select(v => Convert(v.Trim(), t.GetElementType())).ToArray() is var items
+            if (t.IsArray) return value.Split(',').Select(v => Convert(v.Trim(), t.GetElementType(), owner)).ToArray() is var items
                 ? ToArray(items, t.GetElementType()) : null;
             return System.Convert.ChangeType(value, t, CultureInfo.InvariantCulture);
         }
