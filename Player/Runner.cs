@@ -46,6 +46,7 @@ namespace GamePlayer
             if (first == typeof(Camera)) go.tag = "MainCamera";
             if (parent != null) go.transform.SetParent(parent, false);
             foreach (var t in spec.Components) go.AddComponent(t);
+            if (spec.Template) go.SetActive(false);
             made.Add(go);
             foreach (var child in spec.Children) Make(child, go.transform, made);
         }
@@ -141,20 +142,23 @@ namespace GamePlayer
         /// passes one), given the component of that type on the object at path ARG.</summary>
         bool ClickWith(string line)
         {
-            int space = line.LastIndexOf(' '), cut = space > 0 ? line.LastIndexOf('/', space) : -1;
-            var owner = cut > 0 ? Find(line.Substring(0, cut)) : null;
-            var arg = owner != null ? Find(line.Substring(space + 1)) : null;
-            if (arg == null) return false;
-            foreach (var c in owner.GetComponents<MonoBehaviour>())
-                foreach (var m in c.GetType().GetMethods().Where(m => m.Name == line.Substring(cut + 1, space - cut - 1) && m.GetParameters().Length == 1))
-                {
-                    var t = m.GetParameters()[0].ParameterType;
-                    object value = t == typeof(GameObject) ? arg : arg.GetComponent(t);
-                    if (value == null) continue;
-                    m.Invoke(c, new[] { value });
-                    Frames(1);
-                    return true;
-                }
+            for (int space = line.IndexOf(' '); space > 0; space = line.IndexOf(' ', space + 1))
+            {
+                int cut = line.LastIndexOf('/', space);
+                var owner = cut > 0 ? Find(line.Substring(0, cut), true) : null;
+                var arg = owner != null ? Find(line.Substring(space + 1)) : null;
+                if (arg == null) continue;
+                foreach (var c in owner.GetComponents<MonoBehaviour>())
+                    foreach (var m in c.GetType().GetMethods().Where(m => m.Name == line.Substring(cut + 1, space - cut - 1) && m.GetParameters().Length == 1))
+                    {
+                        var t = m.GetParameters()[0].ParameterType;
+                        object value = t == typeof(GameObject) ? arg : arg.GetComponent(t);
+                        if (value == null) continue;
+                        m.Invoke(c, new[] { value });
+                        Frames(1);
+                        return true;
+                    }
+            }
             return false;
         }
 

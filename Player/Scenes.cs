@@ -13,6 +13,7 @@ namespace GamePlayer
         public readonly Type[] Components;
         public SceneObject[] Children = new SceneObject[0];
         public string Name;
+        public bool Template;
         public SceneObject(Type[] components) { Components = components; }
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
     }
@@ -22,6 +23,7 @@ namespace GamePlayer
         public const string Boot = "Boot";
         static SceneObject O(params Type[] components) => new SceneObject(components);
         static SceneObject N(string name, params Type[] components) => new SceneObject(components) { Name = name };
+        static SceneObject T(string name, params Type[] components) => new SceneObject(components) { Name = name, Template = true };
         static SceneObject[] Each(params Type[] components) => Array.ConvertAll(components, c => O(c));
 
         public static readonly Dictionary<string, SceneObject[]> Table = new Dictionary<string, SceneObject[]>
@@ -42,10 +44,13 @@ namespace GamePlayer
             ["Gui"] = new[]
             {
                 O(typeof(GuiController)).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation))).With(Each(typeof(HeaderPanel),
-                    typeof(VillagePanel), typeof(ShopPanel), typeof(HeroPanel), typeof(HeroSynthPanel), typeof(GachaResultPanel), typeof(TrainingPanel),
+                    typeof(VillagePanel), typeof(ShopPanel), typeof(HeroSynthPanel), typeof(GachaResultPanel), typeof(TrainingPanel),
                     typeof(OBREZA.ResearchPanel), typeof(InfoPanel), typeof(LeaderPanel), typeof(LeaguePanel), typeof(PlayerProfilePanel),
                     typeof(RankingPanel), typeof(RankingPointEventPanel), typeof(MissionPanel), typeof(MailPanel), typeof(EventPanel),
                     typeof(VillageAttackedMessagesPanel), typeof(ClanPanel), typeof(BattlePanel)))
+                    .With(O(typeof(HeroPanel)).With(N("currentHeroCard", typeof(WidgetHeroCard), typeof(UIButton)).With(N("skillDetail", typeof(SkillDetailWidget))), T("cardPrefab", typeof(WidgetHeroCard), typeof(UIButton))))
+                    .With(O(typeof(ZukanPanel)).With(T("widget_ZukanEntry", typeof(Widget_ZukanEntry))), O(typeof(HeroDetailsPanel)).With(N("heroImage", typeof(UI2DSprite), typeof(UIButton)))
+                        .With(Array.ConvertAll(new[] { "hpStatusBar", "attackStatusBar", "specialDamageBar", "reviveTimeBar" }, n => N(n, typeof(StatusBarWidget), typeof(UIProgressBar)))))
                     .With(O(typeof(GachaPanel)).With(N("dailyPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaDailyPanel)),
                         N("premiumPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaPremiumPanel)))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)),

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class Wiring
     {
-        const int MaxDepth = 2;
+        const int MaxDepth = 3;
 
         public static bool IsLibraryType(Type t) => t.Assembly == typeof(Object).Assembly;
 
@@ -21,7 +21,7 @@ namespace UnityEngine
             foreach (var c in go.components.ToList())
             {
                 if (IsLibraryType(c.GetType())) continue;
-                var fields = Serialized.Fields(c.GetType()).ToList();
+                var fields = Serialized.Fields(c.GetType()).Where(f => !f.IsDefined(typeof(HideInInspector), true)).ToList();
                 foreach (var f in fields)
                 {
                     if (f.GetValue(c) is object v && !(v is Object o && !o)) continue;
@@ -37,7 +37,7 @@ namespace UnityEngine
                     }
                     else if (gameTypes && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericType)
                     {
-                        value = Host.AllGameObjects().Where(g => !g.destroyed).Select(g => g.GetComponent(t)).FirstOrDefault(x => x != null && x != c)
+                        value = go.transform.Find(f.Name)?.GetComponent(t) ?? Host.AllGameObjects().Where(g => !g.destroyed).Select(g => g.GetComponent(t)).FirstOrDefault(x => x != null && x != c)
                                 ?? Child(go, f.Name, t, depth, gameTypes, false)?.GetComponent(t);
                     }
                     else if (gameTypes && typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract)
