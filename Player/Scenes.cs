@@ -44,10 +44,13 @@ namespace GamePlayer
             ["Gui"] = new[]
             {
                 O(typeof(GuiController)).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation))).With(Each(typeof(HeaderPanel),
-                    typeof(VillagePanel), typeof(ShopPanel), typeof(HeroSynthPanel), typeof(GachaResultPanel), typeof(TrainingPanel),
-                    typeof(OBREZA.ResearchPanel), typeof(InfoPanel), typeof(LeaderPanel), typeof(LeaguePanel), typeof(PlayerProfilePanel),
+                    typeof(VillagePanel), typeof(ShopPanel), typeof(GachaResultPanel), typeof(TrainingPanel),
+                    typeof(OBREZA.ResearchPanel), typeof(InfoPanel), typeof(LeaguePanel), typeof(PlayerProfilePanel),
                     typeof(RankingPanel), typeof(RankingPointEventPanel), typeof(MissionPanel), typeof(MailPanel), typeof(EventPanel),
                     typeof(VillageAttackedMessagesPanel), typeof(ClanPanel), typeof(BattlePanel)))
+                    .With(O(typeof(HeroSynthPanel)).With(N("heroStatus", typeof(HeroStatusWidget))))
+                    .With(O(typeof(LeaderPanel)).With(N("currentHeroItem", typeof(WidgetHeroItem)), N("newHeroItem", typeof(WidgetHeroItem)),
+                        N("itemGrid", typeof(UIGrid)).With(O(typeof(WidgetHeroItem)))))
                     .With(O(typeof(HeroPanel)).With(N("currentHeroCard", typeof(WidgetHeroCard), typeof(UIButton)).With(N("skillDetail", typeof(SkillDetailWidget))), T("cardPrefab", typeof(WidgetHeroCard), typeof(UIButton))))
                     .With(O(typeof(ZukanPanel)).With(T("widget_ZukanEntry", typeof(Widget_ZukanEntry))), O(typeof(HeroDetailsPanel)).With(N("heroImage", typeof(UI2DSprite), typeof(UIButton)))
                         .With(Array.ConvertAll(new[] { "hpStatusBar", "attackStatusBar", "specialDamageBar", "reviveTimeBar" }, n => N(n, typeof(StatusBarWidget), typeof(UIProgressBar)))))
