@@ -30,6 +30,11 @@ namespace Game.Tests
             Player.Boot();
             Run("frames 60", "set GachaResultPanel raritySprites rN,rR,rSR,rSSR", "set GachaResultPanel kinokoSprites kN,kR,kSR,kSSR");
         }
+        const string AltarMap = ",\"map\":{\"width\":44,\"height\":44,\"heroes\":[],\"metadata\":{},\"mapObjects\":[" +
+            "{\"idString\":\"town_hall\",\"level\":1,\"x\":20,\"y\":20,\"uniqueId\":1,\"properties\":[],\"metadata\":{}}," +
+            "{\"idString\":\"kinomusualtar\",\"level\":1,\"x\":10,\"y\":10,\"uniqueId\":7,\"properties\":[],\"metadata\":{}}]}";
+        // A village with an altar (map object 7) holding hero 1, and a second hero 2 of the same character.
+        void AltarVillage(string answersJson = "{}") => Village(H(2, "shiitake") + "," + H(1, "shiitake", 150, 7), answersJson, 0, AltarMap);
         string Log => File.ReadAllText(Path.Combine(DataFolder, "gs.log"));
         static string Drawn(string key, string hero) => "{\"" + key + "\":{\"scriptData\":{\"heroInstance\":" + hero + "}}}";
 
@@ -61,6 +66,59 @@ namespace Game.Tests
             Run("click GuiController/PushPanel GachaPanel", "frames 10", "click GachaPanel/PremiumGacharu", "frames 5", "screen");
             Assert.Contains("AlertPanel/titleLabel  [UILabel text=notEnoughGems]", Output.ToString());
             Assert.DoesNotContain("GACHA_PREMIUM", Log);
+        }
+    
+        [Fact]
+        public void AltarShowsItsHeroAndTheHeroCards()
+        {
+            AltarVillage();
+            Run("click GridCursor/Attach kinomusualtar(Clone) #1", "click ContextWidget/Character_Henko", "frames 30", "screen");
+            var shown = Output.ToString();
+            Assert.Contains("HeroPanel/countLabel  [UILabel text=2/100]", shown);
+            Assert.Contains("HeroPanel/costLabel  [UILabel text=5/10]", shown);
+            Assert.Contains("heroGrid/Card001/shadeLabel  [UILabel text=characterSetToAltar]", shown);
+            Assert.Contains("HeroPanel/currentHeroCard/partyRibbon", shown);
+        }
+
+        [Fact]
+        public void AltarHeroLevelsUp()
+        {
+            AltarVillage();
+            Run("click GridCursor/Attach kinomusualtar(Clone) #1", "click ContextWidget/Character_Kyoka", "frames 5", "click HeroSynthPanel/ConfirmOnClick", "screen");
+            Assert.Contains("HeroSynthPanel/heroStatus/level  [UILabel text=02]", Output.ToString());
+            Assert.Contains("\"eventKey\":\"HERO_LEVEL_UP\",\"EVENT_DATA\":{\"heroUniqueId\":1}", Log);
+        }
+
+        [Fact]
+        public void TwoHeroesOfOneCharacterSynthesize()
+        {
+            AltarVillage();
+            Run("click GridCursor/Attach kinomusualtar(Clone) #1", "click ContextWidget/Character_Shinka", "frames 30", "click heroGrid/A_shiitake",
+                "click HeroPanel/ConfirmChangeHero", "frames 5", "click HeroSynthPanel/ConfirmOnClick", "screen");
+            Assert.Contains("\"eventKey\":\"HERO_SYNTHESIS\",\"EVENT_DATA\":{\"hero1_uniqueId\":1,\"hero2_uniqueId\":2}", Log);
+            Assert.Contains("placeLabel  [UILabel text=Village]", Output.ToString());
+        }
+
+        [Fact]
+        public void LeaderPanelSetsTheChosenHero()
+        {
+            Village(H(1, "shiitake") + "," + H(2, "hiratake"));
+            Run("click HeaderPanel/ShowLeaderPanel", "frames 10", "click LeaderPanel/Secretary", "click LeaderPanel/SelectedHero itemGrid/WidgetHeroItem(Clone)", "click LeaderPanel/Ok");
+            Assert.Contains("\"eventKey\":\"HERO_SET_LEADER\",\"EVENT_DATA\":{\"leaderType\":\"Secretary\",\"hero_uniqueId\":2}", Log);
+        }
+
+        [Fact]
+        public void ZukanListsTheHeroesAndOpensACollectedOnesDetails()
+        {
+            Village(H(1, "shiitake"), "{\"HERO_COLLECTION_GET\":{\"scriptData\":{\"type\":\"HERO_COLLECTION_GET\",\"characterArray\":" +
+                "[{\"idString\":\"shiitake\",\"rankId\":\"R\"},{\"idString\":\"hiratake\",\"rankId\":\"SR\"}],\"PlayerCharacterCollection\":{\"shiitake\":1}}}}");
+            Run("click GuiController/PushPanel ZukanPanel", "frames 10", "click zukanGrid/shiitake", "screen");
+            var shown = Output.ToString();
+            Assert.Contains("ZukanPanel/numberCollected  [UILabel text=キノ娘\u30001/2]", shown);
+            Assert.Contains("zukanGrid/hiratake/rankLabel  [UILabel text=SR]", shown);
+            Assert.Contains("HeroDetailsPanel/skillDescription  [UILabel text=skill_spin]", shown);
+            Assert.Contains("HeroDetailsPanel/ability1Description  [UILabel text=AtkPwr3pPer30s]", shown);
+            Assert.Contains("HeroDetailsPanel/hpStatusBar/statValueDisplay  [UILabel text=400]", shown);
         }
     }
 }
