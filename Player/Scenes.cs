@@ -55,7 +55,7 @@ namespace GamePlayer
                     .With(O(typeof(ZukanPanel)).With(T("widget_ZukanEntry", typeof(Widget_ZukanEntry))), O(typeof(HeroDetailsPanel)).With(N("heroImage", typeof(UI2DSprite), typeof(UIButton)))
                         .With(Array.ConvertAll(new[] { "hpStatusBar", "attackStatusBar", "specialDamageBar", "reviveTimeBar" }, n => N(n, typeof(StatusBarWidget), typeof(UIProgressBar)))))
                     .With(O(typeof(GachaPanel)).With(N("dailyPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaDailyPanel)),
-                        N("premiumPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaPremiumPanel)))),
+                        N("premiumPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaPremiumPanel)), N("exchangePanel", typeof(UIPanel)).With(O(typeof(Widget_GachaExchangeEntry))))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)),
             },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },

@@ -120,5 +120,14 @@ namespace Game.Tests
             Assert.Contains("HeroDetailsPanel/ability1Description  [UILabel text=AtkPwr3pPer30s]", shown);
             Assert.Contains("HeroDetailsPanel/hpStatusBar/statValueDisplay  [UILabel text=400]", shown);
         }
+    
+        [Fact]
+        public void GachaShopExchangesMedalsForAnItem()
+        {
+            Village(H(1, "shiitake"), "{\"GACHA_EXCHANGE\":{\"scriptData\":{}}}", 0, ",\"medals\":300");
+            Run("set Widget_GachaExchangeEntry cost 200", "click Widget_GachaExchangeEntry/Exchange", "click AlertPanel/okButton", "screen");
+            Assert.Contains("\"eventKey\":\"GACHA_EXCHANGE\",\"EVENT_DATA\":{\"itemName\":\"hero_restore_potion\"}", Log);
+            Assert.Contains("AlertPanel/titleLabel  [UILabel text=medalsExchanged]", Output.ToString());
+        }
     }
 }
