@@ -78,6 +78,7 @@ namespace Game.Tests
             Assert.Contains("HeroPanel/costLabel  [UILabel text=5/10]", shown);
             Assert.Contains("heroGrid/Card001/shadeLabel  [UILabel text=characterSetToAltar]", shown);
             Assert.Contains("HeroPanel/currentHeroCard/partyRibbon", shown);
+            Assert.Contains("HeroPanel/currentHeroCard/skillDetail/skillName  [UILabel text=skill_spin]", shown);
         }
 
         [Fact]
