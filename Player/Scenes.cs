@@ -1,7 +1,7 @@
 // The scene table: each scene of the game and the game's own root objects that it holds (Unity's scene files are not
 // shipped; these are the objects the code looks up, finds or reaches through `instance`). An object carries the listed
-// components (the first names it, else its given name: a prefab part that a field or GetComponent reaches; a template
-// starts inactive) and may hold children, as a loader keeps its parts under it.
+// components (its given name, a prefab part that a field or GetComponent reaches; a template
+// starts inactive; else the first names it) and may hold children, as a loader keeps its parts under it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
