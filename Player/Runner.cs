@@ -48,6 +48,7 @@ namespace GamePlayer
             if (parent != null) go.transform.SetParent(parent, false);
             foreach (var t in spec.Components) go.AddComponent(t);
             spec.Init?.Invoke(go);
+            if (spec.Template) go.SetActive(false);
             made.Add((go, spec));
             foreach (var child in spec.Children) Make(child, go.transform, made);
         }
@@ -129,31 +130,40 @@ namespace GamePlayer
         public void Click(string path)
         {
             var go = Find(path);
-            int space = path.LastIndexOf(' ');
-            if (go == null && space > 0 && ClickWith(path.Substring(0, space), path.Substring(space + 1))) return;
             if (go != null) { go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); Frames(1); return; }
             int cut = path.LastIndexOf('/');
             var owner = cut > 0 ? Find(path.Substring(0, cut)) : null;
             var handler = (owner?.GetComponents<MonoBehaviour>() ?? new MonoBehaviour[0])
                 .Select(c => (c, m: c.GetType().GetMethod(path.Substring(cut + 1), System.Type.EmptyTypes))).FirstOrDefault(x => x.m != null);
             if (handler.m != null) { handler.m.Invoke(handler.c, null); Frames(1); return; }
+            if (ClickWith(path)) return;
             GUI.PendingClick = path;
             Frames(1);
             if (GUI.PendingClick != null) { GUI.PendingClick = null; output.WriteLine("nothing to click at " + path); }
         }
 
-        /// <summary>OBJECT/Method ARG: the button that the editor wired to that method with the object at ARG as argument.</summary>
-        bool ClickWith(string path, string arg)
+        /// <summary>For `OBJECT/Method ARG`: the button that the editor wired to a method taking one object (as NGUI's EventDelegate
+        /// passes one), given the component of that type on the object at path ARG.</summary>
+        bool ClickWith(string line)
         {
-            int cut = path.LastIndexOf('/');
-            var owner = cut > 0 ? Find(path.Substring(0, cut)) : null;
-            var handler = (owner?.GetComponents<MonoBehaviour>() ?? new MonoBehaviour[0]).SelectMany(c => c.GetType().GetMethods()
-                .Where(m => m.Name == path.Substring(cut + 1) && m.GetParameters().Length == 1).Select(m => (c, m))).FirstOrDefault();
-            var value = handler.m == null ? null : Find(arg)?.GetComponent(handler.m.GetParameters()[0].ParameterType);
-            if (value == null) return false;
-            handler.m.Invoke(handler.c, new object[] { value });
-            Frames(1);
-            return true;
+            for (int space = line.IndexOf(' '); space > 0; space = line.IndexOf(' ', space + 1))
+            {
+                int cut = line.LastIndexOf('/', space);
+                var owner = cut > 0 ? Find(line.Substring(0, cut), true) : null;
+                var arg = owner != null ? Find(line.Substring(space + 1)) : null;
+                if (arg == null) continue;
+                foreach (var c in owner.GetComponents<MonoBehaviour>())
+                    foreach (var m in c.GetType().GetMethods().Where(m => m.Name == line.Substring(cut + 1, space - cut - 1) && m.GetParameters().Length == 1))
+                    {
+                        var t = m.GetParameters()[0].ParameterType;
+                        object value = t == typeof(GameObject) ? arg : arg.GetComponent(t);
+                        if (value == null) continue;
+                        m.Invoke(c, new[] { value });
+                        Frames(1);
+                        return true;
+                    }
+            }
+            return false;
         }
 
         /// <summary>Holds a press on the object at PATH for SECONDS (NGUI OnPress down, then up).</summary>
@@ -242,18 +252,25 @@ namespace GamePlayer
                 for (var t = c.GetType(); t != null; t = t.BaseType)
                 {
                     var f = t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                    if (f != null) { f.SetValue(c, Convert(value, f.FieldType)); return; }
+                    if (f != null) { f.SetValue(c, Convert(value, f.FieldType, go)); return; }
                     var p = t.GetProperty(field, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                    if (p != null && p.CanWrite) { p.SetValue(c, Convert(value, p.PropertyType)); return; }
+                    if (p != null && p.CanWrite) { p.SetValue(c, Convert(value, p.PropertyType, go)); return; }
                 }
             output.WriteLine("nothing to set: " + path + " " + field);
         }
-        static object Convert(string value, System.Type t)
+        /// <summary>A component value is the one on the object at that path, else on a new child of that name (a widget the inspector points at).</summary>
+        static object Convert(string value, System.Type t, GameObject owner)
         {
             if (t == typeof(string)) return value;
+            if (typeof(Component).IsAssignableFrom(t))
+            {
+                var at = Find(value, true);
+                if (at == null) { at = new GameObject(value); at.transform.SetParent(owner.transform, false); }
+                return at.GetComponent(t) ?? at.AddComponent(t);
+            }
             if (t.IsEnum) return Enum.Parse(t, value, true);
             if (typeof(UnityEngine.Object).IsAssignableFrom(t)) return t == typeof(GameObject) ? Find(value, true) : Find(value, true)?.GetComponent(t);
-            if (t.IsArray) return value.Split(',').Select(v => Convert(v.Trim(), t.GetElementType())).ToArray() is var items
+            if (t.IsArray) return value.Split(',').Select(v => Convert(v.Trim(), t.GetElementType(), owner)).ToArray() is var items
                 ? ToArray(items, t.GetElementType()) : null;
             return System.Convert.ChangeType(value, t, CultureInfo.InvariantCulture);
         }

@@ -1,6 +1,7 @@
 // The scene table: each scene of the game and the game's own root objects that it holds (Unity's scene files are not
 // shipped; these are the objects the code looks up, finds or reaches through `instance`). An object carries the listed
-// components (the first names it) and may hold children, as a loader keeps its parts under it.
+// components (its given name, a prefab part that a field or GetComponent reaches; a template
+// starts inactive; else the first names it) and may hold children, as a loader keeps its parts under it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +17,7 @@ namespace GamePlayer
         public string Name;
         public Action<GameObject> Init; // the values the scene file holds for its components
         public SceneObject Named(string name) { Name = name; return this; }
+        public bool Template;
         public SceneObject(Type[] components) { Components = components; }
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
         /// <summary>Inspector values the scene file keeps for this object, set once it is built and wired.</summary>
@@ -31,6 +33,7 @@ namespace GamePlayer
         static SceneObject N(string name, params Type[] components) => new SceneObject(components) { Name = name };
         static SceneObject Troop(string id) => new SceneObject(new[] { typeof(OBREZA.UI.Main.Training.TroopButton), typeof(Animation), typeof(BoxCollider) })
             { Name = id, Init = go => go.GetComponent<OBREZA.UI.Main.Training.TroopButton>().troopId = id };
+        static SceneObject T(string name, params Type[] components) => new SceneObject(components) { Name = name, Template = true };
         static SceneObject[] Each(params Type[] components) => Array.ConvertAll(components, c => O(c));
         static SceneObject[] Named(Type component, Type other, params string[] names) =>
             Array.ConvertAll(names, n => (other == null ? O(component) : O(component, other)).Named(n));
@@ -66,8 +69,8 @@ namespace GamePlayer
                 O(typeof(GuiController)).With(O(typeof(TrainingPanel)).With(N("troopButtons").With(Troop("buna"), Troop("eno"))))
                     .With(O(typeof(OBREZA.ResearchPanel)).With(new SceneObject(new[] { typeof(OBREZA.ResearchButton) })
                         { Name = "buna", Init = go => go.GetComponent<OBREZA.ResearchButton>().troopId = "buna" })).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation)))
-                    .With(Each(typeof(HeaderPanel), typeof(VillagePanel), typeof(HeroPanel), typeof(HeroSynthPanel), typeof(GachaPanel), typeof(GachaResultPanel),
-                        typeof(InfoPanel), typeof(LeaderPanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
+                    .With(Each(typeof(HeaderPanel), typeof(VillagePanel), typeof(GachaResultPanel),
+                        typeof(InfoPanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
                         typeof(VillageAttackedMessagesPanel), typeof(BattlePanel), typeof(OptionsPanel), typeof(WeeklyEventPanel), typeof(AdventEventPanel)))
                     .With(O(typeof(ClanPanel)).With(O(typeof(ChatPanel))))
                     .With(O(typeof(MissionPanel)).With(O(typeof(UIGrid)).Named("grid"), O(typeof(Widget_MissionEntry)).Named("widget_MissionEntry")
@@ -78,7 +81,15 @@ namespace GamePlayer
                         "bronzeLeagueEntry", "silverLeagueEntry", "goldLeagueEntry", "eliteLeagueEntry", "challengerLeagueEntry", "expertLeagueEntry")))
                     .With(O(typeof(ShopPanel)).With(N("firstButton", typeof(ShopButton)), N("gsItemButtonPrefab", typeof(ShopButton), typeof(UIDragScrollView)),
                         N("shieldButtonPrefab", typeof(ShopButton), typeof(UIDragScrollView)),
-                        N("itemPanel", typeof(AnimatedPanel)), N("treasurePanel", typeof(AnimatedPanel)), N("shieldPanel", typeof(AnimatedPanel)))),
+                        N("itemPanel", typeof(AnimatedPanel)), N("treasurePanel", typeof(AnimatedPanel)), N("shieldPanel", typeof(AnimatedPanel))))
+                    .With(O(typeof(HeroSynthPanel)).With(N("heroStatus", typeof(HeroStatusWidget))))
+                    .With(O(typeof(LeaderPanel)).With(N("currentHeroItem", typeof(WidgetHeroItem)), N("newHeroItem", typeof(WidgetHeroItem)),
+                        N("itemGrid", typeof(UIGrid)).With(O(typeof(WidgetHeroItem)))))
+                    .With(O(typeof(HeroPanel)).With(N("currentHeroCard", typeof(WidgetHeroCard), typeof(UIButton)).With(N("skillDetail", typeof(SkillDetailWidget))), T("cardPrefab", typeof(WidgetHeroCard), typeof(UIButton))))
+                    .With(O(typeof(ZukanPanel)).With(T("widget_ZukanEntry", typeof(Widget_ZukanEntry))), O(typeof(HeroDetailsPanel)).With(N("heroImage", typeof(UI2DSprite), typeof(UIButton)))
+                        .With(Array.ConvertAll(new[] { "hpStatusBar", "attackStatusBar", "specialDamageBar", "reviveTimeBar" }, n => N(n, typeof(StatusBarWidget), typeof(UIProgressBar)))))
+                    .With(O(typeof(GachaPanel)).With(N("dailyPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaDailyPanel)),
+                        N("premiumPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaPremiumPanel)), N("exchangePanel", typeof(UIPanel)).With(O(typeof(Widget_GachaExchangeEntry))))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)), O(typeof(DarkTonic.MasterAudio.MasterAudio), typeof(DarkTonic.MasterAudio.PlaylistController)),
             },
             ["OtherVillage"] = new[]

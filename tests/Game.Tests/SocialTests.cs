@@ -62,7 +62,7 @@ namespace GameTests
         public void AttacksWhileAwayAreShownAndLeadToTheDefenseLog()
         {
             Start("{'MAIL_GET':{'scriptData':{'type':'MAIL_GET','playerMails':[{'category':'CombatMessage','information':{'combatType':'defense','enemyDisplayName':'Raider'," +
-                "'enemySecretary':'shiitake','trophies':-12,'gold':300,'victory':false,'stars':2,'damagePercent':0.6,'heroes':[{'characterId':'shiitake','level':4}],'troops':{'barbarian':5}}}]}," +
+                "'enemySecretary':'shiitake','trophies':-12,'gold':300,'victory':false,'stars':2,'damagePercent':0.6,'heroes':[{'characterId':'shiitake','level':4}],'troops':{'buna':5}}}]}," +
                 "'messages':[{'data':{'type':'Mail','mailType':'CombatMessage','message':{'combatType':'defense','enemyDisplayName':'Raider','enemyLeagueName':'Silver','trophies':-12}}}," +
                 "{'data':{'type':'Mail','mailType':'CombatMessage','message':{'combatType':'defense','enemyDisplayName':'Looter','trophies':-8}}}]}}",
                 ",'heroes':[{'uniqueId':7,'altarId':0,'experience':0,'level':3,'synthCount':0,'characterId':'shiitake','health':400,'leaderType':'Secretary'}]");

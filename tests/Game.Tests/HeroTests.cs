@@ -1,0 +1,134 @@
+// Issue 11: heroes (altar, details, level up, synthesis, leader, zukan) and gacha, on heroes and gems set in the server stand-in's account.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests
+{
+    public class HeroTests : PlayerTest, IDisposable
+    {
+        const string Hero = "{{\"uniqueId\":{0},\"characterId\":\"{1}\",\"level\":1,\"experience\":{2},\"synthCount\":0,\"health\":300,\"altarId\":{3},\"leaderType\":\"None\"}}";
+        static string H(int id, string character, int exp = 0, int altar = 0) => string.Format(Hero, id, character, exp, altar);
+
+        readonly string answers;
+        public HeroTests()
+        {
+            answers = Path.Combine(DataFolder, "answers.json");
+            Environment.SetEnvironmentVariable("GS_ANSWERS", answers);
+            Environment.SetEnvironmentVariable("GS_LOG", Path.Combine(DataFolder, "gs.log"));
+        }
+        void IDisposable.Dispose() { Environment.SetEnvironmentVariable("GS_ANSWERS", null); Environment.SetEnvironmentVariable("GS_LOG", null); base.Dispose(); }
+
+        // Boots into the village with these heroes (and map, gems) in the account, and these server answers.
+        void Village(string heroes, string answersJson = "{}", int gems = 0, string extra = "")
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"), "{\"displayName\":\"Tester\",\"currency4\":" + gems +
+                ",\"scriptData\":{\"flags\":{\"tutorialIntro\":\"true\",\"gachaTutorial\":\"true\",\"heroPanelTutorial\":\"true\",\"zukanTutorial\":\"true\"}" + extra + ",\"heroes\":[" + heroes + "]}}");
+            File.WriteAllText(answers, answersJson);
+            Player.Boot();
+            Run("frames 60", "set GachaResultPanel raritySprites rN,rR,rSR,rSSR", "set GachaResultPanel kinokoSprites kN,kR,kSR,kSSR");
+        }
+        const string AltarMap = ",\"map\":{\"width\":44,\"height\":44,\"heroes\":[],\"metadata\":{},\"mapObjects\":[" +
+            "{\"idString\":\"town_hall\",\"level\":1,\"x\":20,\"y\":20,\"uniqueId\":1,\"properties\":[],\"metadata\":{}}," +
+            "{\"idString\":\"kinomusualtar\",\"level\":1,\"x\":10,\"y\":10,\"uniqueId\":7,\"properties\":[],\"metadata\":{}}]}";
+        // A village with an altar (map object 7) holding hero 1, and a second hero 2 of the same character.
+        void AltarVillage(string answersJson = "{}") => Village(H(2, "shiitake") + "," + H(1, "shiitake", 150, 7), answersJson, 0, AltarMap);
+        string Log => File.ReadAllText(Path.Combine(DataFolder, "gs.log"));
+        static string Drawn(string key, string hero) => "{\"" + key + "\":{\"scriptData\":{\"heroInstance\":" + hero + "}}}";
+
+        [Fact]
+        public void DailyGachaShowsTheNewHeroOnTheResultScreen()
+        {
+            Village(H(1, "shiitake"), Drawn("GACHA_DAILY", H(3, "hiratake")));
+            Run("click GuiController/PushPanel GachaPanel", "frames 10", "click GachaPanel/DailyGacharu", "frames 5", "screen");
+            Assert.Contains("GachaResultPanel/serifuLabel  [UILabel text=hiratake]", Output.ToString());
+            Assert.Contains("GachaPanel/heroLabel  [UILabel text=2/100]", Output.ToString());
+            Assert.Equal(GuiController.instance.gachaResultPanel, GuiController.instance.currentPanel);
+        }
+
+        [Fact]
+        public void PremiumGachaAsksThenShowsTheNewHero()
+        {
+            Village(H(1, "shiitake"), Drawn("GACHA_PREMIUM", H(4, "benitengu")), 500);
+            Run("click GuiController/PushPanel GachaPanel", "frames 10", "click GachaPanel/PremiumGacharu", "frames 10", "click AlertPanel/okButton", "frames 5", "screen");
+            Assert.Contains("GachaResultPanel/serifuLabel  [UILabel text=benitengu]", Output.ToString());
+            Assert.Contains("GachaResultPanel/rSSR", Output.ToString());
+            Assert.Contains("\"eventKey\":\"GACHA_PREMIUM\"", Log);
+            Assert.Contains("GachaPanel/heroLabel  [UILabel text=2/100]", Output.ToString());
+        }
+
+        [Fact]
+        public void PremiumGachaWithTooFewGemsShowsNotEnoughGems()
+        {
+            Village(H(1, "shiitake"), "{}", 499);
+            Run("click GuiController/PushPanel GachaPanel", "frames 10", "click GachaPanel/PremiumGacharu", "frames 5", "screen");
+            Assert.Contains("AlertPanel/titleLabel  [UILabel text=notEnoughGems]", Output.ToString());
+            Assert.DoesNotContain("GACHA_PREMIUM", Log);
+        }
+    
+        [Fact]
+        public void AltarShowsItsHeroAndTheHeroCards()
+        {
+            AltarVillage();
+            Run("click GridCursor/Attach kinomusualtar(Clone) #1", "click ContextWidget/Character_Henko", "frames 30", "screen");
+            var shown = Output.ToString();
+            Assert.Contains("HeroPanel/countLabel  [UILabel text=2/100]", shown);
+            Assert.Contains("HeroPanel/costLabel  [UILabel text=5/10]", shown);
+            Assert.Contains("heroGrid/Card001/shadeLabel  [UILabel text=characterSetToAltar]", shown);
+            Assert.Contains("HeroPanel/currentHeroCard/partyRibbon", shown);
+            Assert.Contains("HeroPanel/currentHeroCard/skillDetail/skillName  [UILabel text=skill_spin]", shown);
+        }
+
+        [Fact]
+        public void AltarHeroLevelsUp()
+        {
+            AltarVillage();
+            Run("click GridCursor/Attach kinomusualtar(Clone) #1", "click ContextWidget/Character_Kyoka", "frames 5", "click HeroSynthPanel/ConfirmOnClick", "screen");
+            Assert.Contains("HeroSynthPanel/heroStatus/level  [UILabel text=02]", Output.ToString());
+            Assert.Contains("\"eventKey\":\"HERO_LEVEL_UP\",\"EVENT_DATA\":{\"heroUniqueId\":1}", Log);
+        }
+
+        [Fact]
+        public void TwoHeroesOfOneCharacterSynthesize()
+        {
+            AltarVillage();
+            Run("click GridCursor/Attach kinomusualtar(Clone) #1", "click ContextWidget/Character_Shinka", "frames 30", "click heroGrid/A_shiitake",
+                "click HeroPanel/ConfirmChangeHero", "frames 5", "click HeroSynthPanel/ConfirmOnClick", "screen");
+            Assert.Contains("\"eventKey\":\"HERO_SYNTHESIS\",\"EVENT_DATA\":{\"hero1_uniqueId\":1,\"hero2_uniqueId\":2}", Log);
+            Assert.Contains("placeLabel  [UILabel text=Village]", Output.ToString());
+        }
+
+        [Fact]
+        public void LeaderPanelSetsTheChosenHero()
+        {
+            Village(H(1, "shiitake") + "," + H(2, "hiratake"));
+            Run("click HeaderPanel/ShowLeaderPanel", "frames 10", "click LeaderPanel/Secretary", "click LeaderPanel/SelectedHero itemGrid/WidgetHeroItem(Clone)", "click LeaderPanel/Ok");
+            Assert.Contains("\"eventKey\":\"HERO_SET_LEADER\",\"EVENT_DATA\":{\"leaderType\":\"Secretary\",\"hero_uniqueId\":2}", Log);
+        }
+
+        [Fact]
+        public void ZukanListsTheHeroesAndOpensACollectedOnesDetails()
+        {
+            Village(H(1, "shiitake"), "{\"HERO_COLLECTION_GET\":{\"scriptData\":{\"type\":\"HERO_COLLECTION_GET\",\"characterArray\":" +
+                "[{\"idString\":\"shiitake\",\"rankId\":\"R\"},{\"idString\":\"hiratake\",\"rankId\":\"SR\"}],\"PlayerCharacterCollection\":{\"shiitake\":1}}}}");
+            Run("click GuiController/PushPanel ZukanPanel", "frames 10", "click zukanGrid/shiitake", "screen");
+            var shown = Output.ToString();
+            Assert.Contains("ZukanPanel/numberCollected  [UILabel text=キノ娘\u30001/2]", shown);
+            Assert.Contains("zukanGrid/hiratake/rankLabel  [UILabel text=SR]", shown);
+            Assert.Contains("HeroDetailsPanel/skillDescription  [UILabel text=skill_spin]", shown);
+            Assert.Contains("HeroDetailsPanel/ability1Description  [UILabel text=AtkPwr3pPer30s]", shown);
+            Assert.Contains("HeroDetailsPanel/hpStatusBar/statValueDisplay  [UILabel text=400]", shown);
+        }
+    
+        [Fact]
+        public void GachaShopExchangesMedalsForAnItem()
+        {
+            Village(H(1, "shiitake"), "{\"GACHA_EXCHANGE\":{\"scriptData\":{}}}", 0, ",\"medals\":300");
+            Run("set Widget_GachaExchangeEntry cost 200", "click Widget_GachaExchangeEntry/Exchange", "click AlertPanel/okButton", "screen");
+            Assert.Contains("\"eventKey\":\"GACHA_EXCHANGE\",\"EVENT_DATA\":{\"itemName\":\"hero_restore_potion\"}", Log);
+            Assert.Contains("AlertPanel/titleLabel  [UILabel text=medalsExchanged]", Output.ToString());
+        }
+    }
+}
