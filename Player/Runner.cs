@@ -42,10 +42,17 @@ namespace GamePlayer
         static void Make(SceneObject spec, Transform parent, List<GameObject> made)
         {
             var first = spec.Components[0];
-            var go = new GameObject(first == typeof(Camera) ? "Main Camera" : first.Name);
+            var go = new GameObject(spec.Name ?? (first == typeof(Camera) ? "Main Camera" : first.Name));
             if (first == typeof(Camera)) go.tag = "MainCamera";
             if (parent != null) go.transform.SetParent(parent, false);
             foreach (var t in spec.Components) go.AddComponent(t);
+            foreach (var kv in spec.Fields)
+            {
+                var (c, f) = go.GetComponents<Component>().Append(go.transform).Select(c => (c, f: c.GetType().GetMember(kv.Key, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).FirstOrDefault()))
+                    .First(x => x.f != null);
+                if (f is PropertyInfo p) p.SetValue(c, kv.Value); else ((FieldInfo)f).SetValue(c, kv.Value);
+            }
+            if (spec.Inactive) go.SetActive(false);
             made.Add(go);
             foreach (var child in spec.Children) Make(child, go.transform, made);
         }
@@ -168,6 +175,8 @@ namespace GamePlayer
                     var p = t.GetProperty(field, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
                     if (p != null && p.CanWrite) { p.SetValue(c, Convert(value, p.PropertyType)); return; }
                 }
+            var sp = go == null ? Host.FindType(path)?.GetProperty(field, BindingFlags.Public | BindingFlags.Static) : null;
+            if (sp != null && sp.CanWrite) { sp.SetValue(null, Convert(value, sp.PropertyType)); return; }
             output.WriteLine("nothing to set: " + path + " " + field);
         }
         static object Convert(string value, System.Type t)

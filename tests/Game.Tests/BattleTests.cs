@@ -1,0 +1,52 @@
+// Issue 15: battle controllers, the attack screen (tray, timer, result) and the battle scenes.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BattleTests : PlayerTest, IDisposable
+    {
+        string Log => Path.Combine(DataFolder, "gs.log");
+
+        void Boot(string troops)
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"), "{\"displayName\":\"Tester\",\"scriptData\":{\"flags\":{\"tutorialIntro\":\"true\"," +
+                "\"questBattleTutorial\":\"true\",\"questResultTutorial\":\"true\"},\"troops\":{" + troops + "},\"heroes\":[{\"uniqueId\":1,\"altarId\":1," +
+                "\"experience\":0,\"level\":1,\"synthCount\":0,\"characterId\":\"shiitake\",\"health\":400,\"leaderType\":\"None\"}]}}");
+            Environment.SetEnvironmentVariable("GS_LOG", Log);
+            Player.Boot();
+            Run("frames 60");
+        }
+
+        void IDisposable.Dispose() { Environment.SetEnvironmentVariable("GS_LOG", null); base.Dispose(); }
+
+        [Fact]
+        public void SingleplayerBattlePlacesTroopsAndHeroEndsOnTheTimerAndSendsTheResult()
+        {
+            Boot("\"buna\":\"5\",\"eno\":\"3\"");
+            Run("set GameConfig singleplayerMap 1", "scene SingleplayerAttack", "frames 5", "set SingleplayerController maxBattleDuration 3",
+                "click Troops/H01_01_001", "touch 370 90", "click Troops/T000", "touch 380 90", "click Troops/T001", "touch 400 90", "wait 4", "screen");
+            var shown = Output.ToString();
+            Assert.Contains("AttackUI/Timer/timeLabel  [UILabel text=0分0秒]", shown);
+            Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=0]", shown);
+            Assert.Contains("AttackUI/ProgressView/percentLabel  [UILabel text=0%]", shown);
+            Assert.Contains("AttackUI/Troops/T000/resourceLabel  [UILabel text=x4]", shown);
+            var end = File.ReadAllLines(Log).Single(l => l.Contains("PVE_MATCH_END"));
+            Assert.Contains("\"scenarioId\":\"1\",\"scenarioLevel\":1,\"stars\":0,\"gold\":0", end);
+            Assert.Contains("{\\\"buna\\\":\\\"1\\\",\\\"eno\\\":\\\"1\\\"}", end);
+            Assert.Contains("spawnedHeroes\":\"{\\\"1\\\":", end);
+        }
+
+        [Fact]
+        public void TroopWithNoneLeftIsNotPlaced()
+        {
+            Boot("\"buna\":\"1\"");
+            Run("set GameConfig singleplayerMap 1", "scene SingleplayerAttack", "frames 5", "click Troops/T000", "touch 370 90", "touch 380 90", "screen");
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<OBREZA.Troop>());
+            Assert.Contains("AttackUI/Troops/T000/resourceLabel  [UILabel text=x0]", Output.ToString());
+        }
+    }
+}
