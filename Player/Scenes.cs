@@ -59,6 +59,11 @@ namespace GamePlayer
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)),
             },
             ["SingleplayerAttack"] = Battle(typeof(SingleplayerController)),
+            ["OnlinePlayerAttack"] = Battle(typeof(OnlineBattleController)),
+            ["BattleReplay"] = Battle(typeof(BattleReplayController)),
+            ["RankingEventBattle"] = Battle(typeof(RankingEventBattleController)),
+            ["RescueEventBattle"] = Battle(typeof(RescueEventBattleController)),
+            ["WeeklyEventBattle"] = Battle(typeof(WeeklyEventBattleController)),
             ["AttackGui"] = new[]
             {
                 O(typeof(OBREZA.UI.Attack.AttackUI)).With(Each(typeof(OBREZA.UI.Attack.Header), typeof(OBREZA.UI.Attack.Footer), typeof(OBREZA.UI.Attack.Progress),

@@ -21,7 +21,7 @@ namespace Game.Tests
             Run("frames 60");
         }
 
-        void IDisposable.Dispose() { Environment.SetEnvironmentVariable("GS_LOG", null); base.Dispose(); }
+        void IDisposable.Dispose() { Environment.SetEnvironmentVariable("GS_LOG", null); Environment.SetEnvironmentVariable("GS_ANSWERS", null); base.Dispose(); }
 
         [Fact]
         public void SingleplayerBattlePlacesTroopsAndHeroEndsOnTheTimerAndSendsTheResult()
@@ -38,6 +38,23 @@ namespace Game.Tests
             Assert.Contains("\"scenarioId\":\"1\",\"scenarioLevel\":1,\"stars\":0,\"gold\":0", end);
             Assert.Contains("{\\\"buna\\\":\\\"1\\\",\\\"eno\\\":\\\"1\\\"}", end);
             Assert.Contains("spawnedHeroes\":\"{\\\"1\\\":", end);
+        }
+
+        [Fact]
+        public void OnlineBattleAgainstTheServersVillageSendsTheResult()
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"PVP_MATCH\":{\"scriptData\":{\"enemy\":{\"map\":" +
+                File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Maps/scenario_001.json")) + ",\"opponentId\":\"e1\",\"opponentHeroes\":[]}," +
+                "\"isNPC\":false,\"anOpponentName\":\"Rival\",\"enemySecretary\":\"shiitake\",\"enemySecretaryLevel\":3,\"enemyLeagueName\":\"Bronze\"," +
+                "\"changeInTrophiesWin\":12,\"changeInTrophiesLose\":-8,\"enemyGold\":800,\"enemyElixir\":600,\"enemyDarkElixir\":0}}}");
+            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
+            Boot("\"buna\":\"5\"");
+            Run("scene OnlinePlayerAttack", "frames 5", "set OnlineBattleController maxBattleDuration 3", "click Troops/T000", "touch 370 90", "wait 4", "screen");
+            Assert.Contains("AttackUI/Result/acquiredTrophiesLabel  [UILabel text=-8]", Output.ToString());
+            var log = File.ReadAllText(Log);
+            Assert.Contains("\"eventKey\":\"PVP_START\",\"startData\":{", log);
+            Assert.Contains("\"eventKey\":\"PVP_END\",\"endData\":{", log);
+            Assert.Contains("\"duration\":3,\"stars\":0,\"gold\":0,\"elixir\":0,\"darkElixir\":0,\"damagePercent\":0,\"spawnedTroops\":\"{\\\"buna\\\":\\\"1\\\"}\"", log);
         }
 
         [Fact]
