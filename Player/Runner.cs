@@ -50,7 +50,8 @@ namespace GamePlayer
             {
                 var (c, f) = go.GetComponents<Component>().Append(go.transform).Select(c => (c, f: c.GetType().GetMember(kv.Key, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).FirstOrDefault()))
                     .First(x => x.f != null);
-                if (f is PropertyInfo p) p.SetValue(c, kv.Value); else ((FieldInfo)f).SetValue(c, kv.Value);
+                var value = kv.Value is string[] names ? names.Select(n => { var g = new GameObject(n); g.transform.SetParent(go.transform, false); return g; }).ToArray() : kv.Value;
+                if (f is PropertyInfo p) p.SetValue(c, value); else ((FieldInfo)f).SetValue(c, value);
             }
             if (spec.Inactive) go.SetActive(false);
             made.Add(go);

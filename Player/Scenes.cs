@@ -66,7 +66,8 @@ namespace GamePlayer
             ["WeeklyEventBattle"] = Battle(typeof(WeeklyEventBattleController)),
             ["AttackGui"] = new[]
             {
-                O(typeof(OBREZA.UI.Attack.AttackUI)).With(Each(typeof(OBREZA.UI.Attack.Header), typeof(OBREZA.UI.Attack.Footer), typeof(OBREZA.UI.Attack.Progress),
+                O(typeof(OBREZA.UI.Attack.AttackUI)).With(O(typeof(OBREZA.UI.Attack.Header)).Set("commonGameObjects", new[] { "resourcePlace", "progressPlace" }))
+                    .With(Each(typeof(OBREZA.UI.Attack.Footer), typeof(OBREZA.UI.Attack.Progress),
                     typeof(OBREZA.UI.Attack.ProgressView), typeof(Result), typeof(OBREZA.UI.Attack.Timer))).With(O(typeof(OBREZA.UI.Attack.Troops), typeof(UIGrid))
                     .Set("unitCategories", new[] { UnitCategory.TroopTier1, UnitCategory.TroopTier2, UnitCategory.TroopTier3 })
                     .With(O(typeof(TrayHeroButton), typeof(UIToggle)).Set("group", 1), N("firstItem", typeof(OBREZA.UnitDisplay), typeof(OBREZA.TroopDisplay), typeof(UIToggle)).Set("group", 1))),

@@ -58,6 +58,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ReplayPlacesTheRecordedTroopsAndShowsTheRecordedLoot()
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"BATTLE_REPLAY\":{\"messages\":[{\"data\":{\"type\":\"BATTLE_REPLAY\",\"battleInstance\":{\"map\":" +
+                File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Maps/scenario_001.json")) + ",\"events\":[{\"type\":\"spawnedTroop\",\"troop\":\"buna\"," +
+                "\"time\":0.5,\"x\":5,\"y\":5}],\"duration\":1,\"gold\":120,\"elixir\":80},\"attackerHeroes\":[],\"defenderHeroes\":[]}}]}}");
+            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
+            Boot("");
+            Run("scene BattleReplay", "wait 2", "screen");
+            var shown = Output.ToString();
+            Assert.Contains("\nbuna(Clone)", shown);
+            Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=120]", shown);
+            Assert.Contains("AttackUI/Result/acquiredElixirLabel  [UILabel text=80]", shown);
+        }
+
+        [Fact]
         public void TroopWithNoneLeftIsNotPlaced()
         {
             Boot("\"buna\":\"1\"");
