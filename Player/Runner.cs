@@ -35,9 +35,12 @@ namespace GamePlayer
             var made = new List<GameObject>();
             foreach (var entry in types) Make(entry, null, made);
             foreach (var go in made) Wiring.Wire(go, true);
+            foreach (var (go, spec) in made.Zip(Flatten(types))) spec.Setup?.Invoke(go);
             Host.EndBuild();
             return true;
         }
+
+        static IEnumerable<SceneObject> Flatten(IEnumerable<SceneObject> specs) => specs.SelectMany(s => Flatten(s.Children).Prepend(s));
 
         static void Make(SceneObject spec, Transform parent, List<GameObject> made)
         {
@@ -46,14 +49,6 @@ namespace GamePlayer
             if (first == typeof(Camera)) go.tag = "MainCamera";
             if (parent != null) go.transform.SetParent(parent, false);
             foreach (var t in spec.Components) go.AddComponent(t);
-            foreach (var kv in spec.Fields)
-            {
-                var (c, f) = go.GetComponents<Component>().Append(go.transform).Select(c => (c, f: c.GetType().GetMember(kv.Key, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).FirstOrDefault()))
-                    .First(x => x.f != null);
-                var value = kv.Value is string[] names ? names.Select(n => { var g = new GameObject(n); g.transform.SetParent(go.transform, false); return g; }).ToArray() : kv.Value;
-                if (f is PropertyInfo p) p.SetValue(c, value); else ((FieldInfo)f).SetValue(c, value);
-            }
-            if (spec.Inactive) go.SetActive(false);
             made.Add(go);
             foreach (var child in spec.Children) Make(child, go.transform, made);
         }
@@ -176,8 +171,9 @@ namespace GamePlayer
                     var p = t.GetProperty(field, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
                     if (p != null && p.CanWrite) { p.SetValue(c, Convert(value, p.PropertyType)); return; }
                 }
-            var sp = go == null ? Host.FindType(path)?.GetProperty(field, BindingFlags.Public | BindingFlags.Static) : null;
-            if (sp != null && sp.CanWrite) { sp.SetValue(null, Convert(value, sp.PropertyType)); return; }
+            var sm = go == null ? Host.FindType(path)?.GetMember(field, BindingFlags.Public | BindingFlags.Static).FirstOrDefault() : null;
+            if (sm is PropertyInfo sp) { sp.SetValue(null, Convert(value, sp.PropertyType)); return; }
+            if (sm is FieldInfo sf) { sf.SetValue(null, Convert(value, sf.FieldType)); return; }
             output.WriteLine("nothing to set: " + path + " " + field);
         }
         static object Convert(string value, System.Type t)

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 namespace GamePlayer
@@ -13,11 +14,11 @@ namespace GamePlayer
         public readonly Type[] Components;
         public SceneObject[] Children = new SceneObject[0];
         public string Name;
-        public bool Inactive;
-        public readonly Dictionary<string, object> Fields = new Dictionary<string, object>();
+        public Action<GameObject> Setup;
         public SceneObject(Type[] components) { Components = components; }
-        public SceneObject Set(string field, object value) { Fields[field] = value; return this; }
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
+        /// <summary>Inspector values the scene file keeps for this object, set once it is built and wired.</summary>
+        public SceneObject Then(Action<GameObject> setup) { Setup += setup; return this; }
     }
 
     public static class Scenes
@@ -25,14 +26,19 @@ namespace GamePlayer
         public const string Boot = "Boot";
         static SceneObject O(params Type[] components) => new SceneObject(components);
         static SceneObject N(string name, params Type[] components) => new SceneObject(components) { Name = name };
+        static void Grouped(GameObject go) => go.GetComponent<UIToggle>().group = 1;
         static SceneObject[] Each(params Type[] components) => Array.ConvertAll(components, c => O(c));
 
+        // A battle scene: the camera looking down on the enemy village, the controller, the grid, the tray's placement with its hero prefab.
         static SceneObject[] Battle(Type controller) => new[]
         {
-            O(typeof(Camera)).Set("orthographicSize", 20f).Set("position", new Vector3(20, 30, 20)).Set("rotation", Quaternion.Euler(90, 0, 0)),
-            O(controller), O(typeof(Grid)), O(typeof(AttackUnitPlacement)).With(new SceneObject(new[] { typeof(Hero), typeof(Character), typeof(Health), typeof(BoxCollider),
-                typeof(Apex.Units.UnitComponent), typeof(Apex.Steering.Components.SteerForPathComponent), typeof(Apex.Steering.Components.HumanoidSpeedComponent), typeof(PathologicalGames.TargetTracker) }) { Name = "heroPrefab", Inactive = true }), O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
+            O(typeof(Camera)).Then(go => { go.GetComponent<Camera>().orthographicSize = 20; go.transform.position = new Vector3(20, 30, 20); go.transform.rotation = Quaternion.Euler(90, 0, 0); }),
+            O(controller), O(typeof(Grid)), O(typeof(AttackUnitPlacement)).With(N("heroPrefab", typeof(Hero), typeof(Character), typeof(Health), typeof(BoxCollider), typeof(Apex.Units.UnitComponent),
+                typeof(Apex.Steering.Components.SteerForPathComponent), typeof(Apex.Steering.Components.HumanoidSpeedComponent), typeof(PathologicalGames.TargetTracker)).Then(go => go.SetActive(false))),
+            O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
         };
+        static void Put(GameObject go, Type type, string field, object value) => type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(go.GetComponent(type), value);
+        static GameObject[] Children(GameObject go, params string[] names) => Array.ConvertAll(names, n => { var c = new GameObject(n); c.transform.SetParent(go.transform, false); return c; });
 
         public static readonly Dictionary<string, SceneObject[]> Table = new Dictionary<string, SceneObject[]>
         {
@@ -66,11 +72,11 @@ namespace GamePlayer
             ["WeeklyEventBattle"] = Battle(typeof(WeeklyEventBattleController)),
             ["AttackGui"] = new[]
             {
-                O(typeof(OBREZA.UI.Attack.AttackUI)).With(O(typeof(OBREZA.UI.Attack.Header)).Set("commonGameObjects", new[] { "resourcePlace", "progressPlace" }))
+                O(typeof(OBREZA.UI.Attack.AttackUI)).With(O(typeof(OBREZA.UI.Attack.Header)).Then(go => Put(go, typeof(OBREZA.UI.Attack.Header), "commonGameObjects", Children(go, "resourcePlace", "progressPlace"))))
                     .With(Each(typeof(OBREZA.UI.Attack.Footer), typeof(OBREZA.UI.Attack.Progress),
                     typeof(OBREZA.UI.Attack.ProgressView), typeof(Result), typeof(OBREZA.UI.Attack.Timer))).With(O(typeof(OBREZA.UI.Attack.Troops), typeof(UIGrid))
-                    .Set("unitCategories", new[] { UnitCategory.TroopTier1, UnitCategory.TroopTier2, UnitCategory.TroopTier3 })
-                    .With(O(typeof(TrayHeroButton), typeof(UIToggle)).Set("group", 1), N("firstItem", typeof(OBREZA.UnitDisplay), typeof(OBREZA.TroopDisplay), typeof(UIToggle)).Set("group", 1))),
+                    .Then(go => Put(go, typeof(OBREZA.UI.Attack.Troops), "unitCategories", new[] { UnitCategory.TroopTier1, UnitCategory.TroopTier2, UnitCategory.TroopTier3 }))
+                    .With(O(typeof(TrayHeroButton), typeof(UIToggle)).Then(Grouped), N("firstItem", typeof(OBREZA.UnitDisplay), typeof(OBREZA.TroopDisplay), typeof(UIToggle)).Then(Grouped))),
             },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },
         };

@@ -21,6 +21,7 @@ public class GameMessageHandler : MonoBehaviour
         GameClient.SubscribeEvent(DailyGachaUpdate, "dailyGacha");
         GameClient.SubscribeEvent(CollectCharacter, "collectCharacter");
         GameClient.SubscribeEvent(CampaignData, "campaignData");
+        GameClient.SubscribeEvent(ActiveEvents, "GET_ACTIVE_EVENTS");
         GameClient.SubscribeEvent(EarnedAchievement, "EarnedAchievement");
         
         
@@ -81,6 +82,11 @@ public class GameMessageHandler : MonoBehaviour
     {
         GSData campData = data.GetObject("campaignData");
         Game.instance.campaignData = JSON.Parse(campData.JSON);
+    }
+    
+    public void ActiveEvents(GSData data)
+    {
+        Game.instance.activeEvents = JSON.Parse(data.JSON)["events"].AsArray;
     }
     
     public void CollectCharacter(GSData data)
