@@ -72,6 +72,45 @@ namespace Game.Tests
             Assert.Contains("AttackUI/Result/acquiredElixirLabel  [UILabel text=80]", shown);
         }
 
+        string EventBattle(string scene, string type, string name)
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"GET_ACTIVE_EVENTS\":{\"scriptData\":{\"type\":\"GET_ACTIVE_EVENTS\",\"events\":[{\"type\":\"" +
+                type + "\",\"name\":\"" + name + "\",\"mapIDs\":[\"ev1\"],\"mapRewards\":[{\"gold\":10}]}]}}}");
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources/Maps/scenario_001.json"), Path.Combine(DataFolder, "ev1.json"));
+            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
+            Boot("\"buna\":\"5\"");
+            Run("set GameConfig eventMap ev1", "set GameConfig eventName " + name, "scene " + scene, "frames 5", "set " + scene + "Controller maxBattleDuration 3",
+                "click Troops/T000", "touch 370 90", "wait 4", "screen");
+            Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=0]", Output.ToString());
+            return File.ReadAllText(Log);
+        }
+
+        [Fact]
+        public void RankingEventBattleSendsItsPointsAndResult()
+        {
+            var log = EventBattle("RankingEventBattle", "Ranking", "ranking1");
+            Assert.Contains("AttackUI/Result/thisBattlePoints  [UILabel text=+0]", Output.ToString());
+            Assert.Contains("\"eventKey\":\"RANKING_BATTLE_END\",\"EVENT_DATA\":{\"eventMapCode\":\"ev1\",\"eventName\":\"ranking1\",\"startRankingPoint\":0", log);
+            Assert.Contains("\"eventKey\":\"RANK_EVENT_UPDATE\"", log);
+        }
+
+        [Fact]
+        public void RescueEventBattleSendsItsPointsAndResult()
+        {
+            var log = EventBattle("RescueEventBattle", "Rescue", "rescue1");
+            Assert.Contains("\"eventKey\":\"RESCUE_BATTLE_END\",\"EVENT_DATA\":{\"eventMapCode\":\"ev1\",\"eventName\":\"rescue1\"", log);
+            Assert.Contains("\"spawnedTroops\":\"{\\\"buna\\\":\\\"1\\\"}\"", log);
+        }
+
+        [Fact]
+        public void WeeklyEventBattleEndsOnTheTimerAndKeepsItsRecording()
+        {
+            EventBattle("WeeklyEventBattle", "Weekly", "weekly1");
+            var recording = PlayerPrefs.GetString("battleInstance");
+            Assert.Contains("\"troopType\":\"buna\"", recording);
+            Assert.Contains("\"complete\":true,", recording);
+        }
+
         [Fact]
         public void TroopWithNoneLeftIsNotPlaced()
         {
