@@ -73,8 +73,9 @@ namespace GamePlayer
             ["AttackGui"] = new[]
             {
                 O(typeof(OBREZA.UI.Attack.AttackUI)).With(O(typeof(OBREZA.UI.Attack.Header)).Then(go => Put(go, typeof(OBREZA.UI.Attack.Header), "commonGameObjects", Children(go, "resourcePlace", "progressPlace"))))
-                    .With(Each(typeof(OBREZA.UI.Attack.Footer), typeof(OBREZA.UI.Attack.Progress),
-                    typeof(OBREZA.UI.Attack.ProgressView), typeof(Result), typeof(OBREZA.UI.Attack.Timer))).With(O(typeof(OBREZA.UI.Attack.Troops), typeof(UIGrid))
+                    .With(Each(typeof(OBREZA.UI.Attack.Footer), typeof(OBREZA.UI.Attack.Progress), typeof(Result), typeof(OBREZA.UI.Attack.Timer)))
+                    .With(O(typeof(OBREZA.UI.Attack.ProgressView)).Then(go => Put(go, typeof(OBREZA.UI.Attack.ProgressView), "ratingSprites",
+                        Array.ConvertAll(Children(go, "star1", "star2", "star3"), star => star.AddComponent<UISprite>())))).With(O(typeof(OBREZA.UI.Attack.Troops), typeof(UIGrid))
                     .Then(go => Put(go, typeof(OBREZA.UI.Attack.Troops), "unitCategories", new[] { UnitCategory.TroopTier1, UnitCategory.TroopTier2, UnitCategory.TroopTier3 }))
                     .With(O(typeof(TrayHeroButton), typeof(UIToggle)).Then(Grouped), N("firstItem", typeof(OBREZA.UnitDisplay), typeof(OBREZA.TroopDisplay), typeof(UIToggle)).Then(Grouped))),
             },

@@ -41,20 +41,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OnlineBattleAgainstTheServersVillageSendsTheResult()
+        public void OnlineBattleAgainstAnEmptyVillageIsWonAtOnceAndSentToTheServer()
         {
-            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"PVP_MATCH\":{\"scriptData\":{\"enemy\":{\"map\":" +
-                File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Maps/scenario_001.json")) + ",\"opponentId\":\"e1\",\"opponentHeroes\":[]}," +
-                "\"isNPC\":false,\"anOpponentName\":\"Rival\",\"enemySecretary\":\"shiitake\",\"enemySecretaryLevel\":3,\"enemyLeagueName\":\"Bronze\"," +
-                "\"changeInTrophiesWin\":12,\"changeInTrophiesLose\":-8,\"enemyGold\":800,\"enemyElixir\":600,\"enemyDarkElixir\":0}}}");
+            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"PVP_MATCH\":{\"scriptData\":{\"enemy\":{\"map\":{\"width\":40,\"height\":40,\"mapObjects\":[],\"metadata\":{},\"heroes\":[]},\"opponentId\":\"e1\"," +
+                "\"opponentHeroes\":[]},\"isNPC\":false,\"anOpponentName\":\"Rival\",\"enemySecretary\":\"shiitake\",\"enemySecretaryLevel\":3,\"enemyLeagueName\":\"Bronze\"," +
+                "\"changeInTrophiesWin\":12,\"changeInTrophiesLose\":-8,\"enemyGold\":0,\"enemyElixir\":0,\"enemyDarkElixir\":0}}}");
             Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
             Boot("\"buna\":\"5\"");
-            Run("scene OnlinePlayerAttack", "frames 5", "set OnlineBattleController maxBattleDuration 3", "click Troops/T000", "touch 370 90", "wait 4", "screen");
-            Assert.Contains("AttackUI/Result/acquiredTrophiesLabel  [UILabel text=-8]", Output.ToString());
+            Run("scene OnlinePlayerAttack", "frames 5", "click Troops/T000", "touch 370 90", "wait 3", "screen");
+            var shown = Output.ToString();
+            Assert.Contains("AttackUI/ProgressView/percentLabel  [UILabel text=100%]\nAttackUI/ProgressView/star1\nAttackUI/ProgressView/star2\n", shown.Replace("\r", ""));
+            Assert.Contains("AttackUI/Result/acquiredTrophiesLabel  [UILabel text=+12]", shown);
             var log = File.ReadAllText(Log);
             Assert.Contains("\"eventKey\":\"PVP_START\",\"startData\":{", log);
-            Assert.Contains("\"eventKey\":\"PVP_END\",\"endData\":{", log);
-            Assert.Contains("\"duration\":3,\"stars\":0,\"gold\":0,\"elixir\":0,\"darkElixir\":0,\"damagePercent\":0,\"spawnedTroops\":\"{\\\"buna\\\":\\\"1\\\"}\"", log);
+            Assert.Contains("\"stars\":2,\"gold\":0,\"elixir\":0,\"darkElixir\":0,\"damagePercent\":1,\"spawnedTroops\":\"{\\\"buna\\\":\\\"1\\\"}\"", log);
         }
 
         [Fact]
