@@ -24,8 +24,10 @@ namespace Game.Tests
         void IDisposable.Dispose() { Environment.SetEnvironmentVariable("GS_LOG", null); Environment.SetEnvironmentVariable("GS_ANSWERS", null); base.Dispose(); }
 
         [Fact]
-        public void SingleplayerBattlePlacesTroopsAndHeroEndsOnTheTimerAndSendsTheResult()
+        public void SingleplayerBattlePlacesTroopsAndHeroEndsOnTheTimerAndTheServersLootReachesTheVillage()
         {
+            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"PVE_MATCH_END\":{\"scriptData\":{},\"messages\":[{\"data\":{\"type\":\"gold\",\"value\":600}}]}}");
+            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
             Boot("\"buna\":\"5\",\"eno\":\"3\"");
             Run("set GameConfig singleplayerMap 1", "scene SingleplayerAttack", "frames 5", "set SingleplayerController maxBattleDuration 3",
                 "click Troops/H01_01_001", "touch 370 90", "click Troops/T000", "touch 380 90", "click Troops/T001", "touch 400 90", "wait 4", "screen");
@@ -38,6 +40,8 @@ namespace Game.Tests
             Assert.Contains("\"scenarioId\":\"1\",\"scenarioLevel\":1,\"stars\":0,\"gold\":0", end);
             Assert.Contains("{\\\"buna\\\":\\\"1\\\",\\\"eno\\\":\\\"1\\\"}", end);
             Assert.Contains("spawnedHeroes\":\"{\\\"1\\\":", end);
+            Run("wait 1");
+            Assert.Equal(600f, PlayerPrefs.GetFloat("gold"));
         }
 
         [Fact]
