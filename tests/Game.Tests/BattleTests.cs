@@ -21,7 +21,7 @@ namespace Game.Tests
             Run("frames 60");
         }
 
-        void IDisposable.Dispose() { Environment.SetEnvironmentVariable("GS_LOG", null); Environment.SetEnvironmentVariable("GS_ANSWERS", null); base.Dispose(); }
+        void IDisposable.Dispose() { GameConfig.eventName = GameConfig.eventMap = string.Empty; Environment.SetEnvironmentVariable("GS_LOG", null); Environment.SetEnvironmentVariable("GS_ANSWERS", null); base.Dispose(); }
 
         [Fact]
         public void SingleplayerBattlePlacesTroopsAndHeroEndsOnTheTimerAndTheServersLootReachesTheVillage()
