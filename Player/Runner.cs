@@ -256,6 +256,9 @@ namespace GamePlayer
                     var p = t.GetProperty(field, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
                     if (p != null && p.CanWrite) { p.SetValue(c, Convert(value, p.PropertyType, go)); return; }
                 }
+            var sm = go == null ? Host.FindType(path)?.GetMember(field, BindingFlags.Public | BindingFlags.Static).FirstOrDefault() : null;
+            if (sm is PropertyInfo sp) { sp.SetValue(null, Convert(value, sp.PropertyType, null)); return; }
+            if (sm is FieldInfo sf) { sf.SetValue(null, Convert(value, sf.FieldType, null)); return; }
             output.WriteLine("nothing to set: " + path + " " + field);
         }
         /// <summary>A component value is the one on the object at that path, else on a new child of that name (a widget the inspector points at).</summary>

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 namespace GamePlayer
@@ -34,9 +35,21 @@ namespace GamePlayer
         static SceneObject Troop(string id) => new SceneObject(new[] { typeof(OBREZA.UI.Main.Training.TroopButton), typeof(Animation), typeof(BoxCollider) })
             { Name = id, Init = go => go.GetComponent<OBREZA.UI.Main.Training.TroopButton>().troopId = id };
         static SceneObject T(string name, params Type[] components) => new SceneObject(components) { Name = name, Template = true };
+        static void Grouped(GameObject go) => go.GetComponent<UIToggle>().group = 1;
         static SceneObject[] Each(params Type[] components) => Array.ConvertAll(components, c => O(c));
         static SceneObject[] Named(Type component, Type other, params string[] names) =>
             Array.ConvertAll(names, n => (other == null ? O(component) : O(component, other)).Named(n));
+
+        // A battle scene: the camera looking down on the enemy village, the controller, the grid, the tray's placement with its hero prefab.
+        static SceneObject[] Battle(Type controller) => new[]
+        {
+            O(typeof(Camera)).Then(go => { go.GetComponent<Camera>().orthographicSize = 20; go.transform.position = new Vector3(20, 30, 20); go.transform.rotation = Quaternion.Euler(90, 0, 0); }),
+            O(controller), O(typeof(Grid)), O(typeof(AttackUnitPlacement)).With(N("heroPrefab", typeof(Hero), typeof(Character), typeof(Health), typeof(BoxCollider), typeof(Apex.Units.UnitComponent),
+                typeof(Apex.Steering.Components.SteerForPathComponent), typeof(Apex.Steering.Components.HumanoidSpeedComponent), typeof(PathologicalGames.TargetTracker)).Then(go => go.SetActive(false))),
+            O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
+        };
+        static void Put(GameObject go, Type type, string field, object value) => type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(go.GetComponent(type), value);
+        static GameObject[] Children(GameObject go, params string[] names) => Array.ConvertAll(names, n => { var c = new GameObject(n); c.transform.SetParent(go.transform, false); return c; });
 
         public static readonly Dictionary<string, SceneObject[]> Table = new Dictionary<string, SceneObject[]>
         {
@@ -112,6 +125,21 @@ namespace GamePlayer
                     .With(TroopCounter("armyTroops", false), TroopCounter("armyHouseTroops", true)),
                 O(typeof(FramesPerSecondLabel), typeof(UILabel)), O(typeof(HPSliderWidget), typeof(TweenAlpha)),
             },
+            ["SingleplayerAttack"] = Battle(typeof(SingleplayerController)),
+            ["OnlinePlayerAttack"] = Battle(typeof(OnlineBattleController)),
+            ["BattleReplay"] = Battle(typeof(BattleReplayController)),
+            ["RankingEventBattle"] = Battle(typeof(RankingEventBattleController)),
+            ["RescueEventBattle"] = Battle(typeof(RescueEventBattleController)),
+            ["WeeklyEventBattle"] = Battle(typeof(WeeklyEventBattleController)),
+            ["AttackGui"] = new[]
+            {
+                O(typeof(OBREZA.UI.Attack.AttackUI)).With(O(typeof(OBREZA.UI.Attack.Header)).Then(go => Put(go, typeof(OBREZA.UI.Attack.Header), "commonGameObjects", Children(go, "resourcePlace", "progressPlace"))))
+                    .With(Each(typeof(OBREZA.UI.Attack.Footer), typeof(OBREZA.UI.Attack.Progress), typeof(Result), typeof(OBREZA.UI.Attack.Timer)))
+                    .With(O(typeof(OBREZA.UI.Attack.ProgressView)).Then(go => Put(go, typeof(OBREZA.UI.Attack.ProgressView), "ratingSprites",
+                        Array.ConvertAll(Children(go, "star1", "star2", "star3"), star => star.AddComponent<UISprite>())))).With(O(typeof(OBREZA.UI.Attack.Troops), typeof(UIGrid))
+                    .Then(go => Put(go, typeof(OBREZA.UI.Attack.Troops), "unitCategories", new[] { UnitCategory.TroopTier1, UnitCategory.TroopTier2, UnitCategory.TroopTier3 }))
+                    .With(O(typeof(TrayHeroButton), typeof(UIToggle)).Then(Grouped), N("firstItem", typeof(OBREZA.UnitDisplay), typeof(OBREZA.TroopDisplay), typeof(UIToggle)).Then(Grouped))),
+            },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },
             ["CampaignMap"] = new[]
             {
@@ -123,8 +151,6 @@ namespace GamePlayer
                 O(typeof(OBREZA.UI.Quest.QuestUI)).Then(AttackButton), O(typeof(OBREZA.UI.Quest.Overlay)),
                 O(typeof(OBREZA.UI.Quest.Map)).With(O(typeof(LoadEventMap), typeof(EventMap)).With(O(typeof(EventMapNode), typeof(UIToggle)).With(O(typeof(BreadcrumbTrail))).Then(Node))),
             },
-            ["SingleplayerAttack"] = new[] { O(typeof(SingleplayerController)) },
-            ["BattleReplay"] = new[] { O(typeof(BattleReplayController)) },
         };
 
         // The quest map's attack button runs the overlay's OnAttack.

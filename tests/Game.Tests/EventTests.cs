@@ -104,7 +104,7 @@ namespace GameTests
         public void RescueEventMapShowsTheEventsMapsAndSelectsOne()
         {
             Boot();
-            Run("click AdventEventPanel/Show", "frames 10", "click AdventEventPanel/grid/eventButton(Clone)", "frames 5", "scene RescueEventMap", "frames 10");
+            Run("click AdventEventPanel/Show", "frames 10", "click AdventEventPanel/grid/eventButton(Clone)", "frames 40", "scene RescueEventMap", "frames 10");
             Assert.Equal(("Forest gate", "rescue_1"), (Text("Overlay/titleLabel"), GameConfig.eventMap));
             Assert.NotNull(Runner.Find("EventMapNode/unlockedSprite"));
             Assert.NotNull(Runner.Find("EventMapNode(Clone)/lockedSprite"));

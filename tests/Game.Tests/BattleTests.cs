@@ -1,0 +1,127 @@
+// Issue 15: battle controllers, the attack screen (tray, timer, result) and the battle scenes.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests
+{
+    public class BattleTests : PlayerTest, IDisposable
+    {
+        string Log => Path.Combine(DataFolder, "gs.log");
+
+        void Boot(string troops)
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"), "{\"displayName\":\"Tester\",\"scriptData\":{\"flags\":{\"tutorialIntro\":\"true\"," +
+                "\"questBattleTutorial\":\"true\",\"questResultTutorial\":\"true\"},\"troops\":{" + troops + "},\"heroes\":[{\"uniqueId\":1,\"altarId\":1," +
+                "\"experience\":0,\"level\":1,\"synthCount\":0,\"characterId\":\"shiitake\",\"health\":400,\"leaderType\":\"None\"}]}}");
+            Environment.SetEnvironmentVariable("GS_LOG", Log);
+            Player.Boot();
+            Run("frames 60");
+        }
+
+        void IDisposable.Dispose() { GameConfig.eventName = GameConfig.eventMap = string.Empty; Environment.SetEnvironmentVariable("GS_LOG", null); Environment.SetEnvironmentVariable("GS_ANSWERS", null); base.Dispose(); }
+
+        [Fact]
+        public void SingleplayerBattlePlacesTroopsAndHeroEndsOnTheTimerAndTheServersLootReachesTheVillage()
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"PVE_MATCH_END\":{\"scriptData\":{},\"messages\":[{\"data\":{\"type\":\"gold\",\"value\":600}}]}}");
+            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
+            Boot("\"buna\":\"5\",\"eno\":\"3\"");
+            Run("set GameConfig singleplayerMap 1", "scene SingleplayerAttack", "frames 5", "set SingleplayerController maxBattleDuration 3",
+                "click Troops/H01_01_001", "touch 370 90", "click Troops/T000", "touch 380 90", "click Troops/T001", "touch 400 90", "wait 4", "screen");
+            var shown = Output.ToString();
+            Assert.Contains("AttackUI/Timer/timeLabel  [UILabel text=0分0秒]", shown);
+            Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=0]", shown);
+            Assert.Contains("AttackUI/ProgressView/percentLabel  [UILabel text=0%]", shown);
+            Assert.Contains("AttackUI/Troops/T000/resourceLabel  [UILabel text=x4]", shown);
+            var end = File.ReadAllLines(Log).Single(l => l.Contains("PVE_MATCH_END"));
+            Assert.Contains("\"scenarioId\":\"1\",\"scenarioLevel\":1,\"stars\":0,\"gold\":0", end);
+            Assert.Contains("{\\\"buna\\\":\\\"1\\\",\\\"eno\\\":\\\"1\\\"}", end);
+            Assert.Contains("spawnedHeroes\":\"{\\\"1\\\":", end);
+            Run("wait 1");
+            Assert.Equal(600f, PlayerPrefs.GetFloat("gold"));
+        }
+
+        [Fact]
+        public void OnlineBattleAgainstAnEmptyVillageIsWonAtOnceAndSentToTheServer()
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"PVP_MATCH\":{\"scriptData\":{\"enemy\":{\"map\":{\"width\":40,\"height\":40,\"mapObjects\":[],\"metadata\":{},\"heroes\":[]},\"opponentId\":\"e1\"," +
+                "\"opponentHeroes\":[]},\"isNPC\":false,\"anOpponentName\":\"Rival\",\"enemySecretary\":\"shiitake\",\"enemySecretaryLevel\":3,\"enemyLeagueName\":\"Bronze\"," +
+                "\"changeInTrophiesWin\":12,\"changeInTrophiesLose\":-8,\"enemyGold\":0,\"enemyElixir\":0,\"enemyDarkElixir\":0}}}");
+            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
+            Boot("\"buna\":\"5\"");
+            Run("scene OnlinePlayerAttack", "frames 5", "click Troops/T000", "touch 370 90", "wait 3", "screen");
+            var shown = Output.ToString();
+            Assert.Contains("AttackUI/ProgressView/percentLabel  [UILabel text=100%]\nAttackUI/ProgressView/star1\nAttackUI/ProgressView/star2\n", shown.Replace("\r", ""));
+            Assert.Contains("AttackUI/Result/acquiredTrophiesLabel  [UILabel text=+12]", shown);
+            var log = File.ReadAllText(Log);
+            Assert.Contains("\"eventKey\":\"PVP_START\",\"startData\":{", log);
+            Assert.Contains("\"stars\":2,\"gold\":0,\"elixir\":0,\"darkElixir\":0,\"damagePercent\":1,\"spawnedTroops\":\"{\\\"buna\\\":\\\"1\\\"}\"", log);
+        }
+
+        [Fact]
+        public void ReplayPlacesTheRecordedTroopsAndShowsTheRecordedLoot()
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"BATTLE_REPLAY\":{\"messages\":[{\"data\":{\"type\":\"BATTLE_REPLAY\",\"battleInstance\":{\"map\":" +
+                File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Maps/scenario_001.json")) + ",\"events\":[{\"type\":\"spawnedTroop\",\"troop\":\"buna\"," +
+                "\"time\":0.5,\"x\":5,\"y\":5}],\"duration\":1,\"gold\":120,\"elixir\":80},\"attackerHeroes\":[],\"defenderHeroes\":[]}}]}}");
+            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
+            Boot("");
+            Run("scene BattleReplay", "wait 2", "screen");
+            var shown = Output.ToString();
+            Assert.Contains("\nbuna(Clone)", shown);
+            Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=120]", shown);
+            Assert.Contains("AttackUI/Result/acquiredElixirLabel  [UILabel text=80]", shown);
+        }
+
+        string EventBattle(string scene, string type, string name)
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"GET_ACTIVE_EVENTS\":{\"scriptData\":{\"type\":\"GET_ACTIVE_EVENTS\",\"events\":[{\"type\":\"" +
+                type + "\",\"name\":\"" + name + "\",\"mapIDs\":[\"ev1\"],\"mapRewards\":[{\"gold\":10}]}]}}}");
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources/Maps/scenario_001.json"), Path.Combine(DataFolder, "ev1.json"));
+            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
+            Boot("\"buna\":\"5\"");
+            Run("set GameConfig eventMap ev1", "set GameConfig eventName " + name, "scene " + scene, "frames 5", "set " + scene + "Controller maxBattleDuration 3",
+                "click Troops/T000", "touch 370 90", "wait 4", "screen");
+            Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=0]", Output.ToString());
+            return File.ReadAllText(Log);
+        }
+
+        [Fact]
+        public void RankingEventBattleSendsItsPointsAndResult()
+        {
+            var log = EventBattle("RankingEventBattle", "Ranking", "ranking1");
+            Assert.Contains("AttackUI/Result/thisBattlePoints  [UILabel text=+0]", Output.ToString());
+            Assert.Contains("\"eventKey\":\"RANKING_BATTLE_END\",\"EVENT_DATA\":{\"eventMapCode\":\"ev1\",\"eventName\":\"ranking1\",\"startRankingPoint\":0", log);
+            Assert.Contains("\"eventKey\":\"RANK_EVENT_UPDATE\"", log);
+        }
+
+        [Fact]
+        public void RescueEventBattleSendsItsPointsAndResult()
+        {
+            var log = EventBattle("RescueEventBattle", "Rescue", "rescue1");
+            Assert.Contains("\"eventKey\":\"RESCUE_BATTLE_END\",\"EVENT_DATA\":{\"eventMapCode\":\"ev1\",\"eventName\":\"rescue1\"", log);
+            Assert.Contains("\"spawnedTroops\":\"{\\\"buna\\\":\\\"1\\\"}\"", log);
+        }
+
+        [Fact]
+        public void WeeklyEventBattleEndsOnTheTimerAndKeepsItsRecording()
+        {
+            EventBattle("WeeklyEventBattle", "Weekly", "weekly1");
+            var recording = PlayerPrefs.GetString("battleInstance");
+            Assert.Contains("\"troopType\":\"buna\"", recording);
+            Assert.Contains("\"complete\":true,", recording);
+        }
+
+        [Fact]
+        public void TroopWithNoneLeftIsNotPlaced()
+        {
+            Boot("\"buna\":\"1\"");
+            Run("set GameConfig singleplayerMap 1", "scene SingleplayerAttack", "frames 5", "click Troops/T000", "touch 370 90", "touch 380 90", "screen");
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<OBREZA.Troop>());
+            Assert.Contains("AttackUI/Troops/T000/resourceLabel  [UILabel text=x0]", Output.ToString());
+        }
+    }
+}
