@@ -46,6 +46,7 @@ namespace GamePlayer
             if (first == typeof(Camera)) go.tag = "MainCamera";
             if (parent != null) go.transform.SetParent(parent, false);
             foreach (var t in spec.Components) go.AddComponent(t);
+            foreach (var f in spec.Fields) { var c = go.GetComponents<Component>().First(x => x.GetType().GetField(f.Key) != null); c.GetType().GetField(f.Key).SetValue(c, f.Value); }
             made.Add(go);
             foreach (var child in spec.Children) Make(child, go.transform, made);
         }
@@ -173,6 +174,7 @@ namespace GamePlayer
         static object Convert(string value, System.Type t)
         {
             if (t == typeof(string)) return value;
+            if (t == typeof(TextAsset)) return new TextAsset(File.ReadAllText(value)) { name = Path.GetFileNameWithoutExtension(value) };
             if (t.IsEnum) return Enum.Parse(t, value, true);
             if (t.IsArray) return value.Split(',').Select(v => Convert(v.Trim(), t.GetElementType())).ToArray() is var items
                 ? ToArray(items, t.GetElementType()) : null;

@@ -14,6 +14,8 @@ namespace GamePlayer
         public SceneObject[] Children = new SceneObject[0];
         public SceneObject(Type[] components) { Components = components; }
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
+        public readonly Dictionary<string, object> Fields = new Dictionary<string, object>();
+        public SceneObject Set(string field, object value) { Fields[field] = value; return this; }
     }
 
     public static class Scenes
@@ -45,6 +47,10 @@ namespace GamePlayer
                     typeof(RankingPanel), typeof(RankingPointEventPanel), typeof(MissionPanel), typeof(MailPanel), typeof(EventPanel),
                     typeof(VillageAttackedMessagesPanel), typeof(ClanPanel), typeof(BattlePanel))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)),
+            },
+            ["SingleplayerAttack"] = new[]
+            {
+                O(typeof(Camera)), O(typeof(SingleplayerController)), O(typeof(Grid), typeof(Apex.WorldGeometry.GridComponent)).Set("gridSize", new Vector2(40, 40)), O(typeof(AttackUnitPlacement)), O(typeof(BuildingPool)), O(typeof(PopupHudRoot)),
             },
             ["EeafTest"] = new[] { O(typeof(mainTestPlugin)) },
         };

@@ -40,9 +40,11 @@ namespace UnityEngine
         public int nameHash, fullPathHash;
     }
 
-    // No state machine: parameters are kept; the current state is the one last given to Play.
+    // No state machine: parameters are kept; the current state is the one last given to Play. The clips' animation events are
+    // listed as "trigger=Function": the state a trigger starts raises Function on this object, as its clip's event does.
     public class Animator : Behaviour
     {
+        public string[] events = new string[0];
         readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
         int state;
         public float speed = 1f;
@@ -59,7 +61,11 @@ namespace UnityEngine
         }
 
         T Get<T>(int id) => parameters.TryGetValue(id, out var v) && v is T t ? t : default;
-        public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
+        public void SetTrigger(string name)
+        {
+            parameters[StringToHash(name)] = true;
+            foreach (var e in events) if (isActiveAndEnabled && e.StartsWith(name + "=")) SendMessage(e.Substring(name.Length + 1), SendMessageOptions.DontRequireReceiver);
+        }
         public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;
         public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
         public bool GetBool(string name) => Get<bool>(StringToHash(name));

@@ -16,8 +16,12 @@ public class Targeter : SteerForPathResultProcessorComponent
 	TargetTracker _targetTracker;
 	readonly List<Transform> ignoredTargets = new List<Transform>();
 
+	// A target that died (a destroyed building, a dead unit) is dropped.
 	public virtual Transform target {
-		get { return _target; }
+		get {
+			if (_target != null && _target.GetComponent<Health>() != null && _target.GetComponent<Health>().dead) _target = null;
+			return _target;
+		}
 		set { _target = value; }
 	}
 

@@ -1,0 +1,59 @@
+// Issue 14: combat in the battle scene (SingleplayerAttack on a test map): troops, defenses, traps, hero skills, boss tower.
+using System.IO;
+using System.Linq;
+using OBREZA;
+using PathologicalGames;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class CombatTests : PlayerTest
+    {
+        static string At(string id, int x, int y) => "{\"idString\":\"" + id + "\",\"level\":1,\"x\":" + x + ",\"y\":" + y + ",\"metadata\":{},\"properties\":[]}";
+
+        void Battle(params string[] mapObjects)
+        {
+            var map = Path.Combine(DataFolder, "map.json");
+            File.WriteAllText(map, "{\"width\":40,\"height\":40,\"mapObjects\":[" + string.Join(",", mapObjects) + "],\"metadata\":{},\"heroes\":[]}");
+            Run("scene SingleplayerAttack", "set SingleplayerController testMap " + map, "frames 5");
+        }
+
+        // As AttackUnitPlacement drops a troop: the unit's prefab from the UnitDatabase, on the player's layer.
+        static Character Place(string unitId, float x, float z)
+        {
+            var go = (GameObject)Object.Instantiate(UnitDatabase.instance.GetUnitById(unitId).prefab, new Vector3(x, 0, z), Quaternion.identity);
+            NGUITools.SetLayer(go, GameConfig.PlayerUnitLayer);
+            return go.GetComponent<Character>();
+        }
+
+        static Health Building(string id) => Object.FindObjectsOfType<GridObject>().First(g => g.unitDefinition.idString == id).GetComponent<Health>();
+
+        [Fact]
+        public void TroopWalksToTheNearestTargetAndDestroysIt()
+        {
+            Battle(At("gold_mine", 18, 18), At("builders_hut", 34, 34));
+            var troop = Place("matutake", 10, 10);
+            Run("wait 8");
+            Health mine = Building("gold_mine"), hut = Building("builders_hut");
+            Assert.True(mine.dead);
+            Assert.Equal(hut.maxHitpoints, hut.hitpoints);
+            Assert.False(mine.GetComponent<Targetable>().isTargetable);
+            Assert.Null(Grid.instance.objectAtPosition(new Vector2(19, 19)));
+            Assert.InRange(Vector3.Distance(troop.transform.position, mine.transform.position), 0f, 3f);
+        }
+
+        [Fact]
+        public void CannonShootsTroopsInRangeUntilTheyDie()
+        {
+            Battle(At("turret", 14, 18));
+            Character near = Place("buna", 18, 23), far = Place("buna", 38, 38);
+            Run("wait 2");
+            Assert.InRange(near.health.hitpoints, 1f, near.health.maxHitpoints - 1f);
+            Assert.Equal(far.health.maxHitpoints, far.health.hitpoints);
+            Run("wait 4");
+            Assert.True(near == null);
+            Assert.DoesNotContain(near, Character.AllInstances);
+        }
+    }
+}
