@@ -10,7 +10,7 @@ namespace Game.Tests
 {
     public class CombatTests : PlayerTest
     {
-        static string At(string id, int x, int y) => "{\"idString\":\"" + id + "\",\"level\":1,\"x\":" + x + ",\"y\":" + y + ",\"metadata\":{},\"properties\":[]}";
+        static string At(string id, int x, int y) => "{\"idString\":\"" + id + "\",\"level\":1,\"x\":" + x + ",\"y\":" + y + ",\"state\":\"armed\",\"metadata\":{},\"properties\":[]}";
 
         void Battle(params string[] mapObjects)
         {
@@ -54,6 +54,19 @@ namespace Game.Tests
             Run("wait 4");
             Assert.True(near == null);
             Assert.DoesNotContain(near, Character.AllInstances);
+        }
+
+        [Fact]
+        public void TrapGoesOffWhenATroopStepsIn()
+        {
+            Battle(At("gold_mine", 18, 18), At("bomb_trap", 14, 14));
+            var troop = Place("buna", 10, 10);
+            var trap = Object.FindObjectOfType<Trap>();
+            Run("wait 1");
+            Assert.False(trap.isTriggered);
+            Run("wait 2");
+            Assert.True(trap.isTriggered);
+            Assert.Equal(troop.health.maxHitpoints - 20, troop.health.hitpoints);
         }
     }
 }
