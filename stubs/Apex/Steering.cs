@@ -149,7 +149,7 @@ namespace Apex.Steering.Components
                 GameServices.messageBus.Post(new UnitNavigationEventMessage { entity = gameObject, eventCode = UnitNavigationEventMessage.Event.DestinationReached });
         }
 
-        // Answers the request for the first destination: the cells on the straight line there, or no route when it lies off every grid.
+        // Answers the request for the first destination: the cells on the straight line there (from the next one), or no route when it lies off every grid.
         void Resolve()
         {
             requested = false;
@@ -165,7 +165,7 @@ namespace Apex.Steering.Components
                     for (float s = 0.5f; s < length; s += 0.5f)
                     {
                         var cell = grid.GetCell(Vector3.Lerp(from, to, s / length));
-                        if (points.Count == 0 || points[points.Count - 1] != cell) points.Add(cell);
+                        if (cell != grid.GetCell(from) && (points.Count == 0 || points[points.Count - 1] != cell)) points.Add(cell);
                     }
                     if (points.Count > 0 && points[points.Count - 1] == grid.GetCell(to)) points.RemoveAt(points.Count - 1);
                 }

@@ -68,5 +68,40 @@ namespace Game.Tests
             Assert.True(trap.isTriggered);
             Assert.Equal(troop.health.maxHitpoints - 20, troop.health.hitpoints);
         }
+
+        // As AttackUnitPlacement drops a hero: its hero prefab, given the hero it stands for.
+        static Hero PlaceHero(string characterId, float x, float z)
+        {
+            var hero = (Hero)Object.Instantiate(Resources.Load<Hero>("Hero"), new Vector3(x, 0, z), Quaternion.identity);
+            NGUITools.SetLayer(hero.gameObject, GameConfig.PlayerUnitLayer);
+            hero.hero = new HeroInstance { characterId = characterId, level = 1, uniqueId = 1 };
+            return hero;
+        }
+
+        [Fact]
+        public void HeroActiveAndPassiveSkillsTakeEffect()
+        {
+            Battle(At("town_hall", 18, 18));
+            var hero = PlaceHero("shiitake", 16, 16);
+            var hits = new System.Collections.Generic.List<float>();
+            Building("town_hall").OnDamaged += (h, d) => hits.Add(d);
+            Run("frames 1", "click Hero(Clone)/ActivateSkill", "wait 6");
+            Assert.Equal(18f, hits[0], 3);
+            Assert.Equal(12f, hits[1], 3);
+            Run("wait 30");
+            Assert.Equal(12.36f, hits.Last(), 3);
+        }
+
+        [Fact]
+        public void HealerHeroHealsAWoundedTroop()
+        {
+            Battle();
+            var troop = Place("maitake", 16, 16);
+            var hero = PlaceHero("kinugasa", 10, 10);
+            Run("frames 1");
+            troop.health.Damage(50);
+            Run("wait 3.5");
+            Assert.Equal(troop.health.maxHitpoints - 50 + hero.character.attackPower, troop.health.hitpoints, 3);
+        }
     }
 }
