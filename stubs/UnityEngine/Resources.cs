@@ -116,7 +116,7 @@ namespace UnityEngine
             }
             if (typeof(GameObject) == u || typeof(Component).IsAssignableFrom(u))
             {
-                var go = e.ValueKind == JsonValueKind.Object ? Prefab(e) : Placeholder(e.GetString(), typeof(GameObject)) as GameObject;
+                var go = e.ValueKind == JsonValueKind.Object ? Prefab(e) : Resources.Load<GameObject>(e.GetString());
                 return u == typeof(GameObject) ? go : go.GetComponent(u) ?? go.AddComponent(u);
             }
             if ((typeof(ScriptableObject).IsAssignableFrom(u) || u == typeof(TextAsset)) && e.ValueKind == JsonValueKind.String) return Resources.Load(e.GetString(), u);

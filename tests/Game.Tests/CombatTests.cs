@@ -103,5 +103,18 @@ namespace Game.Tests
             Run("wait 3.5");
             Assert.Equal(troop.health.maxHitpoints - 50 + hero.character.attackPower, troop.health.hitpoints, 3);
         }
+
+        [Fact]
+        public void BossTowerUsesItsSkills()
+        {
+            Battle(At("boss_tower", 18, 18).Replace("\"metadata\":{},\"properties\":[]",
+                "\"metadata\":{\"heroId\":\"shiitake\",\"skillName\":\"boss_zenmetsu\"},\"properties\":[{\"key\":\"skillRequirementMultiplier\",\"value\":1}]"));
+            var troop = Place("eri", 12, 12);
+            var hits = new System.Collections.Generic.List<float>();
+            troop.health.OnDamaged += (h, d) => hits.Add(d);
+            Run("wait 5");
+            Assert.Contains(troop.health.maxHitpoints * 0.5f, hits);
+            Assert.Contains(40f, hits);
+        }
     }
 }
