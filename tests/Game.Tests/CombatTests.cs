@@ -44,16 +44,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CannonShootsTroopsInRangeUntilTheyDie()
+        public void CannonShootsGroundTroopsInRangeUntilTheyDie()
         {
             Battle(At("turret", 14, 18));
-            Character near = Place("buna", 18, 23), far = Place("buna", 38, 38);
+            Character near = Place("buna", 18, 23), far = Place("buna", 38, 38), air = Place("eri", 12, 22);
+            air.flying = true;
             Run("wait 2");
             Assert.InRange(near.health.hitpoints, 1f, near.health.maxHitpoints - 1f);
             Assert.Equal(far.health.maxHitpoints, far.health.hitpoints);
+            Assert.Equal(air.health.maxHitpoints, air.health.hitpoints);
             Run("wait 4");
             Assert.True(near == null);
             Assert.DoesNotContain(near, Character.AllInstances);
+            Assert.Equal(air.health.maxHitpoints, air.health.hitpoints);
         }
 
         [Fact]
