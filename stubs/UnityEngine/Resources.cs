@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources, ScriptableObject and TextAsset. Resources.Load reads the game's shipped data under
 // Resources/ (copied next to the program): `<path>.json` fills a ScriptableObject's serialized fields (or describes a prefab:
-// {"name": "...", "components": ["GameComponent", …], "fields": {"GameComponent": {field values}}}); `<path>.txt`/`.bytes`/`.json`
+// {"name": "...", "components": ["GameComponent", …], "fields": {"GameComponent": {field values}}}; a prefab field
+// may name another shipped prefab); `<path>.txt`/`.bytes`/`.json`
 // is a TextAsset (a TextAsset field in such data names one). Art and anything else
 // it cannot have comes back as a blank placeholder of the asked type.
 using System;
