@@ -265,6 +265,7 @@ namespace GamePlayer
         static object Convert(string value, System.Type t, GameObject owner)
         {
             if (t == typeof(string)) return value;
+            if (t == typeof(TextAsset)) return new TextAsset(File.ReadAllText(value)) { name = Path.GetFileNameWithoutExtension(value) };
             if (typeof(Component).IsAssignableFrom(t))
             {
                 var at = Find(value, true);

@@ -44,7 +44,7 @@ namespace GamePlayer
         static SceneObject[] Battle(Type controller) => new[]
         {
             O(typeof(Camera)).Then(go => { go.GetComponent<Camera>().orthographicSize = 20; go.transform.position = new Vector3(20, 30, 20); go.transform.rotation = Quaternion.Euler(90, 0, 0); }),
-            O(controller), O(typeof(Grid)), O(typeof(AttackUnitPlacement)).With(N("heroPrefab", typeof(Hero), typeof(Character), typeof(Health), typeof(BoxCollider), typeof(Apex.Units.UnitComponent),
+            O(controller), O(typeof(Grid), typeof(Apex.WorldGeometry.GridComponent)).Set(go => go.GetComponent<Grid>().gridSize = new Vector2(40, 40)), O(typeof(AttackUnitPlacement)).With(N("heroPrefab", typeof(Hero), typeof(Character), typeof(Health), typeof(BoxCollider), typeof(Apex.Units.UnitComponent),
                 typeof(Apex.Steering.Components.SteerForPathComponent), typeof(Apex.Steering.Components.HumanoidSpeedComponent), typeof(PathologicalGames.TargetTracker)).Then(go => go.SetActive(false))),
             O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
         };
