@@ -61,6 +61,12 @@ namespace GamePlayer
         /// <summary>Runs one command line; false on quit.</summary>
         public bool Run(string line)
         {
+            try { return Command(line); }
+            catch (Exception e) { Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e); return true; }
+        }
+
+        bool Command(string line)
+        {
             var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#")) return true;
             string rest = line.Trim().Substring(words[0].Length).Trim();
