@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.WWW: really fetches a file:// or http(s):// address (synchronously, so it is done when yielded).
+// Stand-in for UnityEngine.WWW: really fetches a file:// address or an http(s):// one on this machine (synchronously, so it is
+// done when yielded); any other host is not reached (this machine's network is closed): the request ends with an error.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -21,6 +22,7 @@ namespace UnityEngine
             try
             {
                 var uri = new Uri(url);
+                if (!uri.IsFile && !uri.IsLoopback) throw new HttpRequestException("Cannot resolve destination host " + uri.Host);
                 bytes = uri.IsFile ? File.ReadAllBytes(uri.LocalPath) : client.GetByteArrayAsync(uri).GetAwaiter().GetResult();
             }
             catch (Exception e) { error = e.Message; }
