@@ -82,7 +82,8 @@ namespace GamePlayer
                 O(typeof(GuiController)).With(O(typeof(TrainingPanel)).With(N("troopButtons").With(Troop("buna"), Troop("eno"))))
                     .With(O(typeof(OBREZA.ResearchPanel)).With(new SceneObject(new[] { typeof(OBREZA.ResearchButton) })
                         { Name = "buna", Init = go => go.GetComponent<OBREZA.ResearchButton>().troopId = "buna" })).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation)))
-                    .With(Each(typeof(HeaderPanel), typeof(VillagePanel), typeof(GachaResultPanel),
+                    .With(O(typeof(GachaResultPanel)).With(N("gachaAnimator", typeof(Animator)).Set(GachaFlow)))
+                    .With(Each(typeof(HeaderPanel), typeof(VillagePanel),
                         typeof(InfoPanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
                         typeof(VillageAttackedMessagesPanel), typeof(BattlePanel), typeof(OptionsPanel), typeof(WeeklyEventPanel), typeof(AdventEventPanel)))
                     .With(O(typeof(ClanPanel)).With(O(typeof(ChatPanel))))
@@ -152,6 +153,10 @@ namespace GamePlayer
                 O(typeof(OBREZA.UI.Quest.Map)).With(O(typeof(LoadEventMap), typeof(EventMap)).With(O(typeof(EventMapNode), typeof(UIToggle)).With(O(typeof(BreadcrumbTrail))).Then(Node))),
             },
         };
+
+        // The result screen's controller: the draw starts its show, a touch on it reveals the hero, the next one dismisses it.
+        static void GachaFlow(GameObject go) => go.GetComponent<Animator>().transitions = new[] { ">start>Base Layer.WaitTouchOne",
+            "Base Layer.WaitTouchOne>touchDown>Base Layer.TouchDown", "Base Layer.TouchDown>touchUp>Base Layer.WaitTouchTwo", "Base Layer.WaitTouchTwo>touchUp>Base Layer.Dismiss" };
 
         // The quest map's attack button runs the overlay's OnAttack.
         static void AttackButton(GameObject go) =>

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -40,11 +41,12 @@ namespace UnityEngine
         public int nameHash, fullPathHash;
     }
 
-    // No state machine: parameters are kept; the current state is the one last given to Play. The clips' animation events are
-    // listed as "trigger=Function": the state a trigger starts raises Function on this object, as its clip's event does.
+    // Parameters are kept; the current state is the one last given to Play or reached by a transition. The clips' animation events
+    // are listed as "trigger=Function": the state a trigger starts raises Function on this object, as its clip's event does. The
+    // controller's transitions are listed as "From>trigger>To" (full state paths; no From: from any state), taken at once.
     public class Animator : Behaviour
     {
-        public string[] events = new string[0];
+        public string[] events = new string[0], transitions = new string[0];
         readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
         int state;
         public float speed = 1f;
@@ -64,6 +66,8 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             parameters[StringToHash(name)] = true;
+            foreach (var t in transitions.Select(t => t.Split('>')))
+                if (t[1] == name && (t[0] == "" || StringToHash(t[0]) == state)) { state = StringToHash(t[2]); parameters[StringToHash(name)] = false; break; }
             foreach (var e in events) if (isActiveAndEnabled && e.StartsWith(name + "=")) SendMessage(e.Substring(name.Length + 1), SendMessageOptions.DontRequireReceiver);
         }
         public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;

@@ -39,13 +39,15 @@ namespace GameTests
         static string Drawn(string key, string hero) => "{\"" + key + "\":{\"scriptData\":{\"heroInstance\":" + hero + "}}}";
 
         [Fact]
-        public void DailyGachaShowsTheNewHeroOnTheResultScreen()
+        public void DailyGachaShowsTheNewHeroOnTheResultScreenUntilTwoTaps()
         {
             Village(H(1, "shiitake"), Drawn("GACHA_DAILY", H(3, "hiratake")));
             Run("click GuiController/PushPanel GachaPanel", "frames 10", "click GachaPanel/DailyGacharu", "frames 5", "screen");
             Assert.Contains("GachaResultPanel/serifuLabel  [UILabel text=hiratake]", Output.ToString());
             Assert.Contains("GachaPanel/heroLabel  [UILabel text=2/100]", Output.ToString());
             Assert.Equal(GuiController.instance.gachaResultPanel, GuiController.instance.currentPanel);
+            Run("touch 100 100", "touch 100 100", "wait 1.2");
+            Assert.IsType<GachaPanel>(GuiController.instance.currentPanel);
         }
 
         [Fact]
