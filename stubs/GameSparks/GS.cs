@@ -1,5 +1,5 @@
 // Stand-in for the GameSparks SDK's client core (GS, GSTypedRequest, GSTypedResponse, GSMessage): requests go to the
-// in-process game-server stand-in (GameSparks.Platform.GSServerStandIn); callbacks run inside Send.
+// in-process game-server stand-in (GameSparks.Platform.GSServerStandIn); callbacks and pushed messages come in the next frame.
 using System;
 using System.Collections.Generic;
 using GameSparks.Platform;
@@ -52,8 +52,7 @@ namespace GameSparks.Core
         {
             var response = (TResponse)BuildResponse(GS.Send(request));
             var callback = response.HasErrors ? errorCallback : successCallback;
-            if (callback != null) callback(response);
-            GS.DeliverMessages();
+            Host.NextFrame(() => { if (callback != null) callback(response); GS.DeliverMessages(); });
         }
     }
 

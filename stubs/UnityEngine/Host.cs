@@ -28,6 +28,9 @@ namespace UnityEngine
         public static bool IsEditor;
         /// <summary>Called before each OnGUI pass.</summary>
         public static Action BeforeGUI;
+        static readonly List<Action> nextFrame = new List<Action>();
+        /// <summary>Runs the action in the next frame, before the scripts' LateUpdate (as a network library delivers its answers).</summary>
+        public static void NextFrame(Action action) => nextFrame.Add(action);
         /// <summary>Errors and exceptions logged since the start.</summary>
         public static readonly List<string> Errors = new List<string>();
         public const float FixedStep = 1f / 30f;
@@ -175,6 +178,7 @@ namespace UnityEngine
                 }
                 foreach (var co in mb.routines.ToList()) if (co.Ready(false)) co.Step();
             }
+            foreach (var a in nextFrame.ToList()) { nextFrame.Remove(a); try { a(); } catch (Exception e) { Debug.LogException(e); } }
             Run(scripts, "LateUpdate");
             BeforeGUI?.Invoke();
             Run(scripts, "OnGUI");
@@ -197,7 +201,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var r in roots.ToList()) DestroyNow(r);
-            roots.Clear(); destroyQueue.Clear(); loadQueue.Clear(); Errors.Clear();
+            roots.Clear(); destroyQueue.Clear(); loadQueue.Clear(); Errors.Clear(); nextFrame.Clear();
             Time.Reset(); PlayerPrefs.Reload();
             Application.loadedLevelName = "";
         }

@@ -62,8 +62,8 @@ namespace GameTests
         public void AttacksWhileAwayAreShownAndLeadToTheDefenseLog()
         {
             Start("{'MAIL_GET':{'scriptData':{'type':'MAIL_GET','playerMails':[{'category':'CombatMessage','information':{'combatType':'defense','enemyDisplayName':'Raider'," +
-                "'enemySecretary':'shiitake','trophies':-12,'gold':300,'victory':false,'stars':2,'damagePercent':0.6,'heroes':[{'characterId':'shiitake','level':4}],'troops':{'buna':5}}}]}," +
-                "'messages':[{'data':{'type':'Mail','mailType':'CombatMessage','message':{'combatType':'defense','enemyDisplayName':'Raider','enemyLeagueName':'Silver','trophies':-12}}}," +
+                "'enemySecretary':'shiitake','trophies':-12,'gold':300,'victory':false,'stars':2,'damagePercent':0.6,'heroes':[{'characterId':'shiitake','level':4}],'troops':{'buna':5}}}]}}," +
+                "'DeviceAuthenticationRequest':{'messages':[{'data':{'type':'Mail','mailType':'CombatMessage','message':{'combatType':'defense','enemyDisplayName':'Raider','enemyLeagueName':'Silver','trophies':-12}}}," +
                 "{'data':{'type':'Mail','mailType':'CombatMessage','message':{'combatType':'defense','enemyDisplayName':'Looter','trophies':-8}}}]}}",
                 ",'heroes':[{'uniqueId':7,'altarId':0,'experience':0,'level':3,'synthCount':0,'characterId':'shiitake','health':400,'leaderType':'Secretary'}]");
             Run("click EventPanel/HidePanel");
@@ -82,7 +82,7 @@ namespace GameTests
                 "{'display':true,'current':2,'requirement':10,'level':2,'shortCode':'WIN_BATTLES','earned':false,'exp':20,'gems':10}," +
                 "{'display':false,'shortCode':'HIDDEN'}]}}}");
             Run("set MissionPanel/widget_MissionEntry activeLevel MissionPanel/widget_MissionEntry/level1,MissionPanel/widget_MissionEntry/level2,MissionPanel/widget_MissionEntry/level3",
-                "click GuiController/MissionPanel/Show", "frames 10", "click GuiController/MissionPanel/UpdateDisplay");
+                "click GuiController/MissionPanel/Show");
             var shown = Shown;
             Assert.Contains("widget_MissionEntry(Clone)/progressLabel  [UILabel text=5/5]", shown);
             Assert.Contains("widget_MissionEntry(Clone)/progressLabel  [UILabel text=2/10]", shown);
