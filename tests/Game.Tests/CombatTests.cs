@@ -119,5 +119,39 @@ namespace GameTests
             Assert.Contains(troop.health.maxHitpoints * 0.5f, hits);
             Assert.Contains(40f, hits);
         }
+
+        [Fact]
+        public void DefendingHeroesMagicBallKnocksATroopBack()
+        {
+            Battle();
+            var troop = Place("buna", 16, 10);
+            var hero = PlaceHero("benitengu", 10, 10);
+            NGUITools.SetLayer(hero.gameObject, GameConfig.EnemyUnitLayer); // defending, as HeroAltar.ShowHero sets it
+            Vector3? hit = null;
+            troop.health.OnDamaged += (h, d) => hit ??= troop.transform.position;
+            for (int i = 0; i < 100 && hit == null; i++) Run("frames 1");
+            Run("wait 0.3");
+            Assert.InRange(Vector3.Distance(troop.transform.position, hero.transform.position) - Vector3.Distance(hit.Value, hero.transform.position), 0.5f, 1f);
+        }
+
+        [Fact]
+        public void AirDefenseShootsTheFlyingTroopNotTheGroundOne()
+        {
+            Battle(At("air_defense", 14, 18));
+            Character owl = Place("hukuro", 18, 24), ground = Place("buna", 12, 23);
+            Run("wait 1");
+            Assert.True(owl == null);
+            Assert.Equal(ground.health.maxHitpoints, ground.health.hitpoints);
+        }
+
+        [Fact]
+        public void MortarShellsTroopsInRangeButNotTooClose()
+        {
+            Battle(At("mortar", 14, 18));
+            Character near = Place("eri", 16.5f, 19.5f), far = Place("eri", 22, 26);
+            Run("wait 2");
+            Assert.Equal(far.health.maxHitpoints - 40, far.health.hitpoints);
+            Assert.Equal(near.health.maxHitpoints, near.health.hitpoints);
+        }
     }
 }
