@@ -40,12 +40,11 @@ namespace GamePlayer
         static SceneObject[] Named(Type component, Type other, params string[] names) =>
             Array.ConvertAll(names, n => (other == null ? O(component) : O(component, other)).Named(n));
 
-        // A battle scene: the camera looking down on the enemy village, the controller, the grid, the tray's placement with its hero prefab.
+        // A battle scene: the camera looking down on the enemy village, the controller, the grid, the tray's placement with its hero prefab (the shipped one).
         static SceneObject[] Battle(Type controller) => new[]
         {
             O(typeof(Camera)).Then(go => { go.GetComponent<Camera>().orthographicSize = 20; go.transform.position = new Vector3(20, 30, 20); go.transform.rotation = Quaternion.Euler(90, 0, 0); }),
-            O(controller), O(typeof(Grid), typeof(Apex.WorldGeometry.GridComponent)).Set(go => go.GetComponent<Grid>().gridSize = new Vector2(40, 40)), O(typeof(AttackUnitPlacement)).With(N("heroPrefab", typeof(Hero), typeof(Character), typeof(Health), typeof(BoxCollider), typeof(Apex.Units.UnitComponent),
-                typeof(Apex.Steering.Components.SteerForPathComponent), typeof(Apex.Steering.Components.HumanoidSpeedComponent), typeof(PathologicalGames.TargetTracker)).Then(go => go.SetActive(false))),
+            O(controller), O(typeof(Grid), typeof(Apex.WorldGeometry.GridComponent)).Set(go => go.GetComponent<Grid>().gridSize = new Vector2(40, 40)), O(typeof(AttackUnitPlacement)).Set(go => Put(go, typeof(AttackUnitPlacement), "heroPrefab", Resources.Load<Hero>("Hero"))),
             O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
         };
         static void Put(GameObject go, Type type, string field, object value) => type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(go.GetComponent(type), value);

@@ -24,24 +24,22 @@ namespace GameTests
         void IDisposable.Dispose() { GameConfig.eventName = GameConfig.eventMap = string.Empty; Environment.SetEnvironmentVariable("GS_LOG", null); Environment.SetEnvironmentVariable("GS_ANSWERS", null); base.Dispose(); }
 
         [Fact]
-        public void SingleplayerBattlePlacesTroopsAndHeroEndsOnTheTimerAndTheServersLootReachesTheVillage()
+        public void SingleplayerBattleTroopsAndHeroFromTheTrayDestroyTheScenarioVillageAndTheLootReachesTheVillage()
         {
-            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"PVE_MATCH_END\":{\"scriptData\":{},\"messages\":[{\"data\":{\"type\":\"gold\",\"value\":600}}]}}");
-            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
-            Boot("\"buna\":\"5\",\"eno\":\"3\"");
-            Run("set GameConfig singleplayerMap 1", "scene SingleplayerAttack", "frames 5", "set SingleplayerController maxBattleDuration 3",
-                "click Troops/H01_01_001", "touch 370 90", "click Troops/T000", "touch 380 90", "click Troops/T001", "touch 400 90", "wait 4", "screen");
-            var shown = Output.ToString();
-            Assert.Contains("AttackUI/Timer/timeLabel  [UILabel text=0分0秒]", shown);
-            Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=0]", shown);
-            Assert.Contains("AttackUI/ProgressView/percentLabel  [UILabel text=0%]", shown);
-            Assert.Contains("AttackUI/Troops/T000/resourceLabel  [UILabel text=x4]", shown);
+            Boot("\"buna\":\"5\",\"matutake\":\"2\"");
+            Run("set GameConfig singleplayerMap 1", "scene SingleplayerAttack", "frames 5", "click Troops/H01_01_001", "touch 820 351",
+                "click Troops/T000", "touch 820 340", "click Troops/T009", "touch 820 360", "touch 820 330", "wait 14", "screen");
+            var shown = Output.ToString().Replace("\r", "");
+            Assert.Contains("AttackUI/ProgressView/percentLabel  [UILabel text=100%]\nAttackUI/ProgressView/star1\nAttackUI/ProgressView/star2\nAttackUI/ProgressView/star3\n", shown);
+            Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=500]", shown);
+            Assert.Contains("AttackUI/Result/acquiredElixirLabel  [UILabel text=500]", shown);
             var end = File.ReadAllLines(Log).Single(l => l.Contains("PVE_MATCH_END"));
-            Assert.Contains("\"scenarioId\":\"1\",\"scenarioLevel\":1,\"stars\":0,\"gold\":0", end);
-            Assert.Contains("{\\\"buna\\\":\\\"1\\\",\\\"eno\\\":\\\"1\\\"}", end);
+            Assert.Contains("\"scenarioId\":\"1\",\"scenarioLevel\":1,\"stars\":3,\"gold\":500,\"elixir\":500", end);
+            Assert.Contains("{\\\"buna\\\":\\\"1\\\",\\\"matutake\\\":\\\"2\\\"}", end);
             Assert.Contains("spawnedHeroes\":\"{\\\"1\\\":", end);
-            Run("wait 1");
-            Assert.Equal(600f, PlayerPrefs.GetFloat("gold"));
+            Assert.Equal(500f, PlayerPrefs.GetFloat("gold"));
+            Assert.Equal(500f, PlayerPrefs.GetFloat("elixir"));
+            Assert.Equal(3, Game.instance.GetCampaignStars(SingleplayerController.instance.scenarioKey));
         }
 
         [Fact]

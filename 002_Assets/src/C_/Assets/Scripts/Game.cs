@@ -1373,7 +1373,7 @@ public partial class Game : IVillageInfoSource, ITroopSource, IAltarHeroSource, 
             data = new JSONClass();
         }
 
-        if (data["stars"] != null && data["stars"].AsInt < stars)
+        if (data["stars"] != null && data["stars"].AsInt > stars)
             stars = data["stars"].AsInt;
 
         data["stars"] = new JSONData(stars);
