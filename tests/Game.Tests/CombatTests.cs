@@ -15,7 +15,7 @@ namespace GameTests
         void Battle(params string[] mapObjects)
         {
             var map = Path.Combine(DataFolder, "map.json");
-            File.WriteAllText(map, "{\"width\":40,\"height\":40,\"mapObjects\":[" + string.Join(",", mapObjects) + "],\"metadata\":{},\"heroes\":[]}");
+            File.WriteAllText(map, "{\"width\":40,\"height\":40,\"mapObjects\":[" + string.Join(",", mapObjects) + "],\"metadata\":{\"troopOverride\":\"true\",\"buna\":\"2\"},\"heroes\":[]}");
             Run("scene SingleplayerAttack", "set SingleplayerController testMap " + map, "frames 5");
         }
 
@@ -25,6 +25,13 @@ namespace GameTests
             var go = (GameObject)Object.Instantiate(UnitDatabase.instance.GetUnitById(unitId).prefab, new Vector3(x, 0, z), Quaternion.identity);
             NGUITools.SetLayer(go, GameConfig.PlayerUnitLayer);
             return go.GetComponent<Character>();
+        }
+
+        // Drops the map's buna from the tray at world (x, z): the camera looks down on the grid's centre, 18 pixels a tile.
+        Character Tray(float x, float z)
+        {
+            Run("click Troops/T000", System.FormattableString.Invariant($"touch {640 + (x - 20) * 18} {360 + (z - 20) * 18}"));
+            return Character.AllInstances.Last();
         }
 
         static Health Building(string id) => Object.FindObjectsOfType<GridObject>().First(g => g.unitDefinition.idString == id).GetComponent<Health>();
@@ -47,7 +54,7 @@ namespace GameTests
         public void CannonShootsGroundTroopsInRangeUntilTheyDie()
         {
             Battle(At("turret", 14, 18));
-            Character near = Place("buna", 18, 23), far = Place("buna", 38, 38), air = Place("eri", 12, 22);
+            Character near = Tray(18, 23), far = Tray(38, 38), air = Place("eri", 12, 22);
             air.flying = true;
             Run("wait 2");
             Assert.InRange(near.health.hitpoints, 1f, near.health.maxHitpoints - 1f);
@@ -63,7 +70,7 @@ namespace GameTests
         public void TrapGoesOffWhenATroopStepsIn()
         {
             Battle(At("gold_mine", 18, 18), At("bomb_trap", 14, 14));
-            var troop = Place("buna", 10, 10);
+            var troop = Tray(10, 10);
             var trap = Object.FindObjectOfType<Trap>();
             Run("wait 1");
             Assert.False(trap.isTriggered);
