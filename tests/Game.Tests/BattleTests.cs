@@ -43,20 +43,22 @@ namespace GameTests
         }
 
         [Fact]
-        public void OnlineBattleAgainstAnEmptyVillageIsWonAtOnceAndSentToTheServer()
+        public void OnlineBattleTroopsDestroyTheServersVillageAndTheResultGoesToTheServer()
         {
-            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"PVP_MATCH\":{\"scriptData\":{\"enemy\":{\"map\":{\"width\":40,\"height\":40,\"mapObjects\":[],\"metadata\":{},\"heroes\":[]},\"opponentId\":\"e1\"," +
+            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"PVP_MATCH\":{\"scriptData\":{\"enemy\":{\"map\":{\"width\":40,\"height\":40,\"mapObjects\":[{\"idString\":\"gold_storage\",\"level\":1,\"x\":18,\"y\":18," +
+                "\"properties\":[],\"metadata\":{}}],\"metadata\":{},\"heroes\":[]},\"opponentId\":\"e1\"," +
                 "\"opponentHeroes\":[]},\"isNPC\":false,\"anOpponentName\":\"Rival\",\"enemySecretary\":\"shiitake\",\"enemySecretaryLevel\":3,\"enemyLeagueName\":\"Bronze\"," +
-                "\"changeInTrophiesWin\":12,\"changeInTrophiesLose\":-8,\"enemyGold\":0,\"enemyElixir\":0,\"enemyDarkElixir\":0}}}");
+                "\"changeInTrophiesWin\":12,\"changeInTrophiesLose\":-8,\"enemyGold\":300,\"enemyElixir\":0,\"enemyDarkElixir\":0}}}");
             Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
-            Boot("\"buna\":\"5\"");
-            Run("scene OnlinePlayerAttack", "frames 5", "click Troops/T000", "touch 370 90", "wait 3", "screen");
+            Boot("\"buna\":\"5\",\"matutake\":\"1\"");
+            Run("scene OnlinePlayerAttack", "frames 5", "click Troops/T000", "touch 730 351", "click Troops/T009", "touch 730 360", "wait 4", "screen");
             var shown = Output.ToString();
             Assert.Contains("AttackUI/ProgressView/percentLabel  [UILabel text=100%]\nAttackUI/ProgressView/star1\nAttackUI/ProgressView/star2\n", shown.Replace("\r", ""));
             Assert.Contains("AttackUI/Result/acquiredTrophiesLabel  [UILabel text=+12]", shown);
             var log = File.ReadAllText(Log);
             Assert.Contains("\"eventKey\":\"PVP_START\",\"startData\":{", log);
-            Assert.Contains("\"stars\":2,\"gold\":0,\"elixir\":0,\"darkElixir\":0,\"damagePercent\":1,\"spawnedTroops\":\"{\\\"buna\\\":\\\"1\\\"}\"", log);
+            Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=300]", shown);
+            Assert.Contains("\"stars\":2,\"gold\":300,\"elixir\":0,\"darkElixir\":0,\"damagePercent\":1,\"spawnedTroops\":\"{\\\"buna\\\":\\\"1\\\",\\\"matutake\\\":\\\"1\\\"}\"", log);
         }
 
         [Fact]
