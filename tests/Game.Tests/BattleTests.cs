@@ -17,6 +17,7 @@ namespace GameTests
                 "\"questBattleTutorial\":\"true\",\"questResultTutorial\":\"true\"},\"troops\":{" + troops + "},\"heroes\":[{\"uniqueId\":1,\"altarId\":1," +
                 "\"experience\":0,\"level\":1,\"synthCount\":0,\"characterId\":\"shiitake\",\"health\":400,\"leaderType\":\"None\"}]}}");
             Environment.SetEnvironmentVariable("GS_LOG", Log);
+            GameConfig.eventName = GameConfig.eventMap = string.Empty;
             Player.Boot();
             Run("frames 60");
         }

@@ -16,7 +16,7 @@ namespace GameTests
         {
             var map = Path.Combine(DataFolder, "map.json");
             File.WriteAllText(map, "{\"width\":40,\"height\":40,\"mapObjects\":[" + string.Join(",", mapObjects) + "],\"metadata\":{\"troopOverride\":\"true\",\"buna\":\"2\"},\"heroes\":[]}");
-            Run("scene SingleplayerAttack", "set SingleplayerController testMap " + map, "frames 5");
+            Run("set GameConfig singleplayerMap 0", "scene SingleplayerAttack", "set SingleplayerController testMap " + map, "frames 5");
         }
 
         // As AttackUnitPlacement drops a troop: the unit's prefab from the UnitDatabase, on the player's layer.
