@@ -17,6 +17,7 @@ namespace GameTests
                 "\"questBattleTutorial\":\"true\",\"questResultTutorial\":\"true\"},\"troops\":{" + troops + "},\"heroes\":[{\"uniqueId\":1,\"altarId\":1," +
                 "\"experience\":0,\"level\":1,\"synthCount\":0,\"characterId\":\"shiitake\",\"health\":400,\"leaderType\":\"None\"}]}}");
             Environment.SetEnvironmentVariable("GS_LOG", Log);
+            GameConfig.eventName = GameConfig.eventMap = string.Empty;
             Player.Boot();
             Run("frames 60");
         }
@@ -24,41 +25,41 @@ namespace GameTests
         void IDisposable.Dispose() { GameConfig.eventName = GameConfig.eventMap = string.Empty; Environment.SetEnvironmentVariable("GS_LOG", null); Environment.SetEnvironmentVariable("GS_ANSWERS", null); base.Dispose(); }
 
         [Fact]
-        public void SingleplayerBattlePlacesTroopsAndHeroEndsOnTheTimerAndTheServersLootReachesTheVillage()
+        public void SingleplayerBattleTroopsAndHeroFromTheTrayDestroyTheScenarioVillageAndTheLootReachesTheVillage()
         {
-            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"PVE_MATCH_END\":{\"scriptData\":{},\"messages\":[{\"data\":{\"type\":\"gold\",\"value\":600}}]}}");
-            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
-            Boot("\"buna\":\"5\",\"eno\":\"3\"");
-            Run("set GameConfig singleplayerMap 1", "scene SingleplayerAttack", "frames 5", "set SingleplayerController maxBattleDuration 3",
-                "click Troops/H01_01_001", "touch 370 90", "click Troops/T000", "touch 380 90", "click Troops/T001", "touch 400 90", "wait 4", "screen");
-            var shown = Output.ToString();
-            Assert.Contains("AttackUI/Timer/timeLabel  [UILabel text=0分0秒]", shown);
-            Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=0]", shown);
-            Assert.Contains("AttackUI/ProgressView/percentLabel  [UILabel text=0%]", shown);
-            Assert.Contains("AttackUI/Troops/T000/resourceLabel  [UILabel text=x4]", shown);
+            Boot("\"buna\":\"5\",\"matutake\":\"2\"");
+            Run("set GameConfig singleplayerMap 1", "scene SingleplayerAttack", "frames 5", "click Troops/H01_01_001", "touch 820 351",
+                "click Troops/T000", "touch 820 340", "click Troops/T009", "touch 820 360", "touch 820 330", "wait 14", "screen");
+            var shown = Output.ToString().Replace("\r", "");
+            Assert.Contains("AttackUI/ProgressView/percentLabel  [UILabel text=100%]\nAttackUI/ProgressView/star1\nAttackUI/ProgressView/star2\nAttackUI/ProgressView/star3\n", shown);
+            Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=500]", shown);
+            Assert.Contains("AttackUI/Result/acquiredElixirLabel  [UILabel text=500]", shown);
             var end = File.ReadAllLines(Log).Single(l => l.Contains("PVE_MATCH_END"));
-            Assert.Contains("\"scenarioId\":\"1\",\"scenarioLevel\":1,\"stars\":0,\"gold\":0", end);
-            Assert.Contains("{\\\"buna\\\":\\\"1\\\",\\\"eno\\\":\\\"1\\\"}", end);
+            Assert.Contains("\"scenarioId\":\"1\",\"scenarioLevel\":1,\"stars\":3,\"gold\":500,\"elixir\":500", end);
+            Assert.Contains("{\\\"buna\\\":\\\"1\\\",\\\"matutake\\\":\\\"2\\\"}", end);
             Assert.Contains("spawnedHeroes\":\"{\\\"1\\\":", end);
-            Run("wait 1");
-            Assert.Equal(600f, PlayerPrefs.GetFloat("gold"));
+            Assert.Equal(500f, PlayerPrefs.GetFloat("gold"));
+            Assert.Equal(500f, PlayerPrefs.GetFloat("elixir"));
+            Assert.Equal(3, Game.instance.GetCampaignStars(SingleplayerController.instance.scenarioKey));
         }
 
         [Fact]
-        public void OnlineBattleAgainstAnEmptyVillageIsWonAtOnceAndSentToTheServer()
+        public void OnlineBattleTroopsDestroyTheServersVillageAndTheResultGoesToTheServer()
         {
-            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"PVP_MATCH\":{\"scriptData\":{\"enemy\":{\"map\":{\"width\":40,\"height\":40,\"mapObjects\":[],\"metadata\":{},\"heroes\":[]},\"opponentId\":\"e1\"," +
+            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"PVP_MATCH\":{\"scriptData\":{\"enemy\":{\"map\":{\"width\":40,\"height\":40,\"mapObjects\":[{\"idString\":\"gold_storage\",\"level\":1,\"x\":18,\"y\":18," +
+                "\"properties\":[],\"metadata\":{}}],\"metadata\":{},\"heroes\":[]},\"opponentId\":\"e1\"," +
                 "\"opponentHeroes\":[]},\"isNPC\":false,\"anOpponentName\":\"Rival\",\"enemySecretary\":\"shiitake\",\"enemySecretaryLevel\":3,\"enemyLeagueName\":\"Bronze\"," +
-                "\"changeInTrophiesWin\":12,\"changeInTrophiesLose\":-8,\"enemyGold\":0,\"enemyElixir\":0,\"enemyDarkElixir\":0}}}");
+                "\"changeInTrophiesWin\":12,\"changeInTrophiesLose\":-8,\"enemyGold\":300,\"enemyElixir\":0,\"enemyDarkElixir\":0}}}");
             Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
-            Boot("\"buna\":\"5\"");
-            Run("scene OnlinePlayerAttack", "frames 5", "click Troops/T000", "touch 370 90", "wait 3", "screen");
+            Boot("\"buna\":\"5\",\"matutake\":\"1\"");
+            Run("scene OnlinePlayerAttack", "frames 5", "click Troops/T000", "touch 730 351", "click Troops/T009", "touch 730 360", "wait 4", "screen");
             var shown = Output.ToString();
             Assert.Contains("AttackUI/ProgressView/percentLabel  [UILabel text=100%]\nAttackUI/ProgressView/star1\nAttackUI/ProgressView/star2\n", shown.Replace("\r", ""));
             Assert.Contains("AttackUI/Result/acquiredTrophiesLabel  [UILabel text=+12]", shown);
             var log = File.ReadAllText(Log);
             Assert.Contains("\"eventKey\":\"PVP_START\",\"startData\":{", log);
-            Assert.Contains("\"stars\":2,\"gold\":0,\"elixir\":0,\"darkElixir\":0,\"damagePercent\":1,\"spawnedTroops\":\"{\\\"buna\\\":\\\"1\\\"}\"", log);
+            Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=300]", shown);
+            Assert.Contains("\"stars\":2,\"gold\":300,\"elixir\":0,\"darkElixir\":0,\"damagePercent\":1,\"spawnedTroops\":\"{\\\"buna\\\":\\\"1\\\",\\\"matutake\\\":\\\"1\\\"}\"", log);
         }
 
         [Fact]
