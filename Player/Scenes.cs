@@ -133,7 +133,8 @@ namespace GamePlayer
             ["WeeklyEventBattle"] = Battle(typeof(WeeklyEventBattleController)),
             ["AttackGui"] = new[]
             {
-                O(typeof(OBREZA.UI.Attack.AttackUI)).With(O(typeof(OBREZA.UI.Attack.Header)).Then(go => Put(go, typeof(OBREZA.UI.Attack.Header), "commonGameObjects", Children(go, "resourcePlace", "progressPlace"))))
+                O(typeof(OBREZA.UI.Attack.AttackUI)).With(O(typeof(OBREZA.UI.Attack.Header)).Then(go => Put(go, typeof(OBREZA.UI.Attack.Header), "commonGameObjects", Children(go, "resourcePlace", "progressPlace")))
+                    .Then(go => go.transform.Find("enemyTrophies").GetComponent<UILabel>().text = "0")) // the label's text in the prefab, a number
                     .With(Each(typeof(OBREZA.UI.Attack.Footer), typeof(OBREZA.UI.Attack.Progress), typeof(Result), typeof(OBREZA.UI.Attack.Timer)))
                     .With(O(typeof(OBREZA.UI.Attack.ProgressView)).Then(go => Put(go, typeof(OBREZA.UI.Attack.ProgressView), "ratingSprites",
                         Array.ConvertAll(Children(go, "star1", "star2", "star3"), star => star.AddComponent<UISprite>())))).With(O(typeof(OBREZA.UI.Attack.Troops), typeof(UIGrid))
