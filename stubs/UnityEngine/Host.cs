@@ -118,23 +118,26 @@ namespace UnityEngine
             if (obj.destroyed) return;
             if (obj is GameObject go)
             {
-                foreach (var t in go.transform.SelfAndDescendants().Reverse().ToList())
-                    foreach (var c in t.gameObject.components.ToList()) Dispose(c);
+                // As Unity: every script of the tree is disabled, then destroyed, while its parts can still be found.
+                var parts = go.transform.SelfAndDescendants().Reverse().SelectMany(t => t.gameObject.components).ToList();
+                foreach (var c in parts) Dispose(c, "OnDisable");
+                foreach (var c in parts) Dispose(c, "OnDestroy");
+                foreach (var c in parts) c.destroyed = true;
                 foreach (var t in go.transform.SelfAndDescendants().ToList()) t.gameObject.destroyed = true;
                 if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform); else roots.Remove(go);
             }
-            else if (obj is Component c && !(c is Transform)) { Dispose(c); c.gameObject.components.Remove(c); }
+            else if (obj is Component c && !(c is Transform)) { Dispose(c, "OnDisable"); Dispose(c, "OnDestroy"); c.destroyed = true; c.gameObject.components.Remove(c); }
             else obj.destroyed = true;
         }
-        static void Dispose(Component c)
+        static void Dispose(Component c, string message)
         {
-            if (c is MonoBehaviour mb)
+            if (!(c is MonoBehaviour mb)) return;
+            if (message == "OnDisable")
             {
                 mb.StopAllCoroutines(); mb.invokes.Clear();
                 if (mb.enableSent) { mb.enableSent = false; Send(mb, "OnDisable"); }
-                if (mb.awoken) Send(mb, "OnDestroy");
             }
-            c.destroyed = true;
+            else if (mb.awoken) Send(mb, "OnDestroy");
         }
 
         internal static void QueueLoad(string name, bool additive) => loadQueue.Add((name, additive));
