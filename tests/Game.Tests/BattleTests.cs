@@ -9,20 +9,17 @@ namespace GameTests
 {
     public class BattleTests : PlayerTest, IDisposable
     {
-        string Log => Path.Combine(DataFolder, "gs.log");
-
         void Boot(string troops)
         {
             File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"), "{\"displayName\":\"Tester\",\"scriptData\":{\"flags\":{\"tutorialIntro\":\"true\"," +
                 "\"questBattleTutorial\":\"true\",\"questResultTutorial\":\"true\"},\"troops\":{" + troops + "},\"heroes\":[{\"uniqueId\":1,\"altarId\":1," +
                 "\"experience\":0,\"level\":1,\"synthCount\":0,\"characterId\":\"shiitake\",\"health\":400,\"leaderType\":\"None\"}]}}");
-            Environment.SetEnvironmentVariable("GS_LOG", Log);
             GameConfig.eventName = GameConfig.eventMap = string.Empty;
             Player.Boot();
             Run("frames 60");
         }
 
-        void IDisposable.Dispose() { GameConfig.eventName = GameConfig.eventMap = string.Empty; Environment.SetEnvironmentVariable("GS_LOG", null); Environment.SetEnvironmentVariable("GS_ANSWERS", null); base.Dispose(); }
+        void IDisposable.Dispose() { GameConfig.eventName = GameConfig.eventMap = string.Empty; base.Dispose(); }
 
         [Fact]
         public void SingleplayerBattleTroopsAndHeroFromTheTrayDestroyTheScenarioVillageAndTheLootReachesTheVillage()
@@ -34,7 +31,7 @@ namespace GameTests
             Assert.Contains("AttackUI/ProgressView/percentLabel  [UILabel text=100%]\nAttackUI/ProgressView/star1\nAttackUI/ProgressView/star2\nAttackUI/ProgressView/star3\n", shown);
             Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=500]", shown);
             Assert.Contains("AttackUI/Result/acquiredElixirLabel  [UILabel text=500]", shown);
-            var end = File.ReadAllLines(Log).Single(l => l.Contains("PVE_MATCH_END"));
+            var end = Log.Split('\n').Single(l => l.Contains("PVE_MATCH_END"));
             Assert.Contains("\"scenarioId\":\"1\",\"scenarioLevel\":1,\"stars\":3,\"gold\":500,\"elixir\":500", end);
             Assert.Contains("{\\\"buna\\\":\\\"1\\\",\\\"matutake\\\":\\\"2\\\"}", end);
             Assert.Contains("spawnedHeroes\":\"{\\\"1\\\":", end);
@@ -46,17 +43,16 @@ namespace GameTests
         [Fact]
         public void OnlineBattleTroopsDestroyTheServersVillageAndTheResultGoesToTheServer()
         {
-            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"PVP_MATCH\":{\"scriptData\":{\"enemy\":{\"map\":{\"width\":40,\"height\":40,\"mapObjects\":[{\"idString\":\"gold_storage\",\"level\":1,\"x\":18,\"y\":18," +
+            Answers("{\"PVP_MATCH\":{\"scriptData\":{\"enemy\":{\"map\":{\"width\":40,\"height\":40,\"mapObjects\":[{\"idString\":\"gold_storage\",\"level\":1,\"x\":18,\"y\":18," +
                 "\"properties\":[],\"metadata\":{}}],\"metadata\":{},\"heroes\":[]},\"opponentId\":\"e1\"," +
                 "\"opponentHeroes\":[]},\"isNPC\":false,\"anOpponentName\":\"Rival\",\"enemySecretary\":\"shiitake\",\"enemySecretaryLevel\":3,\"enemyLeagueName\":\"Bronze\"," +
                 "\"changeInTrophiesWin\":12,\"changeInTrophiesLose\":-8,\"enemyGold\":300,\"enemyElixir\":0,\"enemyDarkElixir\":0}}}");
-            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
             Boot("\"buna\":\"5\",\"matutake\":\"1\"");
             Run("scene OnlinePlayerAttack", "frames 5", "click Troops/T000", "touch 730 351", "click Troops/T009", "touch 730 360", "wait 4", "screen");
             var shown = Output.ToString();
             Assert.Contains("AttackUI/ProgressView/percentLabel  [UILabel text=100%]\nAttackUI/ProgressView/star1\nAttackUI/ProgressView/star2\n", shown.Replace("\r", ""));
             Assert.Contains("AttackUI/Result/acquiredTrophiesLabel  [UILabel text=+12]", shown);
-            var log = File.ReadAllText(Log);
+            var log = Log;
             Assert.Contains("\"eventKey\":\"PVP_START\",\"startData\":{", log);
             Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=300]", shown);
             Assert.Contains("\"stars\":2,\"gold\":300,\"elixir\":0,\"darkElixir\":0,\"damagePercent\":1,\"spawnedTroops\":\"{\\\"buna\\\":\\\"1\\\",\\\"matutake\\\":\\\"1\\\"}\"", log);
@@ -65,10 +61,9 @@ namespace GameTests
         [Fact]
         public void ReplayPlacesTheRecordedTroopsAndShowsTheRecordedLoot()
         {
-            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"BATTLE_REPLAY\":{\"messages\":[{\"data\":{\"type\":\"BATTLE_REPLAY\",\"battleInstance\":{\"map\":" +
+            Answers("{\"BATTLE_REPLAY\":{\"messages\":[{\"data\":{\"type\":\"BATTLE_REPLAY\",\"battleInstance\":{\"map\":" +
                 File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Maps/scenario_001.json")) + ",\"events\":[{\"type\":\"spawnedTroop\",\"troop\":\"buna\"," +
                 "\"time\":0.5,\"x\":5,\"y\":5}],\"duration\":1,\"gold\":120,\"elixir\":80},\"attackerHeroes\":[],\"defenderHeroes\":[]}}]}}");
-            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
             Boot("");
             Run("scene BattleReplay", "wait 2", "screen");
             var shown = Output.ToString();
@@ -79,15 +74,14 @@ namespace GameTests
 
         string EventBattle(string scene, string type, string name)
         {
-            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), "{\"GET_ACTIVE_EVENTS\":{\"scriptData\":{\"type\":\"GET_ACTIVE_EVENTS\",\"events\":[{\"type\":\"" +
+            Answers("{\"GET_ACTIVE_EVENTS\":{\"scriptData\":{\"type\":\"GET_ACTIVE_EVENTS\",\"events\":[{\"type\":\"" +
                 type + "\",\"name\":\"" + name + "\",\"mapIDs\":[\"ev1\"],\"mapRewards\":[{\"gold\":10}]}]}}}");
             File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources/Maps/scenario_001.json"), Path.Combine(DataFolder, "ev1.json"));
-            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
             Boot("\"buna\":\"5\"");
             Run("set GameConfig eventMap ev1", "set GameConfig eventName " + name, "scene " + scene, "frames 5", "set " + scene + "Controller maxBattleDuration 3",
                 "click Troops/T000", "touch 370 90", "wait 4", "screen");
             Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=0]", Output.ToString());
-            return File.ReadAllText(Log);
+            return Log;
         }
 
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace GameTests
 {
-    public class EventTests : PlayerTest, IDisposable
+    public class EventTests : PlayerTest
     {
         const string Events = """
             {"GET_ACTIVE_EVENTS":{"scriptData":{"type":"GET_ACTIVE_EVENTS","events":[
@@ -15,12 +15,8 @@ namespace GameTests
              {"_id":{"$oid":"w1"},"type":"Weekly","name":"weekly1","mapIDs":["weekly_1"],"spriteUrl":["file:///weekly.png"],"endDate":"2099-01-01"},
              {"_id":{"$oid":"r1"},"type":"Ranking","name":"ranking1","mapIDs":["ranking_1"],"spriteUrl":["file:///ranking.png"],"endDate":"2099-01-01","pointRewards":[{"points":100,"items":[]}],"rankRewards":[{"rank":10,"items":[]}]}]}}}
             """;
-        readonly string[] env = { "GS_ANSWERS", "GS_DOWNLOADABLES", "GS_LOG" };
-        readonly string[] saved;
-
         public EventTests()
         {
-            saved = Array.ConvertAll(env, Environment.GetEnvironmentVariable);
             GameConfig.eventMap = GameConfig.eventType = string.Empty;
             var downloads = Path.Combine(DataFolder, "dl");
             Directory.CreateDirectory(downloads);
@@ -29,25 +25,16 @@ namespace GameTests
                 {"displayName":"Tester","scriptData":{"flags":{"tutorialIntro":"true","CampaignTutorial":"true"},"rankingEventPoint":{"ranking1":120},
                  "heroes":[{"uniqueId":1,"altarId":0,"experience":0,"level":1,"synthCount":0,"characterId":"shiitake","health":400,"leaderType":"Secretary"}]}}
                 """);
-            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
             Environment.SetEnvironmentVariable("GS_DOWNLOADABLES", downloads);
-            Environment.SetEnvironmentVariable("GS_LOG", Path.Combine(DataFolder, "gs.log"));
         }
 
         void Boot(string answers = Events)
         {
-            File.WriteAllText(Path.Combine(DataFolder, "answers.json"), answers);
+            Answers(answers);
             Player.Boot();
             Run("frames 30");
         }
 
-        void IDisposable.Dispose()
-        {
-            for (int i = 0; i < env.Length; i++) Environment.SetEnvironmentVariable(env[i], saved[i]);
-            Dispose();
-        }
-
-        string Log => File.ReadAllText(Path.Combine(DataFolder, "gs.log"));
         static string Text(string path) => Runner.Find(path).GetComponent<UILabel>().text;
 
         [Fact]

@@ -7,26 +7,17 @@ using Xunit;
 
 namespace GameTests
 {
-    public class HeroTests : PlayerTest, IDisposable
+    public class HeroTests : PlayerTest
     {
         const string Hero = "{{\"uniqueId\":{0},\"characterId\":\"{1}\",\"level\":1,\"experience\":{2},\"synthCount\":0,\"health\":300,\"altarId\":{3},\"leaderType\":\"None\"}}";
         static string H(int id, string character, int exp = 0, int altar = 0) => string.Format(Hero, id, character, exp, altar);
-
-        readonly string answers;
-        public HeroTests()
-        {
-            answers = Path.Combine(DataFolder, "answers.json");
-            Environment.SetEnvironmentVariable("GS_ANSWERS", answers);
-            Environment.SetEnvironmentVariable("GS_LOG", Path.Combine(DataFolder, "gs.log"));
-        }
-        void IDisposable.Dispose() { Environment.SetEnvironmentVariable("GS_ANSWERS", null); Environment.SetEnvironmentVariable("GS_LOG", null); base.Dispose(); }
 
         // Boots into the village with these heroes (and map, gems) in the account, and these server answers.
         void Village(string heroes, string answersJson = "{}", int gems = 0, string extra = "")
         {
             File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"), "{\"displayName\":\"Tester\",\"currency4\":" + gems +
                 ",\"scriptData\":{\"flags\":{\"tutorialIntro\":\"true\",\"gachaTutorial\":\"true\",\"heroPanelTutorial\":\"true\",\"zukanTutorial\":\"true\"}" + extra + ",\"heroes\":[" + heroes + "]}}");
-            File.WriteAllText(answers, answersJson);
+            Answers(answersJson);
             Player.Boot();
             Run("frames 60", "set GachaResultPanel raritySprites rN,rR,rSR,rSSR", "set GachaResultPanel kinokoSprites kN,kR,kSR,kSSR");
         }
@@ -35,7 +26,6 @@ namespace GameTests
             "{\"idString\":\"kinomusualtar\",\"level\":1,\"x\":10,\"y\":10,\"uniqueId\":7,\"properties\":[],\"metadata\":{}}]}";
         // A village with an altar (map object 7) holding hero 1, and a second hero 2 of the same character.
         void AltarVillage(string answersJson = "{}") => Village(H(2, "shiitake") + "," + H(1, "shiitake", 150, 7), answersJson, 0, AltarMap);
-        string Log => File.ReadAllText(Path.Combine(DataFolder, "gs.log"));
         static string Drawn(string key, string hero) => "{\"" + key + "\":{\"scriptData\":{\"heroInstance\":" + hero + "}}}";
 
         [Fact]

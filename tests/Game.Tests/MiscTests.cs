@@ -50,15 +50,12 @@ namespace GameTests
         public void VisitsAnotherVillageSeesItsBuildingsAndGoesHome()
         {
             Account();
-            string answers = Path.Combine(DataFolder, "answers.json"), log = Path.Combine(DataFolder, "gs.log");
-            File.WriteAllText(answers, "{\"MAP_VISIT_PLAYER\":{\"scriptData\":{\"playerMap\":" + Map(B("town_hall", 20, 20, 0), B("turret", 10, 12, 1)) + "}}}");
-            Environment.SetEnvironmentVariable("GS_ANSWERS", answers);
-            Environment.SetEnvironmentVariable("GS_LOG", log);
+            Answers("{\"MAP_VISIT_PLAYER\":{\"scriptData\":{\"playerMap\":" + Map(B("town_hall", 20, 20, 0), B("turret", 10, 12, 1)) + "}}}");
             Player.Boot();
             Run("frames 30", "scene OtherVillage", "frames 20", "screen");
             Assert.Contains("Grid/town_hall(Clone) #0", Output.ToString());
             Assert.Contains("Grid/turret(Clone) #1", Output.ToString());
-            Assert.Contains("\"eventKey\":\"MAP_VISIT_PLAYER\"", File.ReadAllText(log));
+            Assert.Contains("\"eventKey\":\"MAP_VISIT_PLAYER\"", Log);
             Run("click OtherVillageGui/OnGoHome", "frames 20");
             Assert.Equal("Main", Application.loadedLevelName);
         }

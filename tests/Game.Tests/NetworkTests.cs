@@ -10,9 +10,6 @@ namespace GameTests
 {
     public class NetworkTests : PlayerTest
     {
-        string Log => File.Exists(Path.Combine(DataFolder, "gs.log")) ? File.ReadAllText(Path.Combine(DataFolder, "gs.log")) : "";
-
-        public NetworkTests() { Environment.SetEnvironmentVariable("GS_LOG", Path.Combine(DataFolder, "gs.log")); }
 
         [Fact]
         public void TappingABuildingSelectsIt()
@@ -46,10 +43,9 @@ namespace GameTests
         [Fact]
         public void ACombatMailPushedByTheServerIsReadIntoTheDefenseLog()
         {
-            File.WriteAllText(Path.Combine(DataFolder, "answers.json"),
+            Answers(
                 "{\"MAIL_GET\":{\"scriptData\":{},\"messages\":[{\"data\":{\"type\":\"Mail\",\"mailType\":\"CombatMessage\"," +
                 "\"message\":{\"combatType\":\"defense\",\"attackerName\":\"Raider\",\"stars\":2}}}]}}");
-            Environment.SetEnvironmentVariable("GS_ANSWERS", Path.Combine(DataFolder, "answers.json"));
             BootToVillage();
             var mails = Game.instance.defenseMails;
             Assert.True(mails.Count > 0);

@@ -18,6 +18,18 @@ namespace GameTests
         {
             Player = new Runner(DataFolder, Output);
             Game.Reset();
+            Environment.SetEnvironmentVariable("GS_LOG", LogFile);
+        }
+
+        protected string LogFile => Path.Combine(DataFolder, "gs.log");
+        /// <summary>What the server stand-in was sent in this test, one request a line.</summary>
+        protected string Log => File.Exists(LogFile) ? File.ReadAllText(LogFile) : "";
+        /// <summary>The server stand-in's answers for this test (GS_ANSWERS).</summary>
+        protected void Answers(string json)
+        {
+            var file = Path.Combine(DataFolder, "answers.json");
+            File.WriteAllText(file, json);
+            Environment.SetEnvironmentVariable("GS_ANSWERS", file);
         }
 
         protected void Run(params string[] lines) { foreach (var l in lines) Player.Run(l); }
@@ -35,6 +47,7 @@ namespace GameTests
         {
             Environment.SetEnvironmentVariable("GS_LOG", null);
             Environment.SetEnvironmentVariable("GS_ANSWERS", null);
+            Environment.SetEnvironmentVariable("GS_DOWNLOADABLES", null);
             try { Directory.Delete(DataFolder, true); } catch (IOException) { }
         }
     }

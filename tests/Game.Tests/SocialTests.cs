@@ -7,24 +7,19 @@ using Xunit;
 
 namespace GameTests
 {
-    public class SocialTests : PlayerTest, IDisposable
+    public class SocialTests : PlayerTest
     {
-        readonly string answers, oldAnswers = Environment.GetEnvironmentVariable("GS_ANSWERS"), oldLog = Environment.GetEnvironmentVariable("GS_LOG");
-        string Log => File.Exists(Path.Combine(DataFolder, "log")) ? File.ReadAllText(Path.Combine(DataFolder, "log")) : "";
         string Shown => Player.Screen();
 
         public SocialTests()
         {
-            answers = Path.Combine(DataFolder, "answers.json");
-            Environment.SetEnvironmentVariable("GS_ANSWERS", answers);
-            Environment.SetEnvironmentVariable("GS_LOG", Path.Combine(DataFolder, "log"));
             // a new session: the game's static event subscriptions of earlier tests' objects are gone, as in a fresh process
             ((System.Collections.IDictionary)typeof(GameClient).GetField("subscriptionList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }
 
         void Start(string answersJson, string scriptData = "")
         {
-            File.WriteAllText(answers, answersJson.Replace('\'', '"'));
+            Answers(answersJson.Replace('\'', '"'));
             File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"),
                 "{'displayName':'Tester','scriptData':{'flags':{'tutorialIntro':'true'}SD}}".Replace("SD", scriptData).Replace('\'', '"'));
             Player.Boot();
@@ -199,13 +194,6 @@ namespace GameTests
             Run("type SetPlayerInfoPanel/displayName Alice", "click SetPlayerInfoPanel/Register");
             Assert.Contains("{\"request\":\"ChangeUserDetailsRequest\",\"displayName\":\"Alice\"}", Log);
             Assert.Contains("\"displayName\":\"Alice\"", File.ReadAllText(Path.Combine(DataFolder, "gs_account.json")));
-        }
-
-        void IDisposable.Dispose()
-        {
-            Environment.SetEnvironmentVariable("GS_ANSWERS", oldAnswers);
-            Environment.SetEnvironmentVariable("GS_LOG", oldLog);
-            Dispose();
         }
     }
 }

@@ -43,7 +43,7 @@ namespace GameTests
         {
             Village(3000, 3000, 100);
             Run("click ShopPanel/ShowArmy", "frames 3", "click ShopPanel/buttonGrid/firstButton(Clone)/OnBuy", "frames 3", "click PopupPurchasePanel/Ok", "frames 3");
-            Assert.Contains("MAP_ADD_UNIT", File.ReadAllText(Log));
+            Assert.Contains("MAP_ADD_UNIT", Log);
             Run("wait 11", "click Grid/barracks(Clone)", "frames 3");
             Assert.Contains("text=barracks (Lv. 1)", Shown("ContextWidget/buildingName"));
             Run("click ContextWidget/Upgrade", "frames 3", "click InfoPanel/OnAction", "wait 2");
@@ -53,21 +53,16 @@ namespace GameTests
             Assert.Contains("text=barracks (Lv. 2)", Shown("ContextWidget/buildingName"));
         }
 
-        string Log => Path.Combine(DataFolder, "gs.log");
 
-        public VillageGuiTests() { Environment.SetEnvironmentVariable("GS_LOG", Log); }
-        public new void Dispose() { Environment.SetEnvironmentVariable("GS_LOG", null); Environment.SetEnvironmentVariable("GS_ANSWERS", null); base.Dispose(); }
 
         [Fact]
         public void RealMoneyGemsAreRefusedByBilling()
         {
-            var answers = Path.Combine(DataFolder, "answers.json");
-            File.WriteAllText(answers, "{\"ListVirtualGoodsRequest\":{\"virtualGoods\":[{\"shortCode\":\"gem_500\",\"name\":\"500 gems\",\"tags\":\"TreasureStore\"}]}}");
-            Environment.SetEnvironmentVariable("GS_ANSWERS", answers);
+            Answers("{\"ListVirtualGoodsRequest\":{\"virtualGoods\":[{\"shortCode\":\"gem_500\",\"name\":\"500 gems\",\"tags\":\"TreasureStore\"}]}}");
             Village(0, 0, 0);
             Run("click ShopPanel/ShowTreasure", "frames 3", "click GS_buttonGrid/002gem_500/OnBuy", "wait 1");
             Assert.Equal(0f, (float)G.gems);
-            Assert.DoesNotContain("GooglePlayBuyGoodsRequest", File.ReadAllText(Log));
+            Assert.DoesNotContain("GooglePlayBuyGoodsRequest", Log);
         }
 
         [Fact]
@@ -76,7 +71,7 @@ namespace GameTests
             Village(0, 0, 0);
             Run("click ShopPanel/ShowArmy", "frames 3", "click ShopPanel/firstButton/OnBuy", "frames 3", "click PopupPurchasePanel/Ok", "frames 3");
             Assert.Contains("text=buildResourceInsufficient", Shown("LevelLoader/AlertPanel/titleLabel"));
-            Assert.DoesNotContain("MAP_ADD_UNIT", File.ReadAllText(Log));
+            Assert.DoesNotContain("MAP_ADD_UNIT", Log);
         }
     
 
@@ -86,7 +81,7 @@ namespace GameTests
             Village(0, 5000, 0, ArmyMap);
             Run("click Grid/barracks(Clone) #1", "frames 3", "click VillagePanel/PushPanel TrainingPanel", "press troopButtons/buna", "press troopButtons/eno", "frames 3");
             Assert.Contains("text=2/20", Shown("GuiController/TrainingPanel/trainingCapacityLabel"));
-            Assert.Contains("ENQUEUE_TROOP_DATA\":{\"uniqueId\":1,\"troopType\":\"eno\"", File.ReadAllText(Log));
+            Assert.Contains("ENQUEUE_TROOP_DATA\":{\"uniqueId\":1,\"troopType\":\"eno\"", Log);
             Run("wait 41");
             Assert.Contains("text=2/20", Shown("GuiController/TrainingPanel/storageCapacityLabel"));
             Assert.Contains("text=0/20", Shown("GuiController/TrainingPanel/trainingCapacityLabel"));
@@ -102,7 +97,7 @@ namespace GameTests
             Assert.Contains("text=bunaをLv2にアップグレード中", Shown("GuiController/ResearchPanel/unitLabel"));
             Assert.Contains("text=59m57s", Shown("PopupHudRoot/Popup_Timer002/timerLabel"));
             Assert.True((float)G.elixir < elixir);
-            Assert.Contains("\"eventKey\":\"LAB_RESEARCH\"", File.ReadAllText(Log));
+            Assert.Contains("\"eventKey\":\"LAB_RESEARCH\"", Log);
         }
     }
 }

@@ -8,12 +8,8 @@ using Xunit;
 
 namespace GameTests
 {
-    public class VillageTests : PlayerTest, IDisposable
+    public class VillageTests : PlayerTest
     {
-        readonly string log, oldLog = Environment.GetEnvironmentVariable("GS_LOG");
-        public VillageTests() { log = Path.Combine(DataFolder, "gs.log"); Environment.SetEnvironmentVariable("GS_LOG", log); }
-        void IDisposable.Dispose() { Environment.SetEnvironmentVariable("GS_LOG", oldLog); Dispose(); }
-
         const string Hut = "builders_hut(Clone) #2";
         // A saved village as the game writes it: the first three buildings and the extra ones given (id, level, x, y, hours since update).
         static void SaveVillage(params (string id, int level, int x, int y, double hours)[] extra)
@@ -33,7 +29,6 @@ namespace GameTests
         static GridObject Building(string id) => UnityEngine.Object.FindObjectsOfType<GridObject>().First(g => g.unitId == id);
         static string At(string id) { var s = Camera.main.WorldToScreenPoint(Building(id).transform.position); return (int)Math.Round(s.x) + " " + (int)Math.Round(s.y); }
         static MapObject Saved(string id) => new Map(SimpleJSON.JSON.Parse(PlayerPrefs.GetString("savedMap"))).mapObjects.First(m => m.idString == id);
-        string Log => File.Exists(log) ? File.ReadAllText(log) : "";
 
         [Fact]
         public void NewVillageIsMadeSavedAndLoadedAgain()
