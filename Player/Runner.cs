@@ -44,7 +44,7 @@ namespace GamePlayer
         {
             var first = spec.Components.FirstOrDefault();
             var go = new GameObject(spec.Name ?? (first == typeof(Camera) ? "Main Camera" : first.Name));
-            if (first == typeof(Camera)) { go.tag = "MainCamera"; go.transform.rotation = Quaternion.Euler(30f, 45f, 0f); } // looks down on the map, as the scene's camera
+            if (first == typeof(Camera)) go.tag = "MainCamera";
             if (parent != null) go.transform.SetParent(parent, false);
             foreach (var t in spec.Components) go.AddComponent(t);
             spec.Init?.Invoke(go);

@@ -17,7 +17,6 @@ namespace GamePlayer
         public Action<GameObject> Setup;
         public string Name;
         public Action<GameObject> Init; // the values the scene file holds for its components
-        public SceneObject Named(string name) { Name = name; return this; }
         public bool Template;
         public SceneObject(Type[] components) { Components = components; }
         public SceneObject With(params SceneObject[] children) { Children = Children.Concat(children).ToArray(); return this; }
@@ -37,8 +36,7 @@ namespace GamePlayer
         static SceneObject T(string name, params Type[] components) => new SceneObject(components) { Name = name, Template = true };
         static void Grouped(GameObject go) => go.GetComponent<UIToggle>().group = 1;
         static SceneObject[] Each(params Type[] components) => Array.ConvertAll(components, c => O(c));
-        static SceneObject[] Named(Type component, Type other, params string[] names) =>
-            Array.ConvertAll(names, n => (other == null ? O(component) : O(component, other)).Named(n));
+        static SceneObject[] Named(string[] names, params Type[] components) => Array.ConvertAll(names, n => N(n, components));
 
         // A battle scene: the camera looking down on the enemy village, the controller, the grid, the tray's placement with its hero prefab (the shipped one).
         static SceneObject[] Battle(Type controller) => new[]
@@ -63,16 +61,7 @@ namespace GamePlayer
             ["Main"] = new[]
             {
                 O(typeof(OBREZA.Cheater)),
-                // Isometric orthographic camera looking down at the grid's centre (20, 0, 20), panning over the 40x40 grid.
-                O(typeof(Camera), typeof(CameraPan)).Set(go =>
-                {
-                    go.transform.rotation = Quaternion.Euler(45, -45, 0); // as FaceCamera and GridObject turn the sprites to it
-                    go.transform.position = new Vector3(20, 0, 20) - go.transform.forward * 40;
-                    go.GetComponent<Camera>().orthographicSize = 10;
-                    var pan = go.GetComponent<CameraPan>();
-                    pan.minPosition = go.transform.position - new Vector3(20, 0, 20);
-                    pan.maxPosition = go.transform.position + new Vector3(20, 0, 20);
-                }),
+                VillageCamera(45, -45, 10, 40), // the angle FaceCamera and GridObject turn the sprites to
                 O(typeof(GameController)), O(typeof(Grid)).Set(go => go.GetComponent<Grid>().gridSize = new Vector2(40, 40)), O(typeof(GridCursor)),
                 O(typeof(PopupHudRoot)), O(typeof(BuildingPool)), O(typeof(PopupPurchasePanel)), O(typeof(OBREZA.InputReceiver)).With(O(typeof(Apex.Input.SelectionRectangleComponent))),
             },
@@ -86,12 +75,12 @@ namespace GamePlayer
                         typeof(InfoPanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
                         typeof(VillageAttackedMessagesPanel), typeof(BattlePanel), typeof(OptionsPanel), typeof(WeeklyEventPanel), typeof(AdventEventPanel)))
                     .With(O(typeof(ClanPanel)).With(O(typeof(ChatPanel))))
-                    .With(O(typeof(MissionPanel)).With(O(typeof(UIGrid)).Named("grid"), O(typeof(Widget_MissionEntry)).Named("widget_MissionEntry")
-                        .With(O(typeof(UISprite)).Named("level1"), O(typeof(UISprite)).Named("level2"), O(typeof(UISprite)).Named("level3"))))
-                    .With(O(typeof(PlayerProfilePanel)).With(O(typeof(UIScrollView), typeof(UIPanel)).Named("scrollView")))
-                    .With(O(typeof(RankingPanel)).With(Named(typeof(Widget_RankEntry), typeof(UIButton), "myRankEntry", "firstEntry", "top1", "top2", "top3")))
-                    .With(O(typeof(LeaguePanel)).With(O(typeof(UIGrid)).Named("leagueGrid")).With(Named(typeof(Widget_LeagueEntry), null, "playerLeagueEntry",
-                        "bronzeLeagueEntry", "silverLeagueEntry", "goldLeagueEntry", "eliteLeagueEntry", "challengerLeagueEntry", "expertLeagueEntry")))
+                    .With(O(typeof(MissionPanel)).With(N("grid", typeof(UIGrid)), N("widget_MissionEntry", typeof(Widget_MissionEntry))
+                        .With(Named(new[] { "level1", "level2", "level3" }, typeof(UISprite)))))
+                    .With(O(typeof(PlayerProfilePanel)).With(N("scrollView", typeof(UIScrollView), typeof(UIPanel))))
+                    .With(O(typeof(RankingPanel)).With(Named(new[] { "myRankEntry", "firstEntry", "top1", "top2", "top3" }, typeof(Widget_RankEntry), typeof(UIButton))))
+                    .With(O(typeof(LeaguePanel)).With(N("leagueGrid", typeof(UIGrid))).With(Named(new[] { "playerLeagueEntry", "bronzeLeagueEntry", "silverLeagueEntry", "goldLeagueEntry", "eliteLeagueEntry",
+                        "challengerLeagueEntry", "expertLeagueEntry" }, typeof(Widget_LeagueEntry))))
                     .With(O(typeof(ShopPanel)).With(N("firstButton", typeof(ShopButton)), N("gsItemButtonPrefab", typeof(ShopButton), typeof(UIDragScrollView)),
                         N("shieldButtonPrefab", typeof(ShopButton), typeof(UIDragScrollView)),
                         N("itemPanel", typeof(AnimatedPanel)), N("treasurePanel", typeof(AnimatedPanel)), N("shieldPanel", typeof(AnimatedPanel))))
@@ -100,20 +89,20 @@ namespace GamePlayer
                         N("itemGrid", typeof(UIGrid)).With(O(typeof(WidgetHeroItem)))))
                     .With(O(typeof(HeroPanel)).With(N("currentHeroCard", typeof(WidgetHeroCard), typeof(UIButton)).With(N("skillDetail", typeof(SkillDetailWidget))), T("cardPrefab", typeof(WidgetHeroCard), typeof(UIButton))))
                     .With(O(typeof(ZukanPanel)).With(T("widget_ZukanEntry", typeof(Widget_ZukanEntry))), O(typeof(HeroDetailsPanel)).With(N("heroImage", typeof(UI2DSprite), typeof(UIButton)))
-                        .With(Array.ConvertAll(new[] { "hpStatusBar", "attackStatusBar", "specialDamageBar", "reviveTimeBar" }, n => N(n, typeof(StatusBarWidget), typeof(UIProgressBar)))))
+                        .With(Named(new[] { "hpStatusBar", "attackStatusBar", "specialDamageBar", "reviveTimeBar" }, typeof(StatusBarWidget), typeof(UIProgressBar))))
                     .With(O(typeof(GachaPanel)).With(N("dailyPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaDailyPanel)),
                         N("premiumPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaPremiumPanel)), N("exchangePanel", typeof(UIPanel)).With(O(typeof(Widget_GachaExchangeEntry))))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)), O(typeof(DarkTonic.MasterAudio.MasterAudio), typeof(DarkTonic.MasterAudio.PlaylistController)),
             },
             ["OtherVillage"] = new[]
             {
-                O(typeof(Camera), typeof(CameraPan)), O(typeof(OtherVillageSceneController)), O(typeof(Grid)), O(typeof(GridCursor)),
+                VillageCamera(45, -45, 10, 40), O(typeof(OtherVillageSceneController)), O(typeof(Grid)), O(typeof(GridCursor)),
                 O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
             },
             ["OtherVillageGui"] = new[] { O(typeof(OBREZA.UI.OtherVillageGui)) },
             ["MapEditor"] = new[]
             {
-                O(typeof(Camera), typeof(CameraPan)).Then(LooksAtTheMap), O(typeof(OBREZA.MapEditorController)),
+                VillageCamera(30, 45, 20, 50), O(typeof(OBREZA.MapEditorController)),
                 O(typeof(Grid), typeof(BoxCollider)).Then(go => { go.GetComponent<Grid>().gridSize = new Vector2(40, 40); var c = go.GetComponent<BoxCollider>(); c.center = new Vector3(20, 0, 20); c.size = new Vector3(40, 0, 40); }),
                 O(typeof(GridCursor)),
                 O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
@@ -187,16 +176,17 @@ namespace GamePlayer
             go.transform.parent.GetComponent<TutorialIntroController>().playerInfoPanel = panel;
         }
 
-        // The scene's camera looks down on the middle of the 40 by 40 map and shows it whole.
-        static void LooksAtTheMap(GameObject go)
+        // The scene's orthographic camera, turned to look down on the middle (20, 0, 20) of the 40 by 40 map from that distance,
+        // panning over the map.
+        static SceneObject VillageCamera(float pitch, float yaw, float size, float distance) => O(typeof(Camera), typeof(CameraPan)).Set(go =>
         {
-            go.transform.rotation = Quaternion.Euler(30f, 45f, 0f);
-            go.transform.position = new Vector3(20, 0, 20) - go.transform.forward * 50f;
-            go.GetComponent<Camera>().orthographicSize = 20f;
+            go.transform.rotation = Quaternion.Euler(pitch, yaw, 0);
+            go.transform.position = new Vector3(20, 0, 20) - go.transform.forward * distance;
+            go.GetComponent<Camera>().orthographicSize = size;
             var pan = go.GetComponent<CameraPan>();
             pan.minPosition = go.transform.position - new Vector3(20, 0, 20);
             pan.maxPosition = go.transform.position + new Vector3(20, 0, 20);
-        }
+        });
 
         // A troop counter of the map editor, as its inspector sets it: the troop it counts, for the map's army or the selected army house.
         static SceneObject TroopCounter(string name, bool armyHouse) => O(typeof(OBREZA.MapEditTroopCounter)).Then(go =>
