@@ -51,18 +51,11 @@ public class ChatPanel : MonoBehaviour
 	private void MessagesResponse(GSData data)
 	{
 		JSONArray messages = JSON.Parse(data.JSON)["messages"].AsArray;
-		foreach (Widget_ChatMessage old in messageGrid.GetComponentsInChildren<Widget_ChatMessage>())
-		{
-			old.gameObject.SetActive(false);
-			Destroy(old.gameObject);
-		}
+		ClanPanel.ClearEntries<Widget_ChatMessage>(messageGrid.transform);
 		for (int i = 0; i < messages.Count; i++)
 		{
 			JSONNode message = messages[i];
-			Widget_ChatMessage entry = Instantiate(messageEntry) as Widget_ChatMessage;
-			entry.gameObject.SetActive(true);
-			entry.transform.parent = messageGrid.transform;
-			entry.transform.localScale = Vector3.one;
+			Widget_ChatMessage entry = ClanPanel.AddEntry(messageEntry, messageGrid.transform);
 			entry.playerId = message["playerId"].Value;
 			entry.SetInfo(message["message"].Value, message["secretary"].Value, message["timestamp"].Value, message["type"].Value, message["displayName"].Value);
 			EventDelegate.Add(entry.btn_Donate.onClick, () => ShowDonate(entry.playerId));
@@ -85,19 +78,12 @@ public class ChatPanel : MonoBehaviour
 	{
 		donateToPlayerId = playerId;
 		selectedHeroUniqueId = string.Empty;
-		foreach (Widget_DonateHeroEntry old in donateGrid.GetComponentsInChildren<Widget_DonateHeroEntry>())
-		{
-			old.gameObject.SetActive(false);
-			Destroy(old.gameObject);
-		}
+		ClanPanel.ClearEntries<Widget_DonateHeroEntry>(donateGrid.transform);
 		foreach (HeroInstance hero in Game.instance.heroes)
 		{
 			if (hero.isFromDonate)
 				continue;
-			Widget_DonateHeroEntry entry = Instantiate(donateEntry) as Widget_DonateHeroEntry;
-			entry.gameObject.SetActive(true);
-			entry.transform.parent = donateGrid.transform;
-			entry.transform.localScale = Vector3.one;
+			Widget_DonateHeroEntry entry = ClanPanel.AddEntry(donateEntry, donateGrid.transform);
 			entry.SetInfo(hero.uniqueId.ToString(), hero.level, hero.characterId);
 			entry.locked.SetActive(hero.timeTillRevive > 0);
 			entry.select.SetActive(false);

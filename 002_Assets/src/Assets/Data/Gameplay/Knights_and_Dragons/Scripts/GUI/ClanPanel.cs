@@ -97,17 +97,10 @@ public class ClanPanel : AnimatedPanel
 	private void SearchResponse(GSData data)
 	{
 		JSONArray clans = JSON.Parse(data.JSON)["clans"].AsArray;
-		foreach (WidgetClanListItem old in clanGrid.GetComponentsInChildren<WidgetClanListItem>())
-		{
-			old.gameObject.SetActive(false);
-			Destroy(old.gameObject);
-		}
+		ClearEntries<WidgetClanListItem>(clanGrid.transform);
 		for (int i = 0; i < clans.Count; i++)
 		{
-			WidgetClanListItem item = Instantiate(clanEntry) as WidgetClanListItem;
-			item.gameObject.SetActive(true);
-			item.transform.parent = clanGrid.transform;
-			item.transform.localScale = Vector3.one;
+			WidgetClanListItem item = AddEntry(clanEntry, clanGrid.transform);
 			item.UpdateJSON(clans[i]);
 			UIEventListener.Get(item.gameObject).onClick = (go) => ShowClan(item.clanId);
 		}
@@ -146,18 +139,11 @@ public class ClanPanel : AnimatedPanel
 
 	private void ShowMembers(JSONNode members, Transform grid, bool isSearchView, string clanId)
 	{
-		foreach (Widget_ClanMember old in grid.GetComponentsInChildren<Widget_ClanMember>())
-		{
-			old.gameObject.SetActive(false);
-			Destroy(old.gameObject);
-		}
+		ClearEntries<Widget_ClanMember>(grid);
 		for (int i = 0; i < members.Count; i++)
 		{
 			JSONNode member = members[i];
-			Widget_ClanMember entry = Instantiate(memberEntry) as Widget_ClanMember;
-			entry.gameObject.SetActive(true);
-			entry.transform.parent = grid;
-			entry.transform.localScale = Vector3.one;
+			Widget_ClanMember entry = AddEntry(memberEntry, grid);
 			entry.clanPanel = this;
 			entry.clanId = clanId;
 			entry.isSearchView = isSearchView;
@@ -166,5 +152,25 @@ public class ClanPanel : AnimatedPanel
 			int league = System.Array.IndexOf(leagueNames, member["scriptData"]["leagueName"].Value);
 			entry.SetInfo(member["displayName"].Value, member["scriptData"]["trophies"].Value, "mark_league_00" + (Mathf.Max(league, 0) + 1) + "_60");
 		}
+	}
+
+	// Takes a grid's entries away, as a new list replaces them.
+	public static void ClearEntries<T>(Transform grid) where T : Component
+	{
+		foreach (T old in grid.GetComponentsInChildren<T>())
+		{
+			old.gameObject.SetActive(false);
+			Destroy(old.gameObject);
+		}
+	}
+
+	// A new entry in a grid, made from its template.
+	public static T AddEntry<T>(T template, Transform grid) where T : Component
+	{
+		T entry = Instantiate(template);
+		entry.gameObject.SetActive(true);
+		entry.transform.parent = grid;
+		entry.transform.localScale = Vector3.one;
+		return entry;
 	}
 }
