@@ -93,12 +93,20 @@ namespace GamePlayer
 
         public static string PathOf(GameObject go) => go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
 
-        /// <summary>The object at that path (from a root, or the end of a path); active ones first.</summary>
+        /// <summary>The object at that path (from a root, or the end of a path); active ones first. `[N]` after a part takes the
+        /// N-th of the objects that the path so far matches (same-named entries of a list), and the rest of the path below it.</summary>
         public static GameObject Find(string path, bool includeInactive = false)
         {
             var all = Host.AllGameObjects().Where(g => includeInactive || g.activeInHierarchy).OrderBy(g => g.activeInHierarchy ? 0 : 1).ToList();
-            return all.FirstOrDefault(g => PathOf(g) == path) ?? all.FirstOrDefault(g => PathOf(g).EndsWith("/" + path));
+            var nth = System.Text.RegularExpressions.Regex.Match(path, @"^(.+?)\[(\d+)\](?:/(.+))?$");
+            if (!nth.Success) return all.FirstOrDefault(g => PathOf(g) == path) ?? all.FirstOrDefault(g => PathOf(g).EndsWith("/" + path));
+            var go = all.Where(g => PathOf(g) == nth.Groups[1].Value || PathOf(g).EndsWith("/" + nth.Groups[1].Value)).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1);
+            var below = nth.Groups[3].Success ? go?.transform.Find(nth.Groups[3].Value)?.gameObject : go;
+            return below != null && (includeInactive || below.activeInHierarchy) ? below : null;
         }
+
+        /// <summary>NGUI delivers no tap to an object whose collider is disabled, or whose button is.</summary>
+        static bool Deaf(GameObject go) => go.GetComponent<Collider>() is { enabled: false } || go.GetComponent<UIButton>() is { isEnabled: false };
 
         /// <summary>The active objects as paths, with the state of their widgets, then what IMGUI drew.</summary>
         public string Screen()
@@ -136,6 +144,7 @@ namespace GamePlayer
         public void Click(string path)
         {
             var go = Find(path);
+            if (go != null && Deaf(go)) { output.WriteLine("nothing to click at " + path + " (disabled)"); return; }
             if (go != null) { go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); Frames(1); return; }
             int cut = path.LastIndexOf('/');
             var owner = cut > 0 ? Find(path.Substring(0, cut)) : null;
@@ -176,7 +185,7 @@ namespace GamePlayer
         public void Press(string path, float seconds)
         {
             var go = Find(path);
-            if (go == null) { output.WriteLine("nothing to press at " + path); return; }
+            if (go == null || Deaf(go)) { output.WriteLine("nothing to press at " + path); return; }
             go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
             Frames(Math.Max(1, (int)Math.Ceiling(seconds / Host.FixedStep)));
             go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);

@@ -87,7 +87,7 @@ namespace GamePlayer
                     .With(O(typeof(HeroSynthPanel)).With(N("heroStatus", typeof(HeroStatusWidget))))
                     .With(O(typeof(LeaderPanel)).With(N("currentHeroItem", typeof(WidgetHeroItem)), N("newHeroItem", typeof(WidgetHeroItem)),
                         N("itemGrid", typeof(UIGrid)).With(O(typeof(WidgetHeroItem)))))
-                    .With(O(typeof(HeroPanel)).With(N("currentHeroCard", typeof(WidgetHeroCard), typeof(UIButton)).With(N("skillDetail", typeof(SkillDetailWidget))), T("cardPrefab", typeof(WidgetHeroCard), typeof(UIButton))))
+                    .With(O(typeof(HeroPanel)).With(N("currentHeroCard", typeof(WidgetHeroCard), typeof(UIButton)).With(N("skillDetail", typeof(SkillDetailWidget))), T("cardPrefab", typeof(WidgetHeroCard), typeof(UIButton), typeof(BoxCollider))))
                     .With(O(typeof(ZukanPanel)).With(T("widget_ZukanEntry", typeof(Widget_ZukanEntry))), O(typeof(HeroDetailsPanel)).With(N("heroImage", typeof(UI2DSprite), typeof(UIButton)))
                         .With(Named(new[] { "hpStatusBar", "attackStatusBar", "specialDamageBar", "reviveTimeBar" }, typeof(StatusBarWidget), typeof(UIProgressBar))))
                     .With(O(typeof(GachaPanel)).With(N("dailyPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaDailyPanel)),

@@ -13,6 +13,7 @@ namespace GameTests
             {"GET_ACTIVE_EVENTS":{"scriptData":{"type":"GET_ACTIVE_EVENTS","events":[
              {"_id":{"$oid":"s1"},"type":"Rescue","name":"rescue1","mapIDs":["rescue_1","rescue_2"],"mapNames":["Forest gate","Deep forest"],"mapDescriptions":["Free the villagers","The boss waits"],"spriteUrl":["file:///rescue.png"],"endDate":"2099-01-01"},
              {"_id":{"$oid":"w1"},"type":"Weekly","name":"weekly1","mapIDs":["weekly_1"],"spriteUrl":["file:///weekly.png"],"endDate":"2099-01-01"},
+             {"_id":{"$oid":"w2"},"type":"Weekly","name":"weekly2","mapIDs":["weekly_2"],"spriteUrl":["file:///weekly.png"],"endDate":"2099-01-01"},
              {"_id":{"$oid":"r1"},"type":"Ranking","name":"ranking1","mapIDs":["ranking_1"],"spriteUrl":["file:///ranking.png"],"endDate":"2099-01-01","pointRewards":[{"points":100,"items":[]}],"rankRewards":[{"rank":10,"items":[]}]}]}}}
             """;
         public EventTests()
@@ -20,7 +21,7 @@ namespace GameTests
             GameConfig.eventMap = GameConfig.eventType = string.Empty;
             var downloads = Path.Combine(DataFolder, "dl");
             Directory.CreateDirectory(downloads);
-            foreach (var map in new[] { "rescue_1", "rescue_2", "weekly_1" }) File.WriteAllText(Path.Combine(downloads, map + ".json"), "{\"mapObjects\":[]}");
+            foreach (var map in new[] { "rescue_1", "rescue_2", "weekly_1", "weekly_2" }) File.WriteAllText(Path.Combine(downloads, map + ".json"), "{\"mapObjects\":[]}");
             File.WriteAllText(Path.Combine(DataFolder, "gs_account.json"), """
                 {"displayName":"Tester","scriptData":{"flags":{"tutorialIntro":"true","CampaignTutorial":"true"},"rankingEventPoint":{"ranking1":120},
                  "heroes":[{"uniqueId":1,"altarId":0,"experience":0,"level":1,"synthCount":0,"characterId":"shiitake","health":400,"leaderType":"Secretary"}]}}
@@ -52,10 +53,10 @@ namespace GameTests
             Boot();
             Run("click WeeklyEventPanel/Show", "frames 10");
             Assert.Equal("file:///weekly.png", Runner.Find("WeeklyEventPanel/grid/eventButton(Clone)/downloadTexture").GetComponent<DownloadTexture>().url);
-            Run("click WeeklyEventPanel/grid/eventButton(Clone)", "frames 5");
-            Assert.Contains("\"GetDownloadableRequest\",\"shortCode\":\"weekly_1\"", Log);
-            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "weekly_1.json")));
-            Assert.Equal(("Weekly", "weekly_1", "weekly1"), (GameConfig.eventType, GameConfig.eventMap, GameConfig.eventName));
+            Run("click WeeklyEventPanel/grid/eventButton(Clone)[2]", "frames 5");
+            Assert.Contains("\"GetDownloadableRequest\",\"shortCode\":\"weekly_2\"", Log);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "weekly_2.json")));
+            Assert.Equal(("Weekly", "weekly_2", "weekly2"), (GameConfig.eventType, GameConfig.eventMap, GameConfig.eventName));
         }
 
         [Fact]

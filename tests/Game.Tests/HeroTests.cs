@@ -86,8 +86,9 @@ namespace GameTests
         public void TwoHeroesOfOneCharacterSynthesize()
         {
             AltarVillage();
-            Run("click GridCursor/Attach kinomusualtar(Clone) #1", "click ContextWidget/Character_Shinka", "frames 30", "click heroGrid/A_shiitake",
-                "click HeroPanel/ConfirmChangeHero", "frames 5", "click HeroSynthPanel/ConfirmOnClick", "screen");
+            Run("click GridCursor/Attach kinomusualtar(Clone) #1", "click ContextWidget/Character_Shinka", "frames 30", "click heroGrid/A_shiitake[2]", "click HeroPanel/ConfirmChangeHero");
+            Assert.IsType<HeroPanel>(GuiController.instance.currentPanel); // the altar's own hero: its card takes no tap, nothing is chosen
+            Run("click heroGrid/A_shiitake", "click HeroPanel/ConfirmChangeHero", "frames 5", "click HeroSynthPanel/ConfirmOnClick", "screen");
             Assert.Contains("\"eventKey\":\"HERO_SYNTHESIS\",\"EVENT_DATA\":{\"hero1_uniqueId\":1,\"hero2_uniqueId\":2}", Log);
             Assert.Contains("placeLabel  [UILabel text=Village]", Output.ToString());
         }
