@@ -47,6 +47,7 @@ namespace GamePlayer
         };
         static void Put(GameObject go, Type type, string field, object value) => type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(go.GetComponent(type), value);
         static GameObject[] Children(GameObject go, params string[] names) => Array.ConvertAll(names, n => { var c = new GameObject(n); c.transform.SetParent(go.transform, false); return c; });
+        static UISprite[] Sprites(GameObject go, params string[] names) => Array.ConvertAll(Children(go, names), c => c.AddComponent<UISprite>());
 
         public static readonly Dictionary<string, SceneObject[]> Table = new Dictionary<string, SceneObject[]>
         {
@@ -70,7 +71,7 @@ namespace GamePlayer
                 O(typeof(GuiController)).With(O(typeof(TrainingPanel)).With(N("troopButtons").With(Troop("buna"), Troop("eno"))))
                     .With(O(typeof(OBREZA.ResearchPanel)).With(new SceneObject(new[] { typeof(OBREZA.ResearchButton) })
                         { Name = "buna", Init = go => go.GetComponent<OBREZA.ResearchButton>().troopId = "buna" })).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation)))
-                    .With(O(typeof(GachaResultPanel)).With(N("gachaAnimator", typeof(Animator)).Set(GachaFlow)))
+                    .With(O(typeof(GachaResultPanel)).With(N("gachaAnimator", typeof(Animator)).Set(GachaFlow)).Then(go => { Ranked(go, "rarity"); Ranked(go, "kinoko"); }))
                     .With(Each(typeof(HeaderPanel), typeof(VillagePanel),
                         typeof(InfoPanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
                         typeof(VillageAttackedMessagesPanel), typeof(BattlePanel), typeof(OptionsPanel), typeof(WeeklyEventPanel), typeof(AdventEventPanel)))
@@ -91,7 +92,9 @@ namespace GamePlayer
                     .With(O(typeof(ZukanPanel)).With(T("widget_ZukanEntry", typeof(Widget_ZukanEntry))), O(typeof(HeroDetailsPanel)).With(N("heroImage", typeof(UI2DSprite), typeof(UIButton)))
                         .With(Named(new[] { "hpStatusBar", "attackStatusBar", "specialDamageBar", "reviveTimeBar" }, typeof(StatusBarWidget), typeof(UIProgressBar))))
                     .With(O(typeof(GachaPanel)).With(N("dailyPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaDailyPanel)),
-                        N("premiumPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaPremiumPanel)), N("exchangePanel", typeof(UIPanel)).With(O(typeof(Widget_GachaExchangeEntry))))),
+                        N("premiumPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaPremiumPanel)), N("exchangePanel", typeof(UIPanel)).With(O(typeof(Widget_GachaExchangeEntry), typeof(UIButton)).Then(ExchangeEntry)),
+                        N("tabGrid", typeof(UIGrid)).With(Tab("dailyPanel"), Tab("premiumPanel"), Tab("exchangePanel"),
+                            Tab("eventPanel").Set(go => Put(go.transform.parent.parent.gameObject, typeof(GachaPanel), "eventTab", go.GetComponent<UIToggle>()))))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)), O(typeof(DarkTonic.MasterAudio.MasterAudio), typeof(DarkTonic.MasterAudio.PlaylistController)),
             },
             ["OtherVillage"] = new[]
@@ -125,8 +128,7 @@ namespace GamePlayer
                 O(typeof(OBREZA.UI.Attack.AttackUI)).With(O(typeof(OBREZA.UI.Attack.Header)).Then(go => Put(go, typeof(OBREZA.UI.Attack.Header), "commonGameObjects", Children(go, "resourcePlace", "progressPlace")))
                     .Then(go => go.transform.Find("enemyTrophies").GetComponent<UILabel>().text = "0")) // the label's text in the prefab, a number
                     .With(Each(typeof(OBREZA.UI.Attack.Footer), typeof(OBREZA.UI.Attack.Progress), typeof(Result), typeof(OBREZA.UI.Attack.Timer)))
-                    .With(O(typeof(OBREZA.UI.Attack.ProgressView)).Then(go => Put(go, typeof(OBREZA.UI.Attack.ProgressView), "ratingSprites",
-                        Array.ConvertAll(Children(go, "star1", "star2", "star3"), star => star.AddComponent<UISprite>())))).With(O(typeof(OBREZA.UI.Attack.Troops), typeof(UIGrid))
+                    .With(O(typeof(OBREZA.UI.Attack.ProgressView)).Then(go => Put(go, typeof(OBREZA.UI.Attack.ProgressView), "ratingSprites", Sprites(go, "star1", "star2", "star3")))).With(O(typeof(OBREZA.UI.Attack.Troops), typeof(UIGrid))
                     .Then(go => Put(go, typeof(OBREZA.UI.Attack.Troops), "unitCategories", new[] { UnitCategory.TroopTier1, UnitCategory.TroopTier2, UnitCategory.TroopTier3 }))
                     .With(O(typeof(TrayHeroButton), typeof(UIToggle)).Then(Grouped), N("firstItem", typeof(OBREZA.UnitDisplay), typeof(OBREZA.TroopDisplay), typeof(UIToggle)).Then(Grouped))),
             },
@@ -146,6 +148,25 @@ namespace GamePlayer
         // The result screen's controller: the draw starts its show, a touch on it reveals the hero, the next one dismisses it.
         static void GachaFlow(GameObject go) => go.GetComponent<Animator>().transitions = new[] { ">start>Base Layer.WaitTouchOne",
             "Base Layer.WaitTouchOne>touchDown>Base Layer.TouchDown", "Base Layer.TouchDown>touchUp>Base Layer.WaitTouchTwo", "Base Layer.WaitTouchTwo>touchUp>Base Layer.Dismiss" };
+
+        // The result screen's sprites for each rank (N, R, SR, SSR) in its array `field`Sprites.
+        static void Ranked(GameObject go, string field) =>
+            Put(go, typeof(GachaResultPanel), field + "Sprites", Sprites(go, Array.ConvertAll(new[] { "N", "R", "SR", "SSR" }, rank => field + rank)));
+
+        // A tab of the gacha panel: one of a toggle group, showing its panel while checked (the premium one, which the panel first shows).
+        static SceneObject Tab(string panel) => N(panel.Replace("Panel", "Tab"), typeof(UIToggle), typeof(UIToggledObjects)).Then(go =>
+        {
+            Grouped(go);
+            go.GetComponent<UIToggle>().value = panel == "premiumPanel";
+            go.GetComponent<UIToggledObjects>().activate.Add(go.transform.parent.parent.Find(panel).gameObject);
+        });
+
+        // The medal exchange entry, a button that runs its Exchange, for its cost in medals.
+        static void ExchangeEntry(GameObject go)
+        {
+            Put(go, typeof(Widget_GachaExchangeEntry), "cost", 200);
+            go.GetComponent<UIButton>().onClick.Add(new EventDelegate(go.GetComponent<Widget_GachaExchangeEntry>(), "Exchange"));
+        }
 
         // The quest map's attack button runs the overlay's OnAttack.
         static void AttackButton(GameObject go) =>

@@ -19,7 +19,7 @@ namespace GameTests
                 ",\"scriptData\":{\"flags\":{\"tutorialIntro\":\"true\",\"gachaTutorial\":\"true\",\"heroPanelTutorial\":\"true\",\"zukanTutorial\":\"true\"}" + extra + ",\"heroes\":[" + heroes + "]}}");
             Answers(answersJson);
             Player.Boot();
-            Run("frames 60", "set GachaResultPanel raritySprites rN,rR,rSR,rSSR", "set GachaResultPanel kinokoSprites kN,kR,kSR,kSSR");
+            Run("frames 60");
         }
         const string AltarMap = ",\"map\":{\"width\":44,\"height\":44,\"heroes\":[],\"metadata\":{},\"mapObjects\":[" +
             "{\"idString\":\"town_hall\",\"level\":1,\"x\":20,\"y\":20,\"uniqueId\":1,\"properties\":[],\"metadata\":{}}," +
@@ -46,7 +46,7 @@ namespace GameTests
             Village(H(1, "shiitake"), Drawn("GACHA_PREMIUM", H(4, "benitengu")), 500);
             Run("click GuiController/PushPanel GachaPanel", "frames 10", "click GachaPanel/PremiumGacharu", "frames 10", "click AlertPanel/okButton", "frames 5", "screen");
             Assert.Contains("GachaResultPanel/serifuLabel  [UILabel text=benitengu]", Output.ToString());
-            Assert.Contains("GachaResultPanel/rSSR", Output.ToString());
+            Assert.Contains("GachaResultPanel/raritySSR", Output.ToString());
             Assert.Contains("\"eventKey\":\"GACHA_PREMIUM\"", Log);
             Assert.Contains("GachaPanel/heroLabel  [UILabel text=2/100]", Output.ToString());
         }
@@ -118,7 +118,8 @@ namespace GameTests
         public void GachaShopExchangesMedalsForAnItem()
         {
             Village(H(1, "shiitake"), "{\"GACHA_EXCHANGE\":{\"scriptData\":{}}}", 0, ",\"medals\":300");
-            Run("set Widget_GachaExchangeEntry cost 200", "click Widget_GachaExchangeEntry/Exchange", "click AlertPanel/okButton", "screen");
+            Run("click GuiController/PushPanel GachaPanel", "frames 10", "click tabGrid/exchangeTab", "click Widget_GachaExchangeEntry", "click AlertPanel/okButton", "screen");
+            Assert.Contains("GachaPanel/exchangePanel/Widget_GachaExchangeEntry", Output.ToString());
             Assert.Contains("\"eventKey\":\"GACHA_EXCHANGE\",\"EVENT_DATA\":{\"itemName\":\"hero_restore_potion\"}", Log);
             Assert.Contains("AlertPanel/titleLabel  [UILabel text=medalsExchanged]", Output.ToString());
         }
