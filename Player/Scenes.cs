@@ -48,6 +48,14 @@ namespace GamePlayer
         static void Put(GameObject go, Type type, string field, object value) => type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(go.GetComponent(type), value);
         static GameObject[] Children(GameObject go, params string[] names) => Array.ConvertAll(names, n => { var c = new GameObject(n); c.transform.SetParent(go.transform, false); return c; });
 
+        // A mission list as its prefab holds it: the grid, and the entry template with its three level sprites (SetInfo lights the first level - 1).
+        static readonly string[] Levels = { "level1", "level2", "level3" };
+        static SceneObject[] MissionList() => new[] { N("grid", typeof(UIGrid)), T("widget_MissionEntry", typeof(Widget_MissionEntry))
+            .With(Named(Levels, typeof(UISprite))).Then(go => go.GetComponent<Widget_MissionEntry>().activeLevel = Array.ConvertAll(Levels, n => go.transform.Find(n).gameObject)) };
+
+        // A ranking's three top entries, the children prefix1..3.
+        static Widget_RankEntry[] TopThree(GameObject go, string prefix) => Array.ConvertAll(new[] { 1, 2, 3 }, i => go.transform.Find(prefix + i).GetComponent<Widget_RankEntry>());
+
         public static readonly Dictionary<string, SceneObject[]> Table = new Dictionary<string, SceneObject[]>
         {
             [Boot] = new[] { O(typeof(DownloadObb)) },
@@ -72,13 +80,17 @@ namespace GamePlayer
                         { Name = "buna", Init = go => go.GetComponent<OBREZA.ResearchButton>().troopId = "buna" })).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation)))
                     .With(O(typeof(GachaResultPanel)).With(N("gachaAnimator", typeof(Animator)).Set(GachaFlow)))
                     .With(Each(typeof(HeaderPanel), typeof(VillagePanel),
-                        typeof(InfoPanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
+                        typeof(InfoPanel), typeof(MailPanel), typeof(EventPanel),
                         typeof(VillageAttackedMessagesPanel), typeof(BattlePanel), typeof(OptionsPanel), typeof(WeeklyEventPanel), typeof(AdventEventPanel)))
                     .With(O(typeof(ClanPanel)).With(O(typeof(ChatPanel))))
-                    .With(O(typeof(MissionPanel)).With(N("grid", typeof(UIGrid)), N("widget_MissionEntry", typeof(Widget_MissionEntry))
-                        .With(Named(new[] { "level1", "level2", "level3" }, typeof(UISprite)))))
-                    .With(O(typeof(PlayerProfilePanel)).With(N("scrollView", typeof(UIScrollView), typeof(UIPanel))))
-                    .With(O(typeof(RankingPanel)).With(Named(new[] { "myRankEntry", "firstEntry", "top1", "top2", "top3" }, typeof(Widget_RankEntry), typeof(UIButton))))
+                    .With(O(typeof(MissionPanel)).With(MissionList()))
+                    .With(O(typeof(PlayerProfilePanel)).With(N("scrollView", typeof(UIScrollView), typeof(UIPanel))).With(MissionList()))
+                    .With(O(typeof(RankingPanel)).With(Named(new[] { "myRankEntry", "firstEntry", "top1", "top2", "top3", "myRankingEventEntry", "rankingEventFirstEntry",
+                        "eventTop1", "eventTop2", "eventTop3" }, typeof(Widget_RankEntry), typeof(UIButton)))
+                        .Then(go => { var p = go.GetComponent<RankingPanel>(); p.topThree = TopThree(go, "top"); p.rankingEventTopThree = TopThree(go, "eventTop"); }))
+                    .With(O(typeof(RankingPointEventPanel)).With(Named(new[] { "top1", "top2", "top3", "aroundMeTop1", "aroundMeTop2", "aroundMeTop3" }, typeof(Widget_RankEntry), typeof(UIButton)))
+                        .With(T("firstEntry", typeof(Widget_RankEntry), typeof(UIButton)), T("myEntry", typeof(Widget_RankEntry), typeof(UIButton)))
+                        .Then(go => { var p = go.GetComponent<RankingPointEventPanel>(); p.topThree = TopThree(go, "top"); p.aroundMeTopThree = TopThree(go, "aroundMeTop"); }))
                     .With(O(typeof(LeaguePanel)).With(N("leagueGrid", typeof(UIGrid))).With(Named(new[] { "playerLeagueEntry", "bronzeLeagueEntry", "silverLeagueEntry", "goldLeagueEntry", "eliteLeagueEntry",
                         "challengerLeagueEntry", "expertLeagueEntry" }, typeof(Widget_LeagueEntry))))
                     .With(O(typeof(ShopPanel)).With(N("firstButton", typeof(ShopButton)), N("gsItemButtonPrefab", typeof(ShopButton), typeof(UIDragScrollView)),

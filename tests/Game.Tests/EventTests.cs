@@ -80,8 +80,9 @@ namespace GameTests
         [Fact]
         public void RankingPointEventPanelShowsTheRankingAndRewards()
         {
-            Boot();
+            Boot(Events.Insert(1, """ "LeaderboardDataRequest":{"data":[{"userName":"Ace","rank":1},{"userName":"Bee","rank":2},{"userName":"Cat","rank":3},{"userName":"Dog","rank":4}],"scriptData":{"clanNameArray":[]}}, """));
             Run("click AdventEventPanel/ShowRankingPointPanel", "frames 10");
+            Assert.Equal("Dog", Text("top100RankGrid/RankingEventEntry03/displayNameLabel"));
             Assert.Contains("\"LeaderboardDataRequest\",\"entryCount\":100,\"leaderboardShortCode\":\"LB_RANKING_EVENT.RANKING_EVENT_ID.r1\"", Log);
             Assert.Equal("100pt", Text("pointRewardsGrid/RankingRewardEntry00/titleLabel"));
             Assert.Equal("1位〜10位", Text("rankRewardsGrid/RankingRewardEntry00/titleLabel"));

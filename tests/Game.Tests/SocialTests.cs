@@ -1,7 +1,9 @@
 // Issue 12: mail, missions, ranking, league, clan and chat, options, profile, player name; answers fed to the server stand-in.
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using GamePlayer;
 using UnityEngine;
 using Xunit;
 
@@ -73,12 +75,12 @@ namespace GameTests
         public void MissionsListAndClaimOne()
         {
             Start("{'GET_PLAYER_ACHIEVEMENTS':{'scriptData':{'archivements':[" +
-                "{'display':true,'current':5,'requirement':5,'level':1,'shortCode':'BUILD_HOUSES','earned':true,'awarded':false,'exp':10,'gems':5}," +
-                "{'display':true,'current':2,'requirement':10,'level':2,'shortCode':'WIN_BATTLES','earned':false,'exp':20,'gems':10}," +
+                "{'display':true,'current':5,'requirement':5,'level':2,'shortCode':'BUILD_HOUSES','earned':true,'awarded':false,'exp':10,'gems':5}," +
+                "{'display':true,'current':2,'requirement':10,'level':3,'shortCode':'WIN_BATTLES','earned':false,'exp':20,'gems':10}," +
                 "{'display':false,'shortCode':'HIDDEN'}]}}}");
-            Run("set MissionPanel/widget_MissionEntry activeLevel MissionPanel/widget_MissionEntry/level1,MissionPanel/widget_MissionEntry/level2,MissionPanel/widget_MissionEntry/level3",
-                "click GuiController/MissionPanel/Show");
+            Run("click GuiController/MissionPanel/Show");
             var shown = Shown;
+            Assert.Equal(new[] { 1, 2 }, Runner.Find("MissionPanel/grid").GetComponentsInChildren<Widget_MissionEntry>().Select(e => e.activeLevel.Count(l => l.activeSelf)));
             Assert.Contains("widget_MissionEntry(Clone)/progressLabel  [UILabel text=5/5]", shown);
             Assert.Contains("widget_MissionEntry(Clone)/progressLabel  [UILabel text=2/10]", shown);
             Assert.DoesNotContain("HIDDEN", shown);
@@ -93,13 +95,14 @@ namespace GameTests
         [Fact]
         public void RankingShowsThePlayerAndTheTop()
         {
-            Start("{" + Ranks + "}");
-            Run("set RankingPanel topThree RankingPanel/top1,RankingPanel/top2,RankingPanel/top3", "click GuiController/RankingPanel/Show");
+            Start("{" + Ranks + ",'GET_ACTIVE_EVENTS':{'scriptData':{'type':'GET_ACTIVE_EVENTS','events':[{'_id':{'$oid':'r1'},'type':'Ranking','name':'r','endDate':'2099-01-01'}]}}}");
+            Run("click GuiController/RankingPanel/Show");
             var shown = Shown;
             Assert.Contains("myRankEntry/rankLabel  [UILabel text=12.]", shown);
             Assert.Contains("myRankEntry/trophyCountLabel  [UILabel text=120]", shown);
             Assert.Contains("rankGrid/RankEntry00/displayNameLabel  [UILabel text=Ace]", shown);
             Assert.Contains("rankGrid/RankEntry03/clanNameLabel  [UILabel text=Owls]", shown);
+            Assert.Contains("rankingEventGrid/RankingEventEntry02/displayNameLabel  [UILabel text=Cat]", shown);
             Assert.Contains("\"request\":\"AroundMeLeaderboardRequest\",\"entryCount\":1,\"leaderboardShortCode\":\"LB_TROPHIES\"", Log);
         }
 
@@ -176,12 +179,14 @@ namespace GameTests
         [Fact]
         public void ProfileOfARankedPlayerOpens()
         {
-            Start("{" + Ranks + ",'GET_PLAYER_PROFILE':{'scriptData':{'type':'GET_PLAYER_PROFILE','playerProfile':{'displayName':'Bee','clanName':'Bears','trophyCount':'800','attackCount':'12'}}}}");
-            Run("set RankingPanel topThree RankingPanel/top1,RankingPanel/top2,RankingPanel/top3", "click GuiController/RankingPanel/Show",
+            Start("{" + Ranks + ",'GET_PLAYER_PROFILE':{'scriptData':{'type':'GET_PLAYER_PROFILE','playerProfile':{'displayName':'Bee','clanName':'Bears','trophyCount':'800','attackCount':'12'}," +
+                "'archivements':[{'display':true,'current':4,'requirement':8,'level':2,'shortCode':'WIN_BATTLES'}]}}}");
+            Run("click GuiController/RankingPanel/Show",
                 "click RankEntry01/PopUpWillShow", "click RankingPanel/ShowPlayerProfile");
             Assert.Contains("\"eventKey\":\"GET_PLAYER_PROFILE\",\"EVENT_DATA\":{\"playerId\":\"a2\"}", Log);
             Assert.Contains("widget_PlayerProfile/playerNameLabel  [UILabel text=Bee]", Shown);
             Assert.Contains("widget_PlayerProfile/attackCountLabel  [UILabel text=12]", Shown);
+            Assert.Equal(new[] { 1 }, Runner.Find("PlayerProfilePanel/grid").GetComponentsInChildren<Widget_MissionEntry>().Select(e => e.activeLevel.Count(l => l.activeSelf)));
         }
 
         [Fact]
