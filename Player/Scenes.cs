@@ -31,8 +31,10 @@ namespace GamePlayer
         public const string Boot = "Boot";
         static SceneObject O(params Type[] components) => new SceneObject(components);
         static SceneObject N(string name, params Type[] components) => new SceneObject(components) { Name = name };
-        static SceneObject Troop(string id) => new SceneObject(new[] { typeof(OBREZA.UI.Main.Training.TroopButton), typeof(Animation), typeof(BoxCollider) })
-            { Name = id, Init = go => go.GetComponent<OBREZA.UI.Main.Training.TroopButton>().troopId = id };
+        // One button of that kind per troop of the shipped data, named after the troop it shows.
+        static readonly string[] TroopIds = UnitDatabase.instance.GetUnitIdsForType(UnitType.Troop);
+        static SceneObject[] Troops(params Type[] button) => Array.ConvertAll(TroopIds, id => new SceneObject(button)
+            { Name = id, Init = go => button[0].GetField("troopId").SetValue(go.GetComponent(button[0]), id) });
         static SceneObject T(string name, params Type[] components) => new SceneObject(components) { Name = name, Template = true };
         static void Grouped(GameObject go) => go.GetComponent<UIToggle>().group = 1;
         static SceneObject[] Each(params Type[] components) => Array.ConvertAll(components, c => O(c));
@@ -54,7 +56,7 @@ namespace GamePlayer
             ["LoadingGui"] = new[]
             {
                 O(typeof(LevelLoader)).With(Each(typeof(GameClient), typeof(GameMessageHandler), typeof(LoadingPanel), typeof(LoadTransitionPanel),
-                    typeof(SetPlayerInfoPanel), typeof(AlertPanel), typeof(BusyPanel), typeof(TouchBlockerPanel), typeof(Tutorial))),
+                    typeof(SetPlayerInfoPanel), typeof(AlertPanel), typeof(BusyPanel), typeof(TouchBlockerPanel), typeof(Tutorial), typeof(EELineController))),
             },
             ["UseAgreement"] = new[] { O(typeof(UseAgreementController)) },
             ["TutorialIntro"] = new[] { O(typeof(TutorialIntroController)).With(O(typeof(SetPlayerInfoPanel)).Then(TutorialRegistration)) },
@@ -67,13 +69,17 @@ namespace GamePlayer
             },
             ["Gui"] = new[]
             {
-                O(typeof(GuiController)).With(O(typeof(TrainingPanel)).With(N("troopButtons").With(Troop("buna"), Troop("eno"))))
-                    .With(O(typeof(OBREZA.ResearchPanel)).With(new SceneObject(new[] { typeof(OBREZA.ResearchButton) })
-                        { Name = "buna", Init = go => go.GetComponent<OBREZA.ResearchButton>().troopId = "buna" })).With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation)))
+                O(typeof(GuiController)).With(O(typeof(TrainingPanel)).With(N("troopButtons").With(Troops(typeof(OBREZA.UI.Main.Training.TroopButton), typeof(Animation), typeof(BoxCollider))),
+                        N("queueGrid", typeof(UIGrid), typeof(Animation)).With(Named(TroopIds.Select((id, i) => "queueItem" + (i + 1)).ToArray(), typeof(TroopQueueItemView)))) // a slot per kind of troop queued
+                        .Then(go => Put(go, typeof(TrainingPanel), "queueItems", go.transform.Find("queueGrid").GetComponentsInChildren<TroopQueueItemView>(true))))
+                    .With(O(typeof(OBREZA.ResearchPanel)).With(Troops(typeof(OBREZA.ResearchButton)))
+                        .Then(go => Put(go, typeof(OBREZA.ResearchPanel), "researchButtons", go.GetComponentsInChildren<OBREZA.ResearchButton>(true))))
+                    .With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation)), O(typeof(InfoPanel)).With(N("firstItem", typeof(OBREZA.UI.Main.Info.Property))))
+                    .With(O(typeof(OptionsPanel)).Then(OnChange<OptionsPanel>("soundFxToggle", "SoundFxToggleChange", "musicToggle", "MusicToggleChange")))
                     .With(O(typeof(GachaResultPanel)).With(N("gachaAnimator", typeof(Animator)).Set(GachaFlow)))
                     .With(Each(typeof(HeaderPanel), typeof(VillagePanel),
-                        typeof(InfoPanel), typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
-                        typeof(VillageAttackedMessagesPanel), typeof(BattlePanel), typeof(OptionsPanel), typeof(WeeklyEventPanel), typeof(AdventEventPanel)))
+                        typeof(RankingPointEventPanel), typeof(MailPanel), typeof(EventPanel),
+                        typeof(VillageAttackedMessagesPanel), typeof(BattlePanel), typeof(WeeklyEventPanel), typeof(AdventEventPanel)))
                     .With(O(typeof(ClanPanel)).With(O(typeof(ChatPanel))))
                     .With(O(typeof(MissionPanel)).With(N("grid", typeof(UIGrid)), N("widget_MissionEntry", typeof(Widget_MissionEntry))
                         .With(Named(new[] { "level1", "level2", "level3" }, typeof(UISprite)))))
@@ -109,10 +115,11 @@ namespace GamePlayer
             },
             ["MapEditorGui"] = new[]
             {
-                O(typeof(OBREZA.MapEditorGuiController)).With(Each(typeof(OBREZA.MapName), typeof(OBREZA.NPCSettings)))
+                O(typeof(OBREZA.MapEditorGuiController)).With(O(typeof(OBREZA.MapName)).Then(OnChange<OBREZA.MapName>("nameInput", "OnChange")),
+                        O(typeof(OBREZA.NPCSettings)).Then(OnChange<OBREZA.NPCSettings>("trophiesInput", "OnTrophyCountChange", "expInput", "OnEXPChange")))
                     .With(O(typeof(OBREZA.Tray)).Then(go => go.transform.Find("firstItem").gameObject.SetActive(true)))
                     .With(TroopCounter("armyTroops", false), TroopCounter("armyHouseTroops", true)),
-                O(typeof(FramesPerSecondLabel), typeof(UILabel)), O(typeof(HPSliderWidget), typeof(TweenAlpha)),
+                O(typeof(FramesPerSecondLabel), typeof(UILabel)), O(typeof(HPSliderWidget), typeof(TweenAlpha)).Then(OnChange<HPSliderWidget>("hpSlider", "SliderValueChanged")),
             },
             ["SingleplayerAttack"] = Battle(typeof(SingleplayerController)),
             ["OnlinePlayerAttack"] = Battle(typeof(OnlineBattleController)),
@@ -146,6 +153,17 @@ namespace GamePlayer
         // The result screen's controller: the draw starts its show, a touch on it reveals the hero, the next one dismisses it.
         static void GachaFlow(GameObject go) => go.GetComponent<Animator>().transitions = new[] { ">start>Base Layer.WaitTouchOne",
             "Base Layer.WaitTouchOne>touchDown>Base Layer.TouchDown", "Base Layer.TouchDown>touchUp>Base Layer.WaitTouchTwo", "Base Layer.WaitTouchTwo>touchUp>Base Layer.Dismiss" };
+
+        // Editor-wired event links: the widget in each named field of the script calls the method after it on a change.
+        static Action<GameObject> OnChange<T>(params string[] links) where T : MonoBehaviour => go =>
+        {
+            var script = go.GetComponent<T>();
+            for (int i = 0; i < links.Length; i += 2)
+            {
+                var widget = typeof(T).GetField(links[i], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(script);
+                ((List<EventDelegate>)widget.GetType().GetField("onChange").GetValue(widget)).Add(new EventDelegate(script, links[i + 1]));
+            }
+        };
 
         // The quest map's attack button runs the overlay's OnAttack.
         static void AttackButton(GameObject go) =>

@@ -85,9 +85,10 @@ namespace GameTests
             Assert.Contains("armyHouseTroops/numberLabel  [UILabel text=002]", Output.ToString());
             Assert.Equal("2", Placed("army_camp").metadata["buna"]);
             Assert.Equal("1", MapEditorController.instance.map.metadata["buna"]);
-            Run("click MapEditorGuiController/TestMap", "frames 10");
+            Run("type MapName/nameInput Mossy", "type NPCSettings/trophiesInput 30", "type NPCSettings/expInput 12", "click MapEditorGuiController/TestMap", "frames 10");
             Assert.Equal("SingleplayerAttack", Application.loadedLevelName);
             Assert.Equal("2", MapEditorGuiController.testMap.mapObjects.Single(m => m.idString == "army_camp").metadata["buna"]);
+            Assert.Contains("\"mapName\":\"Mossy\",\"trophies\":\"30\",\"exp\":\"12\"", PlayerPrefs.GetString("MapEditorMap"));
         }
 
         [Fact]
@@ -120,6 +121,8 @@ namespace GameTests
             Run("click Grid/army_camp(Clone)", "frames 2", "click HPSliderWidget/Down", "frames 2", "screen");
             Assert.Contains("HPSliderWidget/hpLabel  [UILabel text=HP: 249]", Output.ToString());
             Assert.Equal(249f, Placed("army_camp").health);
+            Run("set HPSliderWidget/hpSlider value 0.4", "frames 2"); // the slider moved to 40% of the 250 hitpoints
+            Assert.Equal(100f, Placed("army_camp").health);
         }
 
         [Fact]

@@ -166,8 +166,7 @@ namespace GameTests
         public void OptionsTurnSoundAndMusicOffInPlayerPrefs()
         {
             Start("{}");
-            Run("click GuiController/OptionsPanel/Show", "click OptionsPanel/soundFxToggle", "click OptionsPanel/SoundFxToggleChange",
-                "click OptionsPanel/musicToggle", "click OptionsPanel/MusicToggleChange");
+            Run("click GuiController/OptionsPanel/Show", "click OptionsPanel/soundFxToggle", "click OptionsPanel/musicToggle");
             Assert.Equal("False", PlayerPrefs.GetString("soundFx"));
             Assert.Equal("False", PlayerPrefs.GetString("music"));
             Assert.True(UnityEngine.Object.FindObjectOfType<DarkTonic.MasterAudio.MasterAudio>().mixerMuted);

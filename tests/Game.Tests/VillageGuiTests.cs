@@ -36,6 +36,7 @@ namespace GameTests
             Run("click ContextWidget/Info", "frames 3");
             Assert.Same(GuiController.instance.infoPanel, GuiController.instance.currentPanel);
             Assert.Contains("text=town_hall Lv1", Shown("GuiController/InfoPanel/nameLabel"));
+            Assert.Contains("text=StorageCapacityGold", Shown("GuiController/InfoPanel/firstItem/label"));
         }
 
         [Fact]
@@ -82,6 +83,7 @@ namespace GameTests
             Run("click Grid/barracks(Clone) #1", "frames 3", "click VillagePanel/PushPanel TrainingPanel", "press troopButtons/buna", "press troopButtons/eno", "frames 3");
             Assert.Contains("text=2/20", Shown("GuiController/TrainingPanel/trainingCapacityLabel"));
             Assert.Contains("ENQUEUE_TROOP_DATA\":{\"uniqueId\":1,\"troopType\":\"eno\"", Log);
+            Assert.Contains("text=1x", Shown("GuiController/TrainingPanel/queueGrid/queueItem2/countLabel"));
             Run("wait 41");
             Assert.Contains("text=2/20", Shown("GuiController/TrainingPanel/storageCapacityLabel"));
             Assert.Contains("text=0/20", Shown("GuiController/TrainingPanel/trainingCapacityLabel"));
@@ -98,6 +100,7 @@ namespace GameTests
             Assert.Contains("text=59m57s", Shown("PopupHudRoot/Popup_Timer002/timerLabel"));
             Assert.True((float)G.elixir < elixir);
             Assert.Contains("\"eventKey\":\"LAB_RESEARCH\"", Log);
+            Assert.Contains("text=nameko", Shown("GuiController/ResearchPanel/nameko/nameLabel"));
         }
     }
 }
