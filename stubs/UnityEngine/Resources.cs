@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Resources, ScriptableObject and TextAsset. Resources.Load reads the game's shipped data under
 // Resources/ (copied next to the program): `<path>.json` fills a ScriptableObject's serialized fields (or describes a prefab:
-// {"name": "...", "components": ["GameComponent", …], "fields": {"GameComponent": {field values}}}; a prefab field
+// {"name": "...", "tag"/"layer": "...", "components": ["GameComponent", …], "fields": {"GameComponent": {field values}}}; a prefab field
 // may name another shipped prefab); `<path>.txt`/`.bytes`/`.json`
 // is a TextAsset (a TextAsset field in such data names one). Art and anything else
 // it cannot have comes back as a blank placeholder of the asked type.
@@ -134,6 +134,7 @@ namespace UnityEngine
         {
             var go = new GameObject(e.GetProperty("name").GetString(), true) { asset = true };
             if (e.TryGetProperty("tag", out var tag)) go.tag = tag.GetString();
+            if (e.TryGetProperty("layer", out var layer)) go.layer = LayerMask.NameToLayer(layer.GetString());
             if (e.TryGetProperty("components", out var comps))
                 foreach (var c in comps.EnumerateArray())
                 {

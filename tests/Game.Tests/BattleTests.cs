@@ -63,11 +63,13 @@ namespace GameTests
         {
             Answers("{\"BATTLE_REPLAY\":{\"messages\":[{\"data\":{\"type\":\"BATTLE_REPLAY\",\"battleInstance\":{\"map\":" +
                 File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Maps/scenario_001.json")) + ",\"events\":[{\"type\":\"spawnedTroop\",\"troop\":\"buna\"," +
-                "\"time\":0.5,\"x\":5,\"y\":5}],\"duration\":1,\"gold\":120,\"elixir\":80},\"attackerHeroes\":[],\"defenderHeroes\":[]}}]}}");
+                "\"time\":0.5,\"x\":5,\"y\":5},{\"type\":\"spawnedTroop\",\"troop\":\"matutake\",\"time\":0.5,\"x\":28,\"y\":19}],\"duration\":4,\"gold\":120,\"elixir\":80}," +
+                "\"attackerHeroes\":[],\"defenderHeroes\":[]}}]}}");
             Boot("");
-            Run("scene BattleReplay", "wait 2", "screen");
+            Run("scene BattleReplay", "wait 5", "screen");
             var shown = Output.ToString();
             Assert.Contains("\nbuna(Clone)", shown);
+            Assert.Contains("AttackUI/ProgressView/percentLabel  [UILabel text=25%]", shown); // the matutake destroyed the gold storage
             Assert.Contains("AttackUI/Result/acquiredGoldLabel  [UILabel text=120]", shown);
             Assert.Contains("AttackUI/Result/acquiredElixirLabel  [UILabel text=80]", shown);
         }

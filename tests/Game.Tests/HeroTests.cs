@@ -71,6 +71,7 @@ namespace GameTests
             Assert.Contains("heroGrid/Card001/shadeLabel  [UILabel text=characterSetToAltar]", shown);
             Assert.Contains("HeroPanel/currentHeroCard/partyRibbon", shown);
             Assert.Contains("HeroPanel/currentHeroCard/skillDetail/skillName  [UILabel text=skill_spin]", shown);
+            Assert.Contains("\nHero(Clone)/artRootTransform/shiitake(Clone)", shown); // the altar's hero stands on it
         }
 
         [Fact]
