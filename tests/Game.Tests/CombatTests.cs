@@ -53,13 +53,14 @@ namespace GameTests
         [Fact]
         public void CannonShootsGroundTroopsInRangeUntilTheyDie()
         {
-            Battle(At("turret", 14, 18), At("crossbow", 30, 2), At("wizard_tower", 2, 2));
-            Character near = Tray(18, 23), far = Tray(38, 38), air = Place("eri", 12, 22), byBow = Place("eri", 32, 9), byWizard = Place("eri", 8, 8);
+            Battle(At("turret", 14, 18), At("crossbow", 30, 2), At("wizard_tower", 2, 2), At("tesla", 2, 34));
+            Character near = Tray(18, 23), far = Tray(38, 38), air = Place("eri", 12, 22), byBow = Place("eri", 32, 9), byWizard = Place("eri", 8, 8), byTesla = Place("eri", 5, 33);
             air.flying = true;
             Run("wait 2");
             Assert.InRange(near.health.hitpoints, 1f, near.health.maxHitpoints - 1f);
             Assert.InRange(byBow.health.hitpoints, 1f, byBow.health.maxHitpoints - 60f); // the crossbow's bolts
             Assert.InRange(byWizard.health.hitpoints, 1f, byWizard.health.maxHitpoints - 11f); // the wizard tower's splash
+            Assert.InRange(byTesla.health.hitpoints, 1f, byTesla.health.maxHitpoints - 34f); // the hidden tesla's shots
             Assert.Equal(far.health.maxHitpoints, far.health.hitpoints);
             Assert.Equal(air.health.maxHitpoints, air.health.hitpoints);
             Run("wait 4");

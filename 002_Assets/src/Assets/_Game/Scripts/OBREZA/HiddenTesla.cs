@@ -143,6 +143,7 @@ namespace OBREZA {
 		    } else {
 		    	targetTracker.targetLayers = 1 << GameConfig.PlayerUnitLayer;
 		    }
+		    targetTracker.enabled = true;
 
 		    if (!mapObject.underConstruction) {
 		    	Hide ();
