@@ -34,9 +34,7 @@ namespace GameTests
             Player.Frames(1);
             Assert.Equal("LoadingGui", Application.loadedLevelName);
             Assert.NotNull(LevelLoader.instance);
-            var err = System.Console.Error; var log = new System.IO.StringWriter(); System.Console.SetError(log);
-            try { Player.Frames(20); } finally { System.Console.SetError(err); }
-            Assert.Matches(@"eeafPlugin\.ADINIT\(\)[\s\S]*DAU FAILED! init: True", log.ToString()); // the ad tracker's Start, then its DAU on the next level load
+            Assert.Matches(@"eeafPlugin\.ADINIT\(\)[\s\S]*DAU FAILED! init: True", Stderr(() => Player.Frames(20))); // the ad tracker's Start, then its DAU on the next level load
         }
     }
 }

@@ -147,12 +147,7 @@ namespace GameTests
         public void TimeCheckLogsTheTimeBetweenStartAndStop()
         {
             var check = new TimeCheck();
-            var err = Console.Error;
-            var captured = new StringWriter();
-            Console.SetError(captured);
-            try { check.Start(); Run("frames 3"); check.Stop("load: "); }
-            finally { Console.SetError(err); }
-            Assert.Contains("load: 0.1", captured.ToString());
+            Assert.Contains("load: 0.1", Stderr(() => { check.Start(); Run("frames 3"); check.Stop("load: "); }));
         }
     }
 }

@@ -34,6 +34,17 @@ namespace GameTests
 
         protected void Run(params string[] lines) { foreach (var l in lines) Player.Run(l); }
 
+        /// <summary>What the game logged to stderr (Debug.Log) while running that.</summary>
+        protected static string Stderr(Action run)
+        {
+            var err = Console.Error;
+            var captured = new StringWriter();
+            Console.SetError(captured);
+            try { run(); }
+            finally { Console.SetError(err); }
+            return captured.ToString();
+        }
+
         /// <summary>Boots a signed-up player (the server stand-in's account has done the intro) into the village.</summary>
         protected void BootToVillage(string scriptData = "{\"flags\":{\"tutorialIntro\":\"true\"}}")
         {

@@ -71,6 +71,9 @@ namespace GameTests
             Assert.Contains("defenseLogGrid/widgetMailEntry(Clone)/damagePercentLabelLose  [UILabel text=60%]", Shown);
         }
 
+        // The level sprites lit on each mission entry of the list at that grid.
+        static int[] LitLevels(string grid) => Runner.Find(grid).GetComponentsInChildren<Widget_MissionEntry>().Select(e => e.activeLevel.Count(l => l.activeSelf)).ToArray();
+
         [Fact]
         public void MissionsListAndClaimOne()
         {
@@ -80,7 +83,7 @@ namespace GameTests
                 "{'display':false,'shortCode':'HIDDEN'}]}}}");
             Run("click GuiController/MissionPanel/Show");
             var shown = Shown;
-            Assert.Equal(new[] { 1, 2 }, Runner.Find("MissionPanel/grid").GetComponentsInChildren<Widget_MissionEntry>().Select(e => e.activeLevel.Count(l => l.activeSelf)));
+            Assert.Equal(new[] { 1, 2 }, LitLevels("MissionPanel/grid"));
             Assert.Contains("widget_MissionEntry(Clone)/progressLabel  [UILabel text=5/5]", shown);
             Assert.Contains("widget_MissionEntry(Clone)/progressLabel  [UILabel text=2/10]", shown);
             Assert.DoesNotContain("HIDDEN", shown);
@@ -185,7 +188,7 @@ namespace GameTests
             Assert.Contains("\"eventKey\":\"GET_PLAYER_PROFILE\",\"EVENT_DATA\":{\"playerId\":\"a2\"}", Log);
             Assert.Contains("widget_PlayerProfile/playerNameLabel  [UILabel text=Bee]", Shown);
             Assert.Contains("widget_PlayerProfile/attackCountLabel  [UILabel text=12]", Shown);
-            Assert.Equal(new[] { 1 }, Runner.Find("PlayerProfilePanel/grid").GetComponentsInChildren<Widget_MissionEntry>().Select(e => e.activeLevel.Count(l => l.activeSelf)));
+            Assert.Equal(new[] { 1 }, LitLevels("PlayerProfilePanel/grid"));
         }
 
         [Fact]
