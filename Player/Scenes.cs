@@ -54,7 +54,9 @@ namespace GamePlayer
         // A mission list as its prefab holds it: the grid, and the entry template with its three level sprites (SetInfo lights the first level - 1).
         static readonly string[] Levels = { "level1", "level2", "level3" };
         static SceneObject[] MissionList() => new[] { N("grid", typeof(UIGrid)), T("widget_MissionEntry", typeof(Widget_MissionEntry))
-            .With(Named(Levels, typeof(UISprite))).Then(go => go.GetComponent<Widget_MissionEntry>().activeLevel = Array.ConvertAll(Levels, n => go.transform.Find(n).gameObject)) };
+            .With(Named(Levels, typeof(UISprite))).With(N("rewardContents").With(N("awardButton", typeof(UIButton))))
+            .Then(go => go.GetComponent<Widget_MissionEntry>().activeLevel = Array.ConvertAll(Levels, n => go.transform.Find(n).gameObject))
+            .Then(OnClick<Widget_MissionEntry>("rewardContents/awardButton", "GetAward")) };
 
         // A ranking's three top entries, the children prefix1..3.
         static Widget_RankEntry[] TopThree(GameObject go, string prefix) => Array.ConvertAll(new[] { 1, 2, 3 }, i => go.transform.Find(prefix + i).GetComponent<Widget_RankEntry>());
@@ -109,10 +111,12 @@ namespace GamePlayer
                     .With(O(typeof(HeroPanel)).With(N("currentHeroCard", typeof(WidgetHeroCard), typeof(UIButton)).With(N("skillDetail", typeof(SkillDetailWidget))), T("cardPrefab", typeof(WidgetHeroCard), typeof(UIButton), typeof(BoxCollider))))
                     .With(O(typeof(ZukanPanel)).With(T("widget_ZukanEntry", typeof(Widget_ZukanEntry))), O(typeof(HeroDetailsPanel)).With(N("heroImage", typeof(UI2DSprite), typeof(UIButton)))
                         .With(Named(new[] { "hpStatusBar", "attackStatusBar", "specialDamageBar", "reviveTimeBar" }, typeof(StatusBarWidget), typeof(UIProgressBar))))
-                    .With(O(typeof(GachaPanel)).With(N("dailyPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaDailyPanel)),
-                        N("premiumPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaPremiumPanel)), N("exchangePanel", typeof(UIPanel)).With(O(typeof(Widget_GachaExchangeEntry), typeof(UIButton)).Then(ExchangeEntry)),
+                    .With(O(typeof(GachaPanel)).With(N("dailyPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaDailyPanel)).With(N("gachaButton", typeof(UIButton))),
+                        N("premiumPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaPremiumPanel)).With(Named(new[] { "ticketGacharuButton", "gemGacharuButton" }, typeof(UIButton))), N("exchangePanel", typeof(UIPanel)).With(O(typeof(Widget_GachaExchangeEntry), typeof(UIButton)).Then(ExchangeEntry)),
                         N("tabGrid", typeof(UIGrid)).With(Tab("dailyPanel"), Tab("premiumPanel"), Tab("exchangePanel"),
-                            Tab("eventPanel").Set(go => Put(go.transform.parent.parent.gameObject, typeof(GachaPanel), "eventTab", go.GetComponent<UIToggle>()))))),
+                            Tab("eventPanel").Set(go => Put(go.transform.parent.parent.gameObject, typeof(GachaPanel), "eventTab", go.GetComponent<UIToggle>()))))
+                        .Then(OnClick<GachaPanel>("dailyPanel/gachaButton", "DailyGacharu", "premiumPanel/ticketGacharuButton", "PremiumGacharu", "premiumPanel/gemGacharuButton", "PremiumGacharu",
+                            "premiumPanel/btn_SRgacha", "SRRankTicketGacharu", "premiumPanel/btn_SSRgacha", "SSRRankTicketGacharu"))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)), O(typeof(DarkTonic.MasterAudio.MasterAudio), typeof(DarkTonic.MasterAudio.PlaylistController)),
             },
             ["OtherVillage"] = new[]
@@ -196,6 +200,13 @@ namespace GamePlayer
                 var widget = typeof(T).GetField(links[i], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(script);
                 ((List<EventDelegate>)widget.GetType().GetField("onChange").GetValue(widget)).Add(new EventDelegate(script, links[i + 1]));
             }
+        };
+
+        // Editor-wired taps: the button at each path under the object runs the method of its script T after it.
+        static Action<GameObject> OnClick<T>(params string[] links) where T : MonoBehaviour => go =>
+        {
+            for (int i = 0; i < links.Length; i += 2)
+                go.transform.Find(links[i]).GetComponent<UIButton>().onClick.Add(new EventDelegate(go.GetComponent<T>(), links[i + 1]));
         };
 
         // The quest map's attack button runs the overlay's OnAttack.

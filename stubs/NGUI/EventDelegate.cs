@@ -1,14 +1,17 @@
 // Stand-in for NGUI's EventDelegate: a callback kept in a widget's list (onClick, onChange…), either a delegate
-// or a method named on a target script (with parameters), run by reflection.
+// or a method named on a target script (with parameters), run by reflection. Serializable, as NGUI's is, so a cloned
+// prefab's link calls the clone's script.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
 
+    [System.Serializable]
     public class Parameter
     {
         public Object obj;
@@ -37,6 +40,7 @@ public class EventDelegate
     public Parameter[] parameters;
     readonly Callback mCallback;
 
+    public EventDelegate() { }
     public EventDelegate(Callback call) { mCallback = call; }
     public EventDelegate(MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
 

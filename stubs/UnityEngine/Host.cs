@@ -186,13 +186,18 @@ namespace UnityEngine
             BeforeGUI?.Invoke();
             Run(scripts, "OnGUI");
             foreach (var mb in scripts) foreach (var co in mb.routines.ToList()) if (co.Ready(true)) co.Step();
-            foreach (var d in destroyQueue.ToList())
-                if (Time.time >= d.at) { destroyQueue.Remove(d); if (!ReferenceEquals(d.obj, null)) DestroyNow(d.obj); }
+            DestroyDue();
             while (loadQueue.Count > 0)
             {
                 var (name, additive) = loadQueue[0]; loadQueue.RemoveAt(0);
                 LoadScene(name, additive);
             }
+            DestroyDue(); // as Unity: what a loaded scene's Awake destroys is gone before its Start
+        }
+        static void DestroyDue()
+        {
+            foreach (var d in destroyQueue.ToList())
+                if (Time.time >= d.at) { destroyQueue.Remove(d); if (!ReferenceEquals(d.obj, null)) DestroyNow(d.obj); }
         }
         static void Run(List<MonoBehaviour> scripts, string name)
         {

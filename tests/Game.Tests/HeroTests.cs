@@ -32,7 +32,7 @@ namespace GameTests
         public void DailyGachaShowsTheNewHeroOnTheResultScreenUntilTwoTaps()
         {
             Village(H(1, "shiitake"), Drawn("GACHA_DAILY", H(3, "hiratake")));
-            Run("click GuiController/PushPanel GachaPanel", "frames 10", "click GachaPanel/DailyGacharu", "frames 5", "screen");
+            Run("click GuiController/PushPanel GachaPanel", "frames 10", "click tabGrid/dailyTab", "click dailyPanel/gachaButton", "frames 5", "screen");
             Assert.Contains("GachaResultPanel/serifuLabel  [UILabel text=hiratake]", Output.ToString());
             Assert.Contains("GachaPanel/heroLabel  [UILabel text=2/100]", Output.ToString());
             Assert.Equal(GuiController.instance.gachaResultPanel, GuiController.instance.currentPanel);
@@ -44,7 +44,7 @@ namespace GameTests
         public void PremiumGachaAsksThenShowsTheNewHero()
         {
             Village(H(1, "shiitake"), Drawn("GACHA_PREMIUM", H(4, "benitengu")), 500);
-            Run("click GuiController/PushPanel GachaPanel", "frames 10", "click GachaPanel/PremiumGacharu", "frames 10", "click AlertPanel/okButton", "frames 5", "screen");
+            Run("click GuiController/PushPanel GachaPanel", "frames 10", "click premiumPanel/gemGacharuButton", "frames 10", "click AlertPanel/okButton", "frames 5", "screen");
             Assert.Contains("GachaResultPanel/serifuLabel  [UILabel text=benitengu]", Output.ToString());
             Assert.Contains("GachaResultPanel/raritySSR", Output.ToString());
             Assert.Contains("\"eventKey\":\"GACHA_PREMIUM\"", Log);
@@ -55,7 +55,7 @@ namespace GameTests
         public void PremiumGachaWithTooFewGemsShowsNotEnoughGems()
         {
             Village(H(1, "shiitake"), "{}", 499);
-            Run("click GuiController/PushPanel GachaPanel", "frames 10", "click GachaPanel/PremiumGacharu", "frames 5", "screen");
+            Run("click GuiController/PushPanel GachaPanel", "frames 10", "click premiumPanel/gemGacharuButton", "frames 5", "screen");
             Assert.Contains("AlertPanel/titleLabel  [UILabel text=notEnoughGems]", Output.ToString());
             Assert.DoesNotContain("GACHA_PREMIUM", Log);
         }

@@ -63,7 +63,9 @@ namespace GameTests
         [Fact]
         public void MapEditorSetsTheModesOfTheSelectedBuildingAndRemovesIt()
         {
+            eeafPlugin.calls.Clear();
             OpenEditor();
+            Assert.Single(eeafPlugin.calls, "ADINIT()"); // the loading scene the editor adds again destroys itself before its parts start
             Run("click Grid/crossbow(Clone)", "click MapEditorGuiController/ChangeXBowMode", "click MapEditorGuiController/ChangeTakenoko",
                 "click Grid/inferno_tower(Clone)", "click MapEditorGuiController/ChangeInfernoMode", "frames 2", "screen");
             Assert.Equal(XBow.Mode.Ground, Placed("crossbow").XbowMode);

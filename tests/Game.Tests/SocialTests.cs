@@ -87,8 +87,9 @@ namespace GameTests
             Assert.Contains("widget_MissionEntry(Clone)/progressLabel  [UILabel text=5/5]", shown);
             Assert.Contains("widget_MissionEntry(Clone)/progressLabel  [UILabel text=2/10]", shown);
             Assert.DoesNotContain("HIDDEN", shown);
-            Run("click grid/widget_MissionEntry(Clone)/GetAward");
+            Run("click grid/widget_MissionEntry(Clone)[2]/rewardContents/awardButton", "click grid/widget_MissionEntry(Clone)/rewardContents/awardButton");
             Assert.Contains("\"eventKey\":\"ACHIEVEMENT_ADD\",\"EVENT_DATA\":{\"shortCode\":\"BUILD_HOUSES\"}", Log);
+            Assert.DoesNotContain("WIN_BATTLES", Log);
         }
 
         const string Ranks = "'AroundMeLeaderboardRequest':{'data':[{'userName':'Rival','rank':11,'TROPHIES':'130'},{'userName':'Tester','TROPHIES':'120','rank':12}]}," +
