@@ -34,7 +34,7 @@ namespace GamePlayer
         // One button of that kind per troop of the shipped data, named after the troop it shows.
         static readonly string[] TroopIds = UnitDatabase.instance.GetUnitIdsForType(UnitType.Troop);
         static SceneObject[] Troops(params Type[] button) => Array.ConvertAll(TroopIds, id => new SceneObject(button)
-            { Name = id, Init = go => button[0].GetField("troopId").SetValue(go.GetComponent(button[0]), id) });
+            { Name = id, Init = go => Put(go, button[0], "troopId", id) });
         static SceneObject T(string name, params Type[] components) => new SceneObject(components) { Name = name, Template = true };
         static void Grouped(GameObject go) => go.GetComponent<UIToggle>().group = 1;
         static SceneObject[] Each(params Type[] components) => Array.ConvertAll(components, c => O(c));
@@ -56,7 +56,7 @@ namespace GamePlayer
         static SceneObject[] MissionList() => new[] { N("grid", typeof(UIGrid)), T("widget_MissionEntry", typeof(Widget_MissionEntry))
             .With(Named(Levels, typeof(UISprite))).With(N("rewardContents").With(N("awardButton", typeof(UIButton))))
             .Then(go => go.GetComponent<Widget_MissionEntry>().activeLevel = Array.ConvertAll(Levels, n => go.transform.Find(n).gameObject))
-            .Then(OnClick<Widget_MissionEntry>("rewardContents/awardButton", "GetAward")) };
+            .Then(Links<Widget_MissionEntry>("onClick", "rewardContents/awardButton", "GetAward")) };
 
         // A ranking's three top entries, the children prefix1..3.
         static Widget_RankEntry[] TopThree(GameObject go, string prefix) => Array.ConvertAll(new[] { 1, 2, 3 }, i => go.transform.Find(prefix + i).GetComponent<Widget_RankEntry>());
@@ -86,7 +86,7 @@ namespace GamePlayer
                     .With(O(typeof(OBREZA.ResearchPanel)).With(Troops(typeof(OBREZA.ResearchButton)))
                         .Then(go => Put(go, typeof(OBREZA.ResearchPanel), "researchButtons", go.GetComponentsInChildren<OBREZA.ResearchButton>(true))))
                     .With(O(typeof(OBREZA.UI.Main.Home.HomePanel), typeof(Animation)), O(typeof(InfoPanel)).With(N("firstItem", typeof(OBREZA.UI.Main.Info.Property))))
-                    .With(O(typeof(OptionsPanel)).Then(OnChange<OptionsPanel>("soundFxToggle", "SoundFxToggleChange", "musicToggle", "MusicToggleChange")))
+                    .With(O(typeof(OptionsPanel)).Then(Links<OptionsPanel>("onChange", "soundFxToggle", "SoundFxToggleChange", "musicToggle", "MusicToggleChange")))
                     .With(O(typeof(GachaResultPanel)).With(N("gachaAnimator", typeof(Animator)).Set(GachaFlow)).Then(go => { Ranked(go, "rarity"); Ranked(go, "kinoko"); }))
                     .With(Each(typeof(HeaderPanel), typeof(VillagePanel),
                         typeof(MailPanel), typeof(EventPanel),
@@ -115,7 +115,7 @@ namespace GamePlayer
                         N("premiumPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaPremiumPanel)).With(Named(new[] { "ticketGacharuButton", "gemGacharuButton" }, typeof(UIButton))), N("exchangePanel", typeof(UIPanel)).With(O(typeof(Widget_GachaExchangeEntry), typeof(UIButton)).Then(ExchangeEntry)),
                         N("tabGrid", typeof(UIGrid)).With(Tab("dailyPanel"), Tab("premiumPanel"), Tab("exchangePanel"),
                             Tab("eventPanel").Set(go => Put(go.transform.parent.parent.gameObject, typeof(GachaPanel), "eventTab", go.GetComponent<UIToggle>()))))
-                        .Then(OnClick<GachaPanel>("dailyPanel/gachaButton", "DailyGacharu", "premiumPanel/ticketGacharuButton", "PremiumGacharu", "premiumPanel/gemGacharuButton", "PremiumGacharu",
+                        .Then(Links<GachaPanel>("onClick", "dailyPanel/gachaButton", "DailyGacharu", "premiumPanel/ticketGacharuButton", "PremiumGacharu", "premiumPanel/gemGacharuButton", "PremiumGacharu",
                             "premiumPanel/btn_SRgacha", "SRRankTicketGacharu", "premiumPanel/btn_SSRgacha", "SSRRankTicketGacharu"))),
                 O(typeof(ContextWidget), typeof(UIWidget), typeof(UIGrid), typeof(TweenAlpha)), O(typeof(DarkTonic.MasterAudio.MasterAudio), typeof(DarkTonic.MasterAudio.PlaylistController)),
             },
@@ -134,11 +134,11 @@ namespace GamePlayer
             },
             ["MapEditorGui"] = new[]
             {
-                O(typeof(OBREZA.MapEditorGuiController)).With(O(typeof(OBREZA.MapName)).Then(OnChange<OBREZA.MapName>("nameInput", "OnChange")),
-                        O(typeof(OBREZA.NPCSettings)).Then(OnChange<OBREZA.NPCSettings>("trophiesInput", "OnTrophyCountChange", "expInput", "OnEXPChange")))
+                O(typeof(OBREZA.MapEditorGuiController)).With(O(typeof(OBREZA.MapName)).Then(Links<OBREZA.MapName>("onChange", "nameInput", "OnChange")),
+                        O(typeof(OBREZA.NPCSettings)).Then(Links<OBREZA.NPCSettings>("onChange", "trophiesInput", "OnTrophyCountChange", "expInput", "OnEXPChange")))
                     .With(O(typeof(OBREZA.Tray)).Then(go => go.transform.Find("firstItem").gameObject.SetActive(true)))
                     .With(TroopCounter("armyTroops", false), TroopCounter("armyHouseTroops", true)),
-                O(typeof(FramesPerSecondLabel), typeof(UILabel)), O(typeof(HPSliderWidget), typeof(TweenAlpha)).Then(OnChange<HPSliderWidget>("hpSlider", "SliderValueChanged")),
+                O(typeof(FramesPerSecondLabel), typeof(UILabel)), O(typeof(HPSliderWidget), typeof(TweenAlpha)).Then(Links<HPSliderWidget>("onChange", "hpSlider", "SliderValueChanged")),
             },
             ["SingleplayerAttack"] = Battle(typeof(SingleplayerController)),
             ["OnlinePlayerAttack"] = Battle(typeof(OnlineBattleController)),
@@ -191,22 +191,15 @@ namespace GamePlayer
             go.GetComponent<UIButton>().onClick.Add(new EventDelegate(go.GetComponent<Widget_GachaExchangeEntry>(), "Exchange"));
         }
 
-        // Editor-wired event links: the widget in each named field of the script calls the method after it on a change.
-        static Action<GameObject> OnChange<T>(params string[] links) where T : MonoBehaviour => go =>
+        // Editor-wired event links: the widget at each path under the object runs the method of its script T after it, from the
+        // event list named `list` (a button's onClick; a toggle's, input's or slider's onChange).
+        static Action<GameObject> Links<T>(string list, params string[] links) where T : MonoBehaviour => go =>
         {
-            var script = go.GetComponent<T>();
             for (int i = 0; i < links.Length; i += 2)
             {
-                var widget = typeof(T).GetField(links[i], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(script);
-                ((List<EventDelegate>)widget.GetType().GetField("onChange").GetValue(widget)).Add(new EventDelegate(script, links[i + 1]));
+                var widget = go.transform.Find(links[i]).GetComponents<Component>().First(c => c.GetType().GetField(list) != null);
+                ((List<EventDelegate>)widget.GetType().GetField(list).GetValue(widget)).Add(new EventDelegate(go.GetComponent<T>(), links[i + 1]));
             }
-        };
-
-        // Editor-wired taps: the button at each path under the object runs the method of its script T after it.
-        static Action<GameObject> OnClick<T>(params string[] links) where T : MonoBehaviour => go =>
-        {
-            for (int i = 0; i < links.Length; i += 2)
-                go.transform.Find(links[i]).GetComponent<UIButton>().onClick.Add(new EventDelegate(go.GetComponent<T>(), links[i + 1]));
         };
 
         // The quest map's attack button runs the overlay's OnAttack.
@@ -220,22 +213,19 @@ namespace GamePlayer
         // A map node as its prefab holds it: its sprite for each state, three stars on its score, one of a toggle group.
         static void Node(GameObject go)
         {
-            var node = go.GetComponents<MonoBehaviour>()[0];
+            var node = go.GetComponents<MonoBehaviour>()[0].GetType();
             GameObject Child(string name) => go.transform.Find(name).gameObject;
             foreach (var state in new[] { "locked", "unlocked", "cleared" })
-                node.GetType().GetField(state + "Objects").SetValue(node, new[] { Child(state + "Sprite") });
-            var stars = Enumerable.Range(1, 3).Select(i => new GameObject("star" + i, typeof(UISprite))).ToArray();
-            foreach (var star in stars) star.transform.SetParent(Child("Score").transform, false);
-            node.GetType().GetField("stars").SetValue(node, stars.Select(star => star.GetComponent<UISprite>()).ToArray());
-            go.GetComponent<UIToggle>().group = 1;
+                Put(go, node, state + "Objects", new[] { Child(state + "Sprite") });
+            Put(go, node, "stars", Sprites(Child("Score"), "star1", "star2", "star3"));
+            Grouped(go);
         }
 
         // The intro's own registration panel, in its tutorial mode, is the one its controller shows.
         static void TutorialRegistration(GameObject go)
         {
-            var panel = go.GetComponent<SetPlayerInfoPanel>();
-            typeof(SetPlayerInfoPanel).GetField("tutorial", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(panel, true);
-            go.transform.parent.GetComponent<TutorialIntroController>().playerInfoPanel = panel;
+            Put(go, typeof(SetPlayerInfoPanel), "tutorial", true);
+            go.transform.parent.GetComponent<TutorialIntroController>().playerInfoPanel = go.GetComponent<SetPlayerInfoPanel>();
         }
 
         // The scene's orthographic camera, turned to look down on the middle (20, 0, 20) of the 40 by 40 map from that distance,
