@@ -111,6 +111,14 @@ namespace GameTests
         }
 
         [Fact]
+        public void RankingWithoutThePlayersRowShowsThePlayer()
+        {
+            Start("{" + Ranks.Replace("'Tester'", "'Tester2'") + "}");
+            Run("click GuiController/RankingPanel/Show");
+            Assert.Contains("myRankEntry/displayNameLabel  [UILabel text=Tester]", Shown);
+        }
+
+        [Fact]
         public void LeagueShowsThePlayersDivisionAndEachDivisionsBonus()
         {
             Start("{'LEAGUE_GET':{'scriptData':{'type':'LEAGUE_GET','playerLeague':{'name':'Bronze'},'playerDivision':2,'playerLeagueData':{'trophies':120},'divisionBonus':{'gold':1000}," +

@@ -98,14 +98,23 @@ public class RankingPanel : AnimatedPanel
 				SimpleJSON.JSONNode root = SimpleJSON.JSON.Parse(response.JSONString);
 				SimpleJSON.JSONArray rows = root["data"].AsArray;
 				SimpleJSON.JSONNode myData = new SimpleJSON.JSONNode();
+				bool found = false;
 				for (int i = 0; i < rows.Count; i++)
 				{
 					if (Game.instance.displayName == rows[i]["userName"].Value)
 					{
 						myData = rows[i];
+						found = true;
 					}
 				}
-				this.myRankEntry.SetInfo(myData["userName"], string.Empty, myData["TROPHIES"], myData["rank"].AsInt);
+				if (found)
+				{
+					this.myRankEntry.SetInfo(myData["userName"], string.Empty, myData["TROPHIES"], myData["rank"].AsInt);
+				}
+				else
+				{
+					this.myRankEntry.SetInfo(Game.instance.displayName, string.Empty, Game.instance.trophies.ToString(), -1);
+				}
 			}
 		});
 		new LeaderboardDataRequest().SetEntryCount(100L).SetLeaderboardShortCode("LB_TROPHIES").Send(delegate(LeaderboardDataResponse response)
