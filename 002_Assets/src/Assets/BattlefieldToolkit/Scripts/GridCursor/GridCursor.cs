@@ -77,6 +77,7 @@ public class GridCursor : MonoBehaviour {
         if (gridObject != null) {
             if (gridObject.mapObject == null) { return; }
             Detach();
+            if (gridObject != null) { return; }
         }
         gameObject.SetActive(true);
         gridObject = target;
