@@ -91,7 +91,7 @@ namespace GamePlayer
                     .With(Each(typeof(HeaderPanel), typeof(VillagePanel),
                         typeof(MailPanel), typeof(EventPanel),
                         typeof(VillageAttackedMessagesPanel), typeof(BattlePanel), typeof(WeeklyEventPanel), typeof(AdventEventPanel)))
-                    .With(O(typeof(ClanPanel)).With(O(typeof(ChatPanel))))
+                    .With(O(typeof(ClanPanel)).With(O(typeof(ChatPanel)), T("joinInfo", typeof(WidgetClanJoinInfo)).With(N("grid", typeof(UIGrid)))))
                     .With(O(typeof(MissionPanel)).With(MissionList()))
                     .With(O(typeof(PlayerProfilePanel)).With(N("scrollView", typeof(UIScrollView), typeof(UIPanel))).With(MissionList()))
                     .With(O(typeof(RankingPanel)).With(Named(new[] { "myRankEntry", "firstEntry", "top1", "top2", "top3", "myRankingEventEntry", "rankingEventFirstEntry",

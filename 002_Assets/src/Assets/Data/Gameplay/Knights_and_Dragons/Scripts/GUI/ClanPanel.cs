@@ -119,6 +119,7 @@ public class ClanPanel : AnimatedPanel
 			joinInfo.clanIcon.spriteName = clan["clanIconSpriteName"].Value;
 			joinInfo.clanInformation.text = clan["clanType"] + "\n" + clan["warFrequency"] + "\n" + clan["atmosphere"];
 			ShowMembers(JSON.Parse(response.JSONString)["teams"][0]["members"], joinInfo.grid, true, clanId);
+			joinInfo.grid.GetComponent<UIGrid>().Reposition();
 			joinTabScrollView.SetActive(false);
 			joinInfo.gameObject.SetActive(true);
 		});
