@@ -90,6 +90,14 @@ namespace GameTests
         }
 
         [Fact]
+        public void RankingPointEventPanelShownAgainKeepsOneEntryARow()
+        {
+            Boot(Events.Insert(1, """ "AroundMeLeaderboardRequest":{"data":[{"userName":"Eve","rank":5},{"userName":"Tester","rank":6},{"userName":"Fox","rank":7}]}, """));
+            Run("click AdventEventPanel/ShowRankingPointPanel", "frames 10", "click AdventEventPanel/ShowRankingPointPanel", "frames 10");
+            Assert.Equal(3, Runner.Find("RankingPointEventPanel/aroundMeRankGrid").GetComponentsInChildren<Widget_RankEntry>(true).Length);
+        }
+
+        [Fact]
         public void RescueEventMapShowsTheEventsMapsAndSelectsOne()
         {
             Boot();

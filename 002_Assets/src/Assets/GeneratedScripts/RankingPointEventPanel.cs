@@ -172,6 +172,7 @@ public class RankingPointEventPanel : AnimatedPanel {
 				}
 				JSONNode leaderboardData = JSON.Parse (response.JSONString);
 				JSONArray names = leaderboardData ["data"].AsArray;
+				int entryIndex = 0;
 
 				for (int i = 0; i < names.Count; i++) {
 					Widget_RankEntry slot = null;
@@ -180,8 +181,9 @@ public class RankingPointEventPanel : AnimatedPanel {
 
 					if(rankIndex - 1 < 3) {
 						slot = aroundMeTopThree[rankIndex - 1];
-					} else if(rankIndex - 1 - 3 < aroundMeEntries.Count) {
-						slot = aroundMeEntries[rankIndex-1-3];
+					} else if(entryIndex < aroundMeEntries.Count) {
+						slot = aroundMeEntries[entryIndex];
+						entryIndex++;
 					} else {
 						if(userId == Game.instance.playerId) { 
 							slot = Instantiate(myEntry) as Widget_RankEntry;
@@ -189,6 +191,7 @@ public class RankingPointEventPanel : AnimatedPanel {
 							slot = Instantiate(firstEntry) as Widget_RankEntry;
 						}
 						aroundMeEntries.Add(slot);
+						entryIndex++;
 					}
 
 					slot.gameObject.SetActive(true);
