@@ -351,7 +351,7 @@ public class HealPower30p : BasePassiveSkill
 {
     public override string icon { get { return "pskill_hp"; } }
 
-    public override float bonusAttackPower { get { return character.hero.hero.attackPower * 0.2f; } }
+    public override float bonusAttackPower { get { return character.hero.hero.attackPower * 0.3f; } }
 }
 
 public class HealthTwoThirdsAtkPwr10p : BasePassiveSkill
