@@ -67,8 +67,16 @@ public class Map : System.Collections.IEnumerable, IHeroSource {
         {
             if (!heroes.Contains(hero))
             {
+                int newId = 1;
+                foreach (HeroInstance other in heroes)
+                {
+                    if (other.uniqueId >= newId)
+                    {
+                        newId = other.uniqueId + 1;
+                    }
+                }
                 heroes.Add(hero);
-                hero.uniqueId = heroes.Count;
+                hero.uniqueId = newId;
             }
         }
         else
