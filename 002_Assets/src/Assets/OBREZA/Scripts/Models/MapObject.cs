@@ -336,11 +336,11 @@ public class MapObject {
                 node["mode"] = XBow.Mode.AirAndGround.ToString();
             }
             XbowMode = (XBow.Mode)(int)System.Enum.Parse(typeof(XBow.Mode), node["mode"]);
-            if (node["ammo"] == null)
+            if (node["ammoLeft"] == null)
             {
-                node["ammo"] = "1500";
+                node["ammoLeft"] = "1500";
             }
-            ammoLeft = node["ammo"].AsInt;
+            ammoLeft = node["ammoLeft"].AsInt;
         }
 		if (idString == "inferno_tower")
         {
@@ -348,11 +348,11 @@ public class MapObject {
 				node["mode"] = InfernoTower.Mode.SingleTarget.ToString();
 			}
 			infernoMode = (InfernoTower.Mode)(int)System.Enum.Parse(typeof(InfernoTower.Mode), node["mode"]);
-            if (node["ammo"] == null)
+            if (node["ammoLeft"] == null)
             {
-                node["ammo"] = "750";
+                node["ammoLeft"] = "750";
             }
-            ammoLeft = node["ammo"].AsInt;
+            ammoLeft = node["ammoLeft"].AsInt;
         }
         if (isTrap)
         {
