@@ -214,7 +214,7 @@ public class Hero : MonoBehaviour
 	{
 		Debug.Log("Update Model Hero");
 		if (_hero != null) {	
-			if (model != null) Destroy(model);
+			if (model != null) { model.transform.parent = null; Destroy(model); }
 			if (auraEffect != null) Destroy(auraEffect.gameObject);
 			
 			model = GameObject.Instantiate(_hero.definition.prefab) as GameObject;
@@ -222,6 +222,7 @@ public class Hero : MonoBehaviour
 			model.transform.localPosition = Vector3.zero;
 			model.transform.localScale = Vector3.one;
 			model.transform.localEulerAngles = Vector3.zero;
+			heroMeshRenderers = artRootTransform.GetComponentsInChildren<MeshRenderer>();
 			
 			gameObject.AddComponent<OBREZA.PausableAnimation>();
 			
@@ -245,6 +246,10 @@ public class Hero : MonoBehaviour
 			Destroy(character.ability);
 			character.ability = null;
 		}
+		
+		if (heroSkill != null) { Destroy(heroSkill); heroSkill = null; }
+		if (passive1 != null) { Destroy(passive1); passive1 = null; }
+		if (passive2 != null) { Destroy(passive2); passive2 = null; }
 		
 		// Default range
 		character.attackRange = hero.definition.range;
