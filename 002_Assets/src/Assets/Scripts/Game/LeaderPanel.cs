@@ -129,7 +129,7 @@ public class LeaderPanel : AnimatedPanel
 		newHeroItem.gameObject.SetActive(false);
 
 		List<HeroInstance> heroData = Game.instance.heroes;
-		WidgetHeroItem[] heroItems = itemGrid.GetComponentsInChildren<WidgetHeroItem>();
+		WidgetHeroItem[] heroItems = itemGrid.GetComponentsInChildren<WidgetHeroItem>(true);
 	
 		for (int i = 0; i < heroData.Count; i++)
 		{
@@ -144,6 +144,7 @@ public class LeaderPanel : AnimatedPanel
 				heroItem.transform.parent = itemGrid.transform;
 				heroItem.transform.localScale = Vector3.one;
 				heroItem.transform.localRotation = Quaternion.identity;
+				heroItem.gameObject.SetActive(true);
 			}
 			
 			heroItem.hero = heroData[i];
