@@ -91,7 +91,7 @@ public class Grid: MonoBehaviour, IEnumerable, Apex.Services.IHandleMessage<MapM
 		// singleton hack
 		_instance = this;
 
-		tileOccupation = new int[(int)gridSize.x, (int)gridSize.y];
+		tileOccupation = new int[(int)gridSize.y, (int)gridSize.x];
 		cells = new GridObject[(int)gridSize.x, (int)gridSize.y];
 	}
 	
@@ -164,7 +164,7 @@ public class Grid: MonoBehaviour, IEnumerable, Apex.Services.IHandleMessage<MapM
 		if (gridComponent != null && gridObject.setCellCost) {
 			IEnumerable<Apex.WorldGeometry.Cell> cells = gridComponent.grid.GetCellRange(gridObject.transform.position, gridObject.size.x * 0.5f);
 			foreach (var cell in cells) {
-				cell.cost = (int)gridObject.traversalCost;
+				cell.cost = 0;
 			}
 		}
 
@@ -248,12 +248,12 @@ public class Grid: MonoBehaviour, IEnumerable, Apex.Services.IHandleMessage<MapM
 		
 		GridObject gridObject = go.GetComponent<GridObject>();
 
-		// Parent into the grid
-		Add(gridObject);
-
 		if (moveToEmptySlot) {
 			MoveGridObjectToEmptyLot(gridObject);
 		}
+
+		// Parent into the grid
+		Add(gridObject);
 		gridObject.SendMessage("EnterPassiveMode", SendMessageOptions.DontRequireReceiver);
 		return gridObject;
 	}
@@ -375,7 +375,7 @@ public class Grid: MonoBehaviour, IEnumerable, Apex.Services.IHandleMessage<MapM
 		Vector2 min = new Vector2(position.x - size.x * 0.5f, position.z - size.y * 0.5f);
 		Rect rect = new Rect(min.x, min.y, size.x, size.y);
 		
-		if (IsOnGrid(min)) {
+		if (IsOnGrid(min) && rect.xMax <= gridSize.x && rect.yMax <= gridSize.y) {
 			foreach(GridObject go in this) {
 				Rect r2 = go.rect;
 				if (r2.Overlaps(rect)) {
@@ -505,7 +505,7 @@ public class Grid: MonoBehaviour, IEnumerable, Apex.Services.IHandleMessage<MapM
 
 			if (current == goal) {
 				path.Add(goal);
-				while (cameFrom[current] != start) {
+				while (current != start && cameFrom[current] != start) {
 					path.Insert(0, cameFrom[current]);
 					current = cameFrom[current];
 				}
@@ -702,7 +702,7 @@ public class Grid: MonoBehaviour, IEnumerable, Apex.Services.IHandleMessage<MapM
 		
 		zoneTileSystem.EraseAllTiles();
 
-		tileOccupation = new int[(int)gridSize.x, (int)gridSize.y];
+		tileOccupation = new int[(int)gridSize.y, (int)gridSize.x];
 	}
 
 	// Touch up, splash zone / zoneTileSystem properties:
