@@ -156,7 +156,8 @@ namespace OBREZA
 			foreach(MapObject mapObject in _map)
             {
 				GridObject gridBuilding = SpawnMapObject (mapObject);
-				gridBuilding.gameObject.layer = LayerMask.NameToLayer("PlayerUnit");
+				if (gridBuilding)
+					gridBuilding.gameObject.layer = LayerMask.NameToLayer("PlayerUnit");
 			}
 		}
 
