@@ -78,7 +78,7 @@ namespace OBREZA.UI.Attack
 					{
 						expMaxSprite.gameObject.SetActive(_heroInstance.experience >= _heroInstance.expForLevelUp);
 					}
-					expMaxLabel.gameObject.SetActive(true);
+					if(expMaxLabel) expMaxLabel.gameObject.SetActive(true);
 					if(expMaxLabel)
 					{
 						expMaxLabel.gameObject.SetActive(_heroInstance.experience >= _heroInstance.expForLevelUp);
@@ -150,7 +150,7 @@ namespace OBREZA.UI.Attack
 			if(currentExp == expMax)
 			{
 				experienceLabel.gameObject.SetActive(true);
-				expMaxSprite.gameObject.SetActive(true);
+				if (expMaxSprite) expMaxSprite.gameObject.SetActive(true);
 				yield return new WaitForSeconds(1f);
 			}
 			animating = false;
