@@ -139,7 +139,7 @@ namespace OBREZA
 						UnitLevel unitLevel = definition.levels [nextLevel];
 						// 対象兵士を研究する事が出来る施設レベルかどうか
 						if (requiredLaboratoryLevel <= level) {
-							if (Game.instance.CanChargeResource (unitLevel.researchCostType, unitLevel.researchCost) == false) {
+							if (!isUseGemToResearch && Game.instance.CanChargeResource (unitLevel.researchCostType, unitLevel.researchCost) == false) {
 								MasterAudio.PlaySoundAndForget ("UI Error");
 
 								float researchResourceInsufficient = 0;
@@ -180,7 +180,7 @@ namespace OBREZA
 								}
 								
 								
-								if (unitLevel.researchCostType == ResourceType.Gems ||	// ジェムの時
+								if (unitLevel.researchCostType == ResourceType.Gems || unitLevel.researchCostType == ResourceType.DarkElixir ||	// ジェムの時
 								    Game.instance.gems < GameController.instance.gemCostToBuyMissingResources) { // もしくは保有ジェムが足りない時
 									isEnoughGem = false;
 									// 文字列差し替え
