@@ -18,7 +18,12 @@ namespace OBREZA {
         }
 
         void OnDisable() {
-            
+            for (int c = itemGrid.transform.childCount - 1; c >= 0; c--) {
+                Transform child = itemGrid.transform.GetChild(c);
+                if (child != firstItem.transform) {
+                    Destroy(child.gameObject);
+                }
+            }
         }
 
         private void PopulateItems() {
