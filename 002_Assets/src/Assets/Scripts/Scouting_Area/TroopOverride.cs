@@ -26,6 +26,8 @@ namespace OBREZA
         [SerializeField]
         private TroopOverrideItem firstItem;
 
+        private bool itemsPopulated;
+
         //---------------------------------------------
         // Monobehaviour
         //---------------------------------------------        
@@ -33,7 +35,10 @@ namespace OBREZA
         void OnEnable ()
         {
             RefreshHeader();
-            PopulateItems ();
+            if (!itemsPopulated) {
+                PopulateItems ();
+                itemsPopulated = true;
+            }
             
             GameServices.messageBus.Subscribe<Map>(this);
         }
