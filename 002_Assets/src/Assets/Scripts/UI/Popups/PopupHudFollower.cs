@@ -7,6 +7,7 @@ public class PopupHudFollower : MonoBehaviour
 	
 	private GridCursor cursor;
 	private GridObject gridObject;
+	private Transform cachedTarget;
 	
 	void Start()
 	{
@@ -27,6 +28,13 @@ public class PopupHudFollower : MonoBehaviour
 	{
 		if( target != null )
 		{
+			if( target != cachedTarget )
+			{
+				cachedTarget = target;
+				cursor = target.GetComponent<GridCursor>();
+				gridObject = target.GetComponent<GridObject>();
+			}
+			
 			Vector3 newPos = target.position;
 			newPos.y = transform.position.y;
 			
