@@ -367,6 +367,14 @@ public class InfoPanel : AnimatedPanel
 		allBuildings.AddRange(defensiveBuildings);
 		allBuildings.AddRange(armyBuildings);
 
+		//Remove entries left from a previous display
+		foreach(THLevelUp_NewBuildingEntry oldEntry in newUnlockBuildingGrid.GetComponentsInChildren<THLevelUp_NewBuildingEntry>(true))
+		{
+			if(oldEntry == root_THLevelUpNewBuildingEntry) continue;
+			oldEntry.transform.parent = null;
+			Destroy(oldEntry.gameObject);
+		}
+
 		foreach(UnitDefinition d in allBuildings)
 		{
 			//Check if its available
