@@ -91,7 +91,7 @@ namespace OBREZA
 			
 			if (gridObject.unitDefinition.HasProperty(UnitPropertyType.AttackRange))
 			{
-				range = gridObject.unitDefinition.GetProperty(UnitPropertyType.AttackRange, gridObject.mapObject.level);
+				range = gridObject.unitDefinition.GetProperty(UnitPropertyType.AttackRange, gridObject.mapObject ? gridObject.mapObject.level : 1);
 			}
 		}
 		
