@@ -86,7 +86,7 @@ namespace OBREZA
 				takenoko.gameObject.SetActive(false);
 				wizard.gameObject.SetActive(true);
 			}
-			if (targetTracker != null && targetTracker.enabled && !mapObject.underConstruction)
+			if (targetTracker != null && targetTracker.enabled && (mapObject == null || !mapObject.underConstruction))
 			{
 				if (target != null) {
 					if (Vector3.Distance(target.position, transform.position) > targetTracker.range.x) {
