@@ -136,7 +136,7 @@ public class UnitDefinition {
             levels [i] = new UnitLevel(levelsArray [i]);
         }
 
-        JSONArray propertyArray = node["properties"].AsArray;
+        JSONNode propertyArray = node["properties"];
         properties = new UnitProperty[propertyArray.Count];
         for (int i = 0; i < propertyArray.Count; i++) {
             properties [i] = new UnitProperty(propertyArray [i]);
@@ -510,7 +510,7 @@ public class UnitDatabase : ScriptableObject {
 
     public void FromJSON(JSONNode node) {
         units = new List<UnitDefinition>();
-        JSONArray unitsArray = node["units"].AsArray;
+        JSONNode unitsArray = node["units"];
         for (int i = 0; i < unitsArray.Count; i++) {
             JSONNode unitNode = unitsArray [i];
             units.Add(new UnitDefinition(unitNode));
