@@ -286,7 +286,11 @@ public class ResourceInputWidget : MonoBehaviour {
             return;
         }
 
-        int newValue = int.Parse(goldInput.value);
+        int newValue;
+        if (!int.TryParse(goldInput.value, out newValue))
+        {
+            return;
+        }
 		if (newValue > maxGold)
 		{
 			newValue = (int)maxGold;
@@ -306,7 +310,11 @@ public class ResourceInputWidget : MonoBehaviour {
         {
             return;
         }
-        int newValue = int.Parse(elixirInput.value);
+        int newValue;
+        if (!int.TryParse(elixirInput.value, out newValue))
+        {
+            return;
+        }
 		if (newValue > maxElixir)
 		{
 			newValue = (int)maxElixir;
@@ -326,7 +334,11 @@ public class ResourceInputWidget : MonoBehaviour {
         {
             return;
         }
-        int newValue = int.Parse(darkElixirInput.value);
+        int newValue;
+        if (!int.TryParse(darkElixirInput.value, out newValue))
+        {
+            return;
+        }
 		if (newValue > maxDarkElixir)
 		{
 			newValue = (int)maxDarkElixir;
