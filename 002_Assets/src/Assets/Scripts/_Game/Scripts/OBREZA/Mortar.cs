@@ -60,7 +60,7 @@ namespace OBREZA {
 		}
 
 		void Update () {
-			if (targetTracker != null && targetTracker.enabled && !mapObject.underConstruction) {
+			if (targetTracker != null && targetTracker.enabled && (mapObject == null || !mapObject.underConstruction)) {
 				if (target == null) {
 		        	target = GetTargetInRange();
 		      	} else if (Vector3.Distance(target.position, transform.position) < minDistance) {
