@@ -93,7 +93,7 @@ namespace OBREZA {
 				}
 			}
 
-			if (attackMode && !gridObject.mapObject.underConstruction) {
+			if (attackMode && (gridObject.mapObject == null || !gridObject.mapObject.underConstruction)) {
 				EnableTracker();
 			}
 		}
