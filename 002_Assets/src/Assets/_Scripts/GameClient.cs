@@ -424,7 +424,7 @@ public class GameClient : MonoBehaviour
 
         if (!subscriptionList.ContainsKey(type)) subscriptionList[type] = new List<EventDelegate>();
 
-        List<EventDelegate> subscribers = subscriptionList[type];
+        List<EventDelegate> subscribers = new List<EventDelegate>(subscriptionList[type]);
         foreach (EventDelegate subscriber in subscribers)
         {
             if (subscriber != null)
