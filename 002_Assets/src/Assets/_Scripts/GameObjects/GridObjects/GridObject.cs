@@ -264,6 +264,7 @@ public class GridObject : MonoBehaviour, IGameObjectComponent, Apex.Units.ISelec
     
     void OnDestroy() {
         instances.Remove(this);
+        selectedObjects.Remove(this);
         GameClient.UnsubscribeEvent(MapObjectUpdate,"MAP_GET_UNIT");
         
         UnitDeathMessage message = new UnitDeathMessage();
