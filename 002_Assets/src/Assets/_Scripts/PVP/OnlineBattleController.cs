@@ -118,7 +118,8 @@ public class OnlineBattleController : BattleControllerBase
     override public bool ConsumeTroops(UnitDefinition unitDefiniton, int count)
     {
         bool result = false;
-        troopOverride = map.metadata.ContainsKey("troopOverride") && bool.Parse(map.metadata["troopOverride"]);
+        if (map.metadata != null)
+            troopOverride = map.metadata.ContainsKey("troopOverride") && bool.Parse(map.metadata["troopOverride"]);
         if (troopOverride)
         {
             int availableTroops = GetTroops(unitDefiniton);
@@ -227,25 +228,22 @@ public class OnlineBattleController : BattleControllerBase
             Game.instance.elixir += elixir;
             Game.instance.darkElixir += darkElixir;
 
+            int previousTrophies = Game.instance.trophies;
             Game.instance.trophies += (int)trophiesForPlayer;
             new LogEventRequest().SetEventKey("RANK_UPDATE").SetEventAttribute("TROPHIES", Game.instance.trophies).SetEventAttribute("COUNTRY", Game.instance.country).SetEventAttribute("PLAYER_ID", "skip").Send((response) =>
             {
             });
 
-            GameSparks.Core.GSRequestData dataRequest = new GameSparks.Core.GSRequestData();
-            switch (Game.instance.trophies)
+            int[] trophyThresholds = { 300, 1000, 2000 };
+            foreach (int threshold in trophyThresholds)
             {
-                case 300:
-                    dataRequest.AddString("shortCode", "AR_TROPHIES_300");
-                    break;
-                case 1000:
-                    dataRequest.AddString("shortCode", "AR_TROPHIES_1000");
-                    break;
-                case 2000:
-                    dataRequest.AddString("shortCode", "AR_TROPHIES_2000");
-                    break;
+                if (previousTrophies < threshold && Game.instance.trophies >= threshold)
+                {
+                    GameSparks.Core.GSRequestData dataRequest = new GameSparks.Core.GSRequestData();
+                    dataRequest.AddString("shortCode", "AR_TROPHIES_" + threshold);
+                    GameClient.QueueEventRequest("REWARD_ACHIEVEMENTS", "EVENT_DATA", dataRequest);
+                }
             }
-            GameClient.QueueEventRequest("REWARD_ACHIEVEMENTS", "EVENT_DATA", dataRequest);
         }
     }
 
