@@ -256,7 +256,7 @@ public class BattleReplayController : BattleControllerBase, IVillageInfoSource, 
   {
     get {
       Debug.Log("Hero override: "+heroOverride);
-      return heroOverride ? map.heroes : Game.instance.heroes;
+      return heroOverride ? map.heroes : _heroes;
     }
   }
 
