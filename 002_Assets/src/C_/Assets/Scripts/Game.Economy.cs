@@ -27,7 +27,8 @@ public partial class Game
                     }
                 }
             }
-            PlayerPrefs.SetFloat("maxGold", result);
+            if(_map)
+                PlayerPrefs.SetFloat("maxGold", result);
             return PlayerPrefs.GetFloat("maxGold", 0f);
         }
         set { PlayerPrefs.SetFloat("maxGold", value); } //set at village setup
@@ -55,7 +56,8 @@ public partial class Game
                     }
                 }
             }
-            PlayerPrefs.SetFloat("maxElixir", result);
+            if(_map)
+                PlayerPrefs.SetFloat("maxElixir", result);
             return PlayerPrefs.GetFloat("maxElixir", 0f); 
         }
 		set { PlayerPrefs.SetFloat("maxElixir", value); } //set at village setup
@@ -83,7 +85,8 @@ public partial class Game
                     }
                 }
             }
-            PlayerPrefs.SetFloat("maxDarkElixir", result);
+            if(map)
+                PlayerPrefs.SetFloat("maxDarkElixir", result);
             return PlayerPrefs.GetFloat("maxDarkElixir", 0f);
         }
         set { PlayerPrefs.SetFloat("maxDarkElixir", value); } //set at village setup
@@ -116,7 +119,8 @@ public partial class Game
                     }
                 }
             }
-            PlayerPrefs.SetFloat("maxBuilders", result);
+            if(_map)
+                PlayerPrefs.SetFloat("maxBuilders", result);
             return PlayerPrefs.GetFloat("maxBuilders", 1f); 
         }
 		set { PlayerPrefs.SetFloat("maxBuilders", value); } //set at village setup
@@ -572,7 +576,13 @@ public partial class Game
             if (!heroes.Contains(hero))
             {
                 heroes.Add(hero);
-                hero.uniqueId = heroes.Count;
+                int nextId = 1;
+                foreach (HeroInstance other in heroes)
+                {
+                    if (other != hero && other.uniqueId >= nextId)
+                        nextId = other.uniqueId + 1;
+                }
+                hero.uniqueId = nextId;
             }
         }
         else
