@@ -1226,7 +1226,7 @@ public partial class Game : IVillageInfoSource, ITroopSource, IAltarHeroSource, 
             data = new JSONClass();
         }
 
-        if (data["stars"] != null && data["stars"].AsInt < stars)
+        if (data["stars"] != null && data["stars"].AsInt > stars)
             stars = data["stars"].AsInt;
 
         data["stars"] = new JSONData(stars);
@@ -1273,7 +1273,7 @@ public partial class Game : IVillageInfoSource, ITroopSource, IAltarHeroSource, 
             data = new JSONClass();
         }
 
-        if (data["stars"] != null && data["stars"].AsInt < stars)
+        if (data["stars"] != null && data["stars"].AsInt > stars)
             stars = data["stars"].AsInt;
 
         data["stars"] = new JSONData(stars);
@@ -1330,7 +1330,8 @@ public partial class Game : IVillageInfoSource, ITroopSource, IAltarHeroSource, 
             {
                 yield return www;
                 byte[] bytes = www.bytes;
-                File.WriteAllBytes(filePath, bytes);
+                if (string.IsNullOrEmpty(www.error) && bytes != null && bytes.Length > 0)
+                    File.WriteAllBytes(filePath, bytes);
             }
         }
         BusyPanel.Unblock();
