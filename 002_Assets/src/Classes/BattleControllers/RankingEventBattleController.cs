@@ -656,8 +656,8 @@ public class RankingEventBattleController : BattleControllerBase, IVillageInfoSo
         Debug.Log("Start Record");
         StartRecording(playerDisplayName, "AI", true);
         
-        if (GameConfig.eventMap != string.Empty && !Game.editorMode) {
-            _selectedEventMapData = Game.instance.GetRankingMapClearData(GameConfig.eventMap);            
+        if (eventMapCode != string.Empty && !Game.editorMode) {
+            _selectedEventMapData = Game.instance.GetRankingMapClearData(eventMapCode);            
             
             if (_selectedEventMapData != null) {
                 availableGold = availableGold - _selectedEventMapData["gold"].AsFloat;
@@ -665,10 +665,10 @@ public class RankingEventBattleController : BattleControllerBase, IVillageInfoSo
                 availableDarkElixir = availableDarkElixir - _selectedEventMapData["darkElixir"].AsFloat;
             }
             else {
-                Game.instance.SetRankingMapClearData(GameConfig.eventMap, 0, 0, 0, 0);
+                Game.instance.SetRankingMapClearData(eventMapCode, 0, 0, 0, 0);
 
                 // 更新されているかもしれないので SetRankingMapClearData() 後に再度取得
-                _selectedEventMapData = Game.instance.GetRankingMapClearData(GameConfig.eventMap);
+                _selectedEventMapData = Game.instance.GetRankingMapClearData(eventMapCode);
             }
         }
 
