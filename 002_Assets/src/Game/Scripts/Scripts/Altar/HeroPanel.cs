@@ -142,6 +142,8 @@ public class HeroPanel : AnimatedPanel
             if (index > heroes.Count - 1)
             {
                 Destroy(card.gameObject);
+                heroCards.RemoveAt(index);
+                --index;
                 continue;
             }
 
@@ -635,7 +637,7 @@ public class HeroPanel : AnimatedPanel
     bool updatingCards = false;
     IEnumerator _UpdateHeroCards(bool fadeIn = true, bool block = false)
     {
-        if(_indexTracked >= heroes.Count - 1) {
+        if(_indexTracked >= heroes.Count) {
             yield break;
         }
 
