@@ -123,9 +123,10 @@ public class LevelSliderWidget : MonoBehaviour
         {
             if (item != null && item.mapObject != null)
             {
-                if (item.mapObject.level != val)
+                int itemVal = Mathf.Min(val, item.unitDefinition.maxLevel);
+                if (item.mapObject.level != itemVal)
                 {
-                    item.mapObject.level = val;
+                    item.mapObject.level = itemVal;
                     Debug.Log("Level up " + val);
                 }
                 item.UpdateBuildingView();
