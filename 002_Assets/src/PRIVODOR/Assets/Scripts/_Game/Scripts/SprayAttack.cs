@@ -113,7 +113,7 @@ public class SprayAttack : BaseAbility
 	
 	private void OnAttack()
 	{
-		if (target == null)
+		if (target == null || character == null)
 		{
 			return;
 		}
