@@ -138,7 +138,7 @@ public class WeeklyEventBattleController : BattleControllerBase, IVillageInfoSou
                 for(int i = 0; i < specials.Count; i++)
                 {
                     var ability = specials[i];
-                    if (ability["characterId"].Value.Equals(heroData.characterId))
+                    if (heroData != null && ability["characterId"].Value.Equals(heroData.characterId))
                     {
                         return ability;
                     }
@@ -772,9 +772,9 @@ public class WeeklyEventBattleController : BattleControllerBase, IVillageInfoSou
         Debug.Log("Start Record");
         StartRecording(playerDisplayName, "AI", true);
 
-        if (GameConfig.eventMap != string.Empty && global::Game.editorMode == false)
+        if (eventMapCode != string.Empty && global::Game.editorMode == false)
         {
-            _selectedEventMapData = Game.instance.GetRankingMapClearData(GameConfig.eventMap);
+            _selectedEventMapData = Game.instance.GetRankingMapClearData(eventMapCode);
 
             if (_selectedEventMapData != null)
             {
@@ -785,8 +785,8 @@ public class WeeklyEventBattleController : BattleControllerBase, IVillageInfoSou
             }
             else
             {
-                Game.instance.SetRankingMapClearData(GameConfig.eventMap, 0, 0, 0, 0);
-                _selectedEventMapData = Game.instance.GetRankingMapClearData(GameConfig.eventMap);
+                Game.instance.SetRankingMapClearData(eventMapCode, 0, 0, 0, 0);
+                _selectedEventMapData = Game.instance.GetRankingMapClearData(eventMapCode);
             }
         }
 
@@ -826,6 +826,8 @@ public class WeeklyEventBattleController : BattleControllerBase, IVillageInfoSou
         {
             return;
         }
+
+        hasUsedContinue = true;
 
         TrayHeroButton[] trayHeroButtons = FindObjectsOfType<TrayHeroButton>();
         foreach (TrayHeroButton button in trayHeroButtons)
