@@ -575,15 +575,15 @@ public class RescueEventBattleController : BattleControllerBase, IVillageInfoSou
     Debug.Log("Load Map: " + (Time.realtimeSinceStartup - tStart));
     Debug.Log("Start Record");
     StartRecording(playerDisplayName, "AI", true);
-		if (GameConfig.eventMap != string.Empty && !Game.editorMode) {
-			_selectedEventMapData = Game.instance.GetRescueMapData (GameConfig.eventMap);
+		if (eventMapCode != string.Empty && !Game.editorMode) {
+			_selectedEventMapData = Game.instance.GetRescueMapData (eventMapCode);
 			if (_selectedEventMapData != null) {
 				availableGold -= _selectedEventMapData ["gold"].AsFloat;
 				availableElixir -= _selectedEventMapData ["elixir"].AsFloat;
 				availableDarkElixir -= _selectedEventMapData ["darkElixir"].AsFloat;
 			} else {
-				Game.instance.SetRescueMapData (GameConfig.eventMap, 0, 0, 0, 0);
-				_selectedEventMapData = Game.instance.GetRescueMapData (GameConfig.eventMap);
+				Game.instance.SetRescueMapData (eventMapCode, 0, 0, 0, 0);
+				_selectedEventMapData = Game.instance.GetRescueMapData (eventMapCode);
 			}
 		}
 	  
