@@ -121,7 +121,7 @@ public class TrayHeroButton : MonoBehaviour {
 				pskillBonusRankingPoint.gameObject.SetActive(true);
 			}
 		}
-		else {
+		else if (RankingEventBattleController.instance == null) {
 			pskillBonusRankingPoint.gameObject.SetActive(false);
 		}
 		// 即座に再配置
