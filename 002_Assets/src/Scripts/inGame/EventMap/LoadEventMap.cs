@@ -90,7 +90,7 @@ public class LoadEventMap : MonoBehaviour {
 					using (var www = new WWW(url)) {
 						yield return www;
 						byte[] data = www.bytes;
-							System.IO.File.WriteAllBytes(filePath, data);
+							if (string.IsNullOrEmpty(www.error)) System.IO.File.WriteAllBytes(filePath, data);
 					}
 				}
 			}
