@@ -61,6 +61,16 @@ namespace GameTests
         }
 
         [Fact]
+        public void AFailedVisitStillLetsThePlayerGoHome()
+        {
+            Account();
+            Answers("{\"MAP_VISIT_PLAYER\":{\"error\":{\"playerId\":\"NOT_FOUND\"}}}");
+            Player.Boot();
+            Run("frames 30", "scene OtherVillage", "frames 20", "click OtherVillageGui/OnGoHome", "frames 20");
+            Assert.Equal("Main", Application.loadedLevelName);
+        }
+
+        [Fact]
         public void MapEditorSetsTheModesOfTheSelectedBuildingAndRemovesIt()
         {
             eeafPlugin.calls.Clear();

@@ -10,6 +10,7 @@ public class OtherVillageSceneController : GameController, IVillageInfoSource, I
 {
     public static string playerId = "000000000000000000000000";
     bool didSyncVillage = false;
+    bool syncFailed = false;
     int maxTroops = 42;
     Map _map;
     public Dictionary<string, int> troopDictionary = new Dictionary<string, int>();
@@ -37,8 +38,11 @@ public class OtherVillageSceneController : GameController, IVillageInfoSource, I
         }
 
         yield return StartCoroutine(SyncVillage());
-        CreateMapObjects();
-        SpawnTroops();
+        if (!syncFailed)
+        {
+            CreateMapObjects();
+            SpawnTroops();
+        }
         yield return LevelLoader.LoadGui("OtherVillageGui");
     }
 
@@ -57,7 +61,7 @@ public class OtherVillageSceneController : GameController, IVillageInfoSource, I
             }
         }
 
-        while (!didSyncVillage)
+        while (!didSyncVillage && !syncFailed)
         {
             yield return new WaitForSeconds(0.1f);
         }
@@ -65,6 +69,13 @@ public class OtherVillageSceneController : GameController, IVillageInfoSource, I
 
     void OnLogEventResponse(LogEventResponse logEventResponse)
     {
+        if (logEventResponse.HasErrors)
+        {
+            Debug.LogError(logEventResponse.Errors.JSON);
+            syncFailed = true;
+            return;
+        }
+
         GSData data = logEventResponse.ScriptData;
         SyncVillageInfo(data);
         SyncMap(data);
