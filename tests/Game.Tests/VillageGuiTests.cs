@@ -57,6 +57,17 @@ namespace GameTests
 
 
         [Fact]
+        public void MissingElixirIsPaidWithGemsOnce()
+        {
+            Village(0, 50, 100);
+            Run("click ShopPanel/ShowArmy", "frames 3", "click ShopPanel/buttonGrid/firstButton(Clone)/OnBuy", "frames 3", "click PopupPurchasePanel/Ok", "frames 3",
+                "click AlertPanel/okButton", "frames 10");
+            Assert.Contains("\"isUseGemToBuyBuilding\":true,\"gemCostToBuyMissingResources\":1", Log);
+            Assert.Equal(0f, GamePlayer.Runner.Find("AlertPanel").GetComponent<UIPanel>().alpha); // no second shortage alert
+            Assert.Equal(99f, (float)G.gems);
+        }
+
+        [Fact]
         public void RealMoneyGemsAreRefusedByBilling()
         {
             Answers("{\"ListVirtualGoodsRequest\":{\"virtualGoods\":[{\"shortCode\":\"gem_500\",\"name\":\"500 gems\",\"tags\":\"TreasureStore\"}]}}");

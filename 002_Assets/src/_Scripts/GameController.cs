@@ -406,7 +406,7 @@ public class GameController : SceneController
                     }
                 }
 
-                if (!game.CanChargeResource(level.costType, level.cost))//Check can pay via golds and elixir
+                if (!isUseGemToBuyBuilding && !game.CanChargeResource(level.costType, level.cost))//Check can pay via golds and elixir
                 {
                     MasterAudio.PlaySoundAndForget("UI Error");
                     float missingResource = 0f;
@@ -440,7 +440,7 @@ public class GameController : SceneController
                             break;
                     }			
                     bool isEnoughGem = true;
-                    if (level.costType == ResourceType.Gems || Game.instance.gems < gemCostToBuyMissingResources)
+                    if (level.costType == ResourceType.Gems || level.costType == ResourceType.DarkElixir || Game.instance.gems < gemCostToBuyMissingResources)
                     {
                         isEnoughGem = false;
                     }
@@ -560,7 +560,7 @@ public class GameController : SceneController
 
             if (CheckUpgradeRequirements(level))
             {
-                if (!game.CanChargeResource(level.costType, level.cost))
+                if (!isUseGemToUpgradeBuilding && !game.CanChargeResource(level.costType, level.cost))
                 {                    
                     MasterAudio.PlaySoundAndForget("UI Error");
 
@@ -581,7 +581,7 @@ public class GameController : SceneController
                     string body = null;
 
                     bool isEnoughGem = true;
-                    if (level.costType == ResourceType.Gems || Game.instance.gems < gemCostToBuyMissingResources)
+                    if (level.costType == ResourceType.Gems || level.costType == ResourceType.DarkElixir || Game.instance.gems < gemCostToBuyMissingResources)
                     {
                         isEnoughGem = false;
                         body = Language.Get("buildGemsInsufficientText", "UIStrings");
