@@ -128,7 +128,7 @@ namespace GamePlayer
             ["MapEditor"] = new[]
             {
                 VillageCamera(30, 45, 20, 50), O(typeof(OBREZA.MapEditorController)),
-                O(typeof(Grid), typeof(BoxCollider)).Then(go => { go.GetComponent<Grid>().gridSize = new Vector2(40, 40); var c = go.GetComponent<BoxCollider>(); c.center = new Vector3(20, 0, 20); c.size = new Vector3(40, 0, 40); }),
+                O(typeof(Grid), typeof(BoxCollider)).Set(go => { go.GetComponent<Grid>().gridSize = new Vector2(40, 40); var c = go.GetComponent<BoxCollider>(); c.center = new Vector3(20, 0, 20); c.size = new Vector3(40, 0, 40); }),
                 O(typeof(GridCursor)),
                 O(typeof(PopupHudRoot)), O(typeof(BuildingPool)),
             },
