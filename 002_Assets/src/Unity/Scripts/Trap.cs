@@ -78,7 +78,7 @@ public class Trap: MapObjectController
 			}
 		}
 
-		if (attackMode && !isTriggered && !mapObject.underConstruction) {
+		if (attackMode && !isTriggered && (mapObject == null || !mapObject.underConstruction)) {
 			Arm();
 		} else if (!attackMode) {
 			damage.enabled = false;

@@ -99,7 +99,7 @@ namespace OBREZA
 				}					
 			}
 			
-			if (attackMode && !mapObject.underConstruction) 
+			if (attackMode && (mapObject == null || !mapObject.underConstruction)) 
 			{
 				Hide (); 
 				EnableTracker();

@@ -137,7 +137,7 @@ namespace OBREZA
 			
 			if (attackMode)
 			{
-				if(!gridObject.mapObject.underConstruction)
+				if(gridObject.mapObject == null || !gridObject.mapObject.underConstruction)
 				{
 					EnableTracker();
 				}

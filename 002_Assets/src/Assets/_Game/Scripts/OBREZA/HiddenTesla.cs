@@ -58,7 +58,7 @@ namespace OBREZA {
 		    }
 
 		    Debug.Log("attackMode: " + attackMode);
-		    if (attackMode && !mapObject.underConstruction) {
+		    if (attackMode && (mapObject == null || !mapObject.underConstruction)) {
 		    	Hide ();
 		    }
 		}
@@ -69,7 +69,7 @@ namespace OBREZA {
 				    Unhide();
 				}
 
-				if (targetTracker != null && !mapObject.underConstruction) {
+				if (targetTracker != null && (mapObject == null || !mapObject.underConstruction)) {
 					if (target == null || Vector3.Distance(target.position, transform.position) > targetTracker.range.x) {
 			          target = SelectTarget();
 			        } 
