@@ -1,5 +1,5 @@
 // Stands in for the Unity editor's inspector work, since there are no scenes or prefabs: fills each null serialized field
-// of a built object's scripts as the editor would have wired it (see PLAN.md). Engine and library types take the one on a
+// of a built object's scripts as the editor would have wired it. Engine and library types take the one on a
 // child named after the field, or on the object, or a new child named after the field; game types (with gameTypes) take
 // the child named after the field, else the instance the scene holds, else a new inactive child carrying one (a template).
 // Fields hidden from the inspector ([HideInInspector]) are left alone.

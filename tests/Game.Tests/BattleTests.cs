@@ -1,4 +1,4 @@
-// Issue 15: battle controllers, the attack screen (tray, timer, result) and the battle scenes.
+// Battle controllers, the attack screen (tray, timer, result) and the battle scenes.
 using System;
 using System.IO;
 using System.Linq;

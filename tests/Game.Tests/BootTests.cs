@@ -1,4 +1,4 @@
-// Issue 3 and 7: the Player's scene loader and frame loop; the boot OBB check; the eeaf ad test screen.
+// The Player's scene loader and frame loop; the boot OBB check; the eeaf ad test screen.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Issue 14: combat in the battle scene (SingleplayerAttack on a test map): troops, defenses, traps, hero skills, boss tower.
+// Combat in the battle scene (SingleplayerAttack on a test map): troops, defenses, traps, hero skills, boss tower.
 using System.IO;
 using System.Linq;
 using OBREZA;

@@ -1,4 +1,4 @@
-// Issue 13: the event panel, the weekly / advent / ranking-point events and their buttons, the rescue event map, the quest map.
+// The event panel, the weekly / advent / ranking-point events and their buttons, the rescue event map, the quest map.
 using System;
 using System.IO;
 using GamePlayer;

@@ -1,4 +1,4 @@
-// Issue 11: heroes (altar, details, level up, synthesis, leader, zukan) and gacha, on heroes and gems set in the server stand-in's account.
+// Heroes (altar, details, level up, synthesis, leader, zukan) and gacha, on heroes and gems set in the server stand-in's account.
 using System;
 using System.IO;
 using System.Linq;

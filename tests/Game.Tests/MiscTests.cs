@@ -1,4 +1,4 @@
-// Issue 16: other village visit, map editor, tutorial, editor aids, debug widgets.
+// Other village visit, map editor, tutorial, editor aids, debug widgets.
 using System;
 using System.IO;
 using System.Linq;

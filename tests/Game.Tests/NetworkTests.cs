@@ -1,4 +1,4 @@
-// Issues 4, 5 and 6: an NGUI tap reaching the game's handlers; sign-in and event requests through the game's GameClient
+// An NGUI tap reaching the game's handlers; sign-in and event requests through the game's GameClient
 // and the server stand-in; a server message parsed by the game with SimpleJSON.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 12: mail, missions, ranking, league, clan and chat, options, profile, player name; answers fed to the server stand-in.
+// Mail, missions, ranking, league, clan and chat, options, profile, player name; answers fed to the server stand-in.
 using System;
 using System.IO;
 using System.Linq;

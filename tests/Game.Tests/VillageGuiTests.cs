@@ -1,4 +1,4 @@
-// Issue 10: the village GUI (home, village, context and info panels, shop, training, research) driven from the Player.
+// The village GUI (home, village, context and info panels, shop, training, research) driven from the Player.
 using System;
 using System.IO;
 using System.Linq;

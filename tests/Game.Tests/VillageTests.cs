@@ -1,4 +1,4 @@
-// Issues 8 and 9: the village's data model (new map, save/load, production, costs, requirements) and the boot to the
+// The village's data model (new map, save/load, production, costs, requirements) and the boot to the
 // village (select, move and save, collect, restart, a refused drop), driven through the Player.
 using System;
 using System.IO;
