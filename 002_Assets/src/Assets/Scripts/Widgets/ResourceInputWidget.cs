@@ -320,7 +320,7 @@ public class ResourceInputWidget : MonoBehaviour {
 			newValue = (int)maxElixir;
 			elixirInput.value = maxElixir.ToString();
 		}
-        gridObject.mapObject["elixir"] = (int)(newValue);
+        gridObject.mapObject["elixir"] = newValue;
         UpdateSprite(newValue);
     }
 
@@ -344,7 +344,7 @@ public class ResourceInputWidget : MonoBehaviour {
 			newValue = (int)maxDarkElixir;
 			darkElixirInput.value = maxDarkElixir.ToString();
 		}
-        gridObject.mapObject["darkElixir"] = (int)(newValue);
+        gridObject.mapObject["darkElixir"] = newValue;
         UpdateSprite(newValue);
     }
 

@@ -275,7 +275,7 @@ public class ResourceSliderWidget : MonoBehaviour
 
 		gridObject.mapObject["gold"] = Mathf.Round(goldSlider.value * maxGold);
 
-		goldLabel.text = "Gold: " + (int)Mathf.FloorToInt(gridObject.mapObject["gold"]);
+		goldLabel.text = "Gold: " + Mathf.FloorToInt(gridObject.mapObject["gold"]);
 	}
 	
 	public void ElixirSliderValueChanged()
@@ -289,7 +289,7 @@ public class ResourceSliderWidget : MonoBehaviour
 		gridObject.mapObject["elixir"] = Mathf.Round(elixirSlider.value * maxElixir);
 
 
-		elixirLabel.text = "Elixir: " + (int)Mathf.FloorToInt(gridObject.mapObject["elixir"]);
+		elixirLabel.text = "Elixir: " + Mathf.FloorToInt(gridObject.mapObject["elixir"]);
 	}
 	
 	public void DarkElixirSliderValueChanged()
@@ -302,7 +302,7 @@ public class ResourceSliderWidget : MonoBehaviour
 
 		gridObject.mapObject["darkElixir"] = Mathf.Round(darkElixirSlider.value * maxDarkElixir);
 
-		darkElixirLabel.text = "DarkElixir: " + (int)Mathf.FloorToInt(gridObject.mapObject["darkElixir"]);
+		darkElixirLabel.text = "DarkElixir: " + Mathf.FloorToInt(gridObject.mapObject["darkElixir"]);
 	}
 
 	public void GoldUp()

@@ -264,7 +264,7 @@ public class MapObject {
 		json.Add("remainingBoostTime", new JSONData(remainingBoostTime));
 		json.Add("uniqueId", new JSONData(uniqueId));
 		json.Add("lastUpdate", new JSONData(lastUpdate));
-		json.Add("isTakenoko", new JSONData((bool)isTakenoko));
+		json.Add("isTakenoko", new JSONData(isTakenoko));
 	    json.Add("ammoLeft", new JSONData(ammoLeft));
         if (idString == "crossbow")
         {

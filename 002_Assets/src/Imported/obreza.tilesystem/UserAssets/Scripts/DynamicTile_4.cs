@@ -28,7 +28,7 @@ public class DynamicTile4 : MonoBehaviour {
 		}
 
 		void Awake() {
-			gridObject = (GridObject)transform.parent.GetComponent<GridObject>();
+			gridObject = transform.parent.GetComponent<GridObject>();
 		}
 
 		void Start () {
@@ -123,7 +123,7 @@ public class DynamicTile4 : MonoBehaviour {
 				path = "Buildings/" + path;
 			}
 
-			SpriteRenderer load = Resources.Load<SpriteRenderer>(path) as SpriteRenderer;
+			SpriteRenderer load = Resources.Load<SpriteRenderer>(path);
 			
 			if (load == null) {
 				Debug.LogError("Could not find sprite at path: " + path);
@@ -138,7 +138,7 @@ public class DynamicTile4 : MonoBehaviour {
 
 			
 			string path2 = "Buildings/Structure";
-			Material load2 = Resources.Load<Material>(path2) as Material;
+			Material load2 = Resources.Load<Material>(path2);
 			if(load2){
 				spriteRenderer.material = load2;
 			}
@@ -193,7 +193,7 @@ public class DynamicTile4 : MonoBehaviour {
 				path = "Buildings/" + path;
 			}
 
-			SpriteRenderer load = Resources.Load<SpriteRenderer>(path) as SpriteRenderer;
+			SpriteRenderer load = Resources.Load<SpriteRenderer>(path);
 			
 			if (load == null) {
 				Debug.LogError("Could not find sprite at path: " + path);
@@ -208,7 +208,7 @@ public class DynamicTile4 : MonoBehaviour {
 				Debug.LogError("Could not find sprite at path: " + path);
 			
 			string path2 = "Buildings/Structure";
-			Material load2 = Resources.Load<Material>(path2) as Material;
+			Material load2 = Resources.Load<Material>(path2);
 			if(load2){
 				spriteRenderer.material = load2;
 			}

@@ -75,10 +75,10 @@ public class MissionPanel : AnimatedPanel
 
 						string missionName = Language.Get (shortCode, "MissionNames");
 						string missionText = Language.Get (shortCode, "MissionText");
-						bool earned = (bool)archieves [i] ["earned"].AsBool;
-						bool awarded = (bool)archieves [i] ["awarded"].AsBool;
-						int exp = (int)archieves [i] ["exp"].AsInt;
-						int gems = (int)archieves [i] ["gems"].AsInt;
+						bool earned = archieves [i] ["earned"].AsBool;
+						bool awarded = archieves [i] ["awarded"].AsBool;
+						int exp = archieves [i] ["exp"].AsInt;
+						int gems = archieves [i] ["gems"].AsInt;
 				
 						if (earned && !awarded) {
 								noticeAchieve++;
