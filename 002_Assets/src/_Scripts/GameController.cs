@@ -349,7 +349,7 @@ public class GameController : SceneController
 
         if (biggestTime > 0)
         {
-            float gemToFinish = Mathf.Ceil(biggestTime / 246f);
+            float gemToFinish = Mathf.Ceil(biggestTime / GameConfig.TimePerGem);
             bool isEnoughGem = true;
             if (Game.instance.gems < gemToFinish)
             {
@@ -414,11 +414,11 @@ public class GameController : SceneController
                     {
                         case ResourceType.Gold:
                             missingResource = level.cost - game.gold;
-                            gemCostToBuyMissingResources = Mathf.Ceil(missingResource / 1280f);
+                            gemCostToBuyMissingResources = Mathf.Ceil(missingResource / GameConfig.GoldPerGem);
                             break;
                         case ResourceType.Elixir:
                             missingResource = level.cost - game.elixir;
-                            gemCostToBuyMissingResources = Mathf.Ceil(missingResource / 1000);
+                            gemCostToBuyMissingResources = Mathf.Ceil(missingResource / GameConfig.ElixirPerGem);
                             break;
                     }
 
@@ -569,11 +569,11 @@ public class GameController : SceneController
                     {
                         case ResourceType.Gold:
                             missingResource = level.cost - game.gold;
-                            gemCostToBuyMissingResources = Mathf.Ceil(missingResource / 1280f);
+                            gemCostToBuyMissingResources = Mathf.Ceil(missingResource / GameConfig.GoldPerGem);
                             break;
                         case ResourceType.Elixir:
                             missingResource = level.cost - game.elixir;
-                            gemCostToBuyMissingResources = Mathf.Ceil(missingResource / 1000);
+                            gemCostToBuyMissingResources = Mathf.Ceil(missingResource / GameConfig.ElixirPerGem);
                             break;
                     }
 
@@ -700,7 +700,7 @@ public class GameController : SceneController
         {
             return;
         }
-        float cost = Mathf.Ceil(constructionTime / 246f);
+        float cost = Mathf.Ceil(constructionTime / GameConfig.TimePerGem);
 
         Debug.Log("Finshing Building Localized Show");
         if (skipPrompt)

@@ -148,13 +148,13 @@ namespace OBREZA
 									case ResourceType.Gold:	// ゴールド
 										researchResourceInsufficient = unitLevel.researchCost - Game.instance.gold;
 										GameController.instance.gemCostToBuyMissingResources =
-											Mathf.Ceil(researchResourceInsufficient / 1280f);
+											Mathf.Ceil(researchResourceInsufficient / GameConfig.GoldPerGem);
 										break;
 
 									case ResourceType.Elixir:	// エリクサー
 										researchResourceInsufficient = unitLevel.researchCost - Game.instance.elixir;
 										GameController.instance.gemCostToBuyMissingResources =
-											Mathf.Ceil(researchResourceInsufficient / 1000f);
+											Mathf.Ceil(researchResourceInsufficient / GameConfig.ElixirPerGem);
 										break;
 								}
 

@@ -169,7 +169,7 @@ public class ContextWidget : MonoBehaviour
 			
 			finishNowButton.gameObject.SetActive(true);
 			
-			float remainingTime = Mathf.Ceil(mapObject.constructionTime / 246.0f);
+			float remainingTime = Mathf.Ceil(mapObject.constructionTime / GameConfig.TimePerGem);
 			finishCost.text = remainingTime.ToString();
 			ChangeTextColor(ResourceType.Gems, remainingTime, finishCost);
 			

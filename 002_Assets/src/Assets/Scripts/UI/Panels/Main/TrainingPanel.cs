@@ -313,7 +313,7 @@ public class TrainingPanel : AnimatedPanel
 	{
 		if (barracks != null)
 		{
-			int finishNowCost = Mathf.CeilToInt(barracks.totalTimeLeft/246f);
+			int finishNowCost = Mathf.CeilToInt(barracks.totalTimeLeft/GameConfig.TimePerGem);
 			string title = Language.Get("troopsFinishNowTitle","UIStrings");
 			string message = Language.Get("troopsFinishNowText","UIStrings");
 			AlertPanel.Show(title, string.Format(message, finishNowCost), (bool ok) =>
