@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class ResoruceDisplayWidget : MonoBehaviour
+public class ResourceDisplayWidget : MonoBehaviour
 {
     public ResourceType resourceType;
     

@@ -44,7 +44,7 @@ namespace OBREZA.UI.Attack
 		[SerializeField] private UILabel getElixirLabel;
 		[SerializeField] private UILabel getDarkElixirLabel;
 
-		[SerializeField] private ResoruceDisplayWidget[] questResourcesWidgets;
+		[SerializeField] private ResourceDisplayWidget[] questResourcesWidgets;
 		[SerializeField] private UILabel questGetGoldLabel;
 		[SerializeField] private UILabel questGetElixirLabel;
 		[SerializeField] private UILabel questGetDarkElixirLabel;
