@@ -575,14 +575,8 @@ public partial class Game
             Debug.Log("Adding hero " + hero.characterId + " to game.");
             if (!heroes.Contains(hero))
             {
+                hero.uniqueId = HeroInstance.NextUniqueId(heroes);
                 heroes.Add(hero);
-                int nextId = 1;
-                foreach (HeroInstance other in heroes)
-                {
-                    if (other != hero && other.uniqueId >= nextId)
-                        nextId = other.uniqueId + 1;
-                }
-                hero.uniqueId = nextId;
             }
         }
         else

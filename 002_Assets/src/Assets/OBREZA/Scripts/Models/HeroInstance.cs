@@ -22,6 +22,15 @@ public class HeroInstance {
 		FromJSON(node);
 	}
 
+	// The id after the highest these heroes hold (1 for none): a hero added beside them takes no id still in use.
+	public static int NextUniqueId(System.Collections.Generic.IEnumerable<HeroInstance> heroes) {
+		int next = 1;
+		foreach (HeroInstance other in heroes) {
+			if (other.uniqueId >= next) next = other.uniqueId + 1;
+		}
+		return next;
+	}
+
 	public CharacterDefinition definition {
 		get {
 			return (isTakenoko ? CharacterDatabase.takenokoInstance : CharacterDatabase.instance).GetCharacter(characterId);

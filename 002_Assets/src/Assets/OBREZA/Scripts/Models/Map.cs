@@ -67,16 +67,8 @@ public class Map : System.Collections.IEnumerable, IHeroSource {
         {
             if (!heroes.Contains(hero))
             {
-                int newId = 1;
-                foreach (HeroInstance other in heroes)
-                {
-                    if (other.uniqueId >= newId)
-                    {
-                        newId = other.uniqueId + 1;
-                    }
-                }
+                hero.uniqueId = HeroInstance.NextUniqueId(heroes);
                 heroes.Add(hero);
-                hero.uniqueId = newId;
             }
         }
         else
