@@ -108,7 +108,8 @@ namespace GamePlayer
                     .With(O(typeof(HeroSynthPanel)).With(N("heroStatus", typeof(HeroStatusWidget))))
                     .With(O(typeof(LeaderPanel)).With(N("currentHeroItem", typeof(WidgetHeroItem)), N("newHeroItem", typeof(WidgetHeroItem)),
                         N("itemGrid", typeof(UIGrid)).With(O(typeof(WidgetHeroItem)))))
-                    .With(O(typeof(HeroPanel)).With(N("currentHeroCard", typeof(WidgetHeroCard), typeof(UIButton)).With(N("skillDetail", typeof(SkillDetailWidget))), T("cardPrefab", typeof(WidgetHeroCard), typeof(UIButton), typeof(BoxCollider))))
+                    .With(O(typeof(HeroPanel)).With(N("currentHeroCard", typeof(WidgetHeroCard), typeof(UIButton)).With(N("skillDetail", typeof(SkillDetailWidget))), T("cardPrefab", typeof(WidgetHeroCard), typeof(UIButton), typeof(BoxCollider)),
+                        N("changeToggle", typeof(UIToggle)).Then(ModeToggle), N("sellToggle", typeof(UIToggle)).Then(ModeToggle)))
                     .With(O(typeof(ZukanPanel)).With(T("widget_ZukanEntry", typeof(Widget_ZukanEntry))), O(typeof(HeroDetailsPanel)).With(N("heroImage", typeof(UI2DSprite), typeof(UIButton)))
                         .With(Named(new[] { "hpStatusBar", "attackStatusBar", "specialDamageBar", "reviveTimeBar" }, typeof(StatusBarWidget), typeof(UIProgressBar))))
                     .With(O(typeof(GachaPanel)).With(N("dailyPanel", typeof(UIPanel), typeof(TweenAlpha), typeof(GachaDailyPanel)).With(N("gachaButton", typeof(UIButton))),
@@ -175,6 +176,14 @@ namespace GamePlayer
         // The result screen's sprites for each rank (N, R, SR, SSR) in its array `field`Sprites.
         static void Ranked(GameObject go, string field) =>
             Put(go, typeof(GachaResultPanel), field + "Sprites", Sprites(go, Array.ConvertAll(new[] { "N", "R", "SR", "SSR" }, rank => field + rank)));
+
+        // A mode tab of the hero panel (change, sell): one of its own toggle group, whose change runs the panel's ToggleModeValueChanged with itself.
+        static void ModeToggle(GameObject go)
+        {
+            var toggle = go.GetComponent<UIToggle>();
+            toggle.group = 2;
+            toggle.onChange.Add(new EventDelegate(go.transform.parent.GetComponent<HeroPanel>(), "ToggleModeValueChanged") { parameters = new[] { new EventDelegate.Parameter(toggle) } });
+        }
 
         // A tab of the gacha panel: one of a toggle group, showing its panel while checked (the premium one, which the panel first shows).
         static SceneObject Tab(string panel) => N(panel.Replace("Panel", "Tab"), typeof(UIToggle), typeof(UIToggledObjects)).Then(go =>
