@@ -316,6 +316,7 @@ public class Hero : MonoBehaviour
 					newAbility = gameObject.AddComponent<Melee>();
 					break;
 					
+				case CharacterType.AirMagic_KuchuMahou:
 				case CharacterType.Magic_Mahou:
 					character.CanTargetAir = true;
 					newAbility = gameObject.AddComponent<Shoot>();
