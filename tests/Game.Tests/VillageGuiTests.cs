@@ -102,6 +102,21 @@ namespace GameTests
         }
 
         [Fact]
+        public void ARearmTheServerRefusesGivesTheGoldBack()
+        {
+            Answers("{\"MAP_UPDATE_UNIT\":{\"error\":{\"unit\":\"LOCKED\"}}}");
+            var village = new[] { "town_hall", "gold_storage", "gold_storage", "spring_trap", "homing_bomb_trap", "giant_bomb" };
+            Village(13000, 0, 0, ",\"map\":{\"width\":40,\"height\":40,\"metadata\":{},\"heroes\":[],\"mapObjects\":[" + string.Join(",", village.Select((id, i) =>
+                $"{{\"idString\":\"{id}\",\"level\":{(i == 0 ? 5 : i < 3 ? 3 : 1)},\"x\":{4 + 5 * i},\"y\":10,\"uniqueId\":{i},\"state\":\"triggered\"}}")) + "]}");
+            for (int i = 3; i < village.Length; i++)
+            {
+                Run($"click Grid/{village[i]}(Clone) #{i}", "frames 3", "click ContextWidget/Rearm", "frames 3");
+                Assert.Contains($"\"MAP_UPDATE_UNIT\",\"EVENT_DATA\":{{\"uniqueId\":{i},\"state\":\"armed\"}}", Log);
+                Assert.Equal(13000f, (float)G.gold);
+            }
+        }
+
+        [Fact]
         public void LaboratoryResearchesATroopUpgrade()
         {
             Village(0, 60000, 0, ArmyMap);

@@ -218,6 +218,7 @@ public class Trap: MapObjectController
 						},
 						errorResponse => { // didn't submit
 							isTriggered = true;
+							Game.instance.AddResource(ResourceType.Gold, cost);
 							ContextWidget.UpdateDisplay();
 							AlertPanel.LocalizedShow("alertServerError","alertServerErrorText", null);
 					});

@@ -241,6 +241,7 @@ namespace OBREZA
 						MasterAudio.PlaySoundAndForget("se_021");
 					}, (LogEventResponse errorResponse) => {
 						isArmed = false;
+						Game.instance.AddResource(ResourceType.Gold, reArmCost);
 						ContextWidget.UpdateDisplay();
 						MasterAudio.PlaySoundAndForget("UI Error");
 					});

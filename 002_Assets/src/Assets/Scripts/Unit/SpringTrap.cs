@@ -166,6 +166,7 @@ namespace OBREZA
 					(LogEventResponse errorResponse) =>
 					{
 						isArmed = false;
+						Game.instance.AddResource(ResourceType.Gold, reArmCost);
 						ContextWidget.UpdateDisplay();
 						MasterAudio.PlaySoundAndForget("UI Error");
 					});
