@@ -59,6 +59,16 @@ namespace GameTests
         }
 
         [Fact]
+        public void AMatchSearchThatFindsNoOpponentGoesBackToTheVillage()
+        {
+            Answers("{\"PVP_MATCH\":{\"scriptData\":{\"error\":true,\"errorMessage\":\"no opponent\"}}}");
+            Boot("\"buna\":\"5\"");
+            Run("scene OnlinePlayerAttack", "frames 40", "screen");
+            Assert.Contains("GuiController/placeLabel  [UILabel text=Home]", Output.ToString());
+            Assert.Contains("AlertPanel/titleLabel  [UILabel text=alertServerError]", Output.ToString());
+        }
+
+        [Fact]
         public void ReplayPlacesTheRecordedTroopsAndShowsTheRecordedLoot()
         {
             Answers("{\"BATTLE_REPLAY\":{\"messages\":[{\"data\":{\"type\":\"BATTLE_REPLAY\",\"battleInstance\":{\"map\":" +
@@ -106,7 +116,8 @@ namespace GameTests
         [Fact]
         public void WeeklyEventBattleEndsOnTheTimerAndKeepsItsRecording()
         {
-            EventBattle("WeeklyEventBattle", "Weekly", "weekly1");
+            var log = EventBattle("WeeklyEventBattle", "Weekly", "weekly1");
+            Assert.Contains("\"eventKey\":\"RANKING_BATTLE_END\",\"EVENT_DATA\":{\"eventMapCode\":\"ev1\",\"eventName\":\"weekly1\",\"startRankingPoint\":0", log);
             var recording = PlayerPrefs.GetString("battleInstance");
             Assert.Contains("\"troopType\":\"buna\"", recording);
             Assert.Contains("\"complete\":true,", recording);

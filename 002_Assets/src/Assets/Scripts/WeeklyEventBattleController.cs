@@ -322,6 +322,12 @@ public class WeeklyEventBattleController : BattleControllerBase, IVillageInfoSou
                 spawnedTroopsData.Add(troopValuePair.troopUnitDefinition.idString, troopValuePair.count.ToString());
             }
             data.AddString("spawnedTroops", spawnedTroopsData.ToString());
+
+            GameClient.SendEventRequest("RANKING_BATTLE_END", "EVENT_DATA", data, response => {
+                global::Game.instance.SetRankingMapClearData(eventMapCode, starRating, (int)clanGold, (int)clanElixir, (int)clanDarkElixir);
+            }, errorResponse => {
+                AlertPanel.LocalizedShow("alertServerError", "alertServerErrorText", null, true);
+            }, false);
         }
         
         base.FinishBattle();

@@ -263,6 +263,13 @@ public class OnlineBattleController : BattleControllerBase
 
         yield return StartCoroutine(GetPvpMatch());
 
+        if (string.IsNullOrEmpty(downloadedMap))
+        {
+            AlertPanel.LocalizedShow("alertServerError", "alertServerErrorText", null);
+            LevelLoader.LoadLevel("Main", true);
+            yield break;
+        }
+
         yield return StartCoroutine(LoadMap());
 
         StartRecording("Player", "AI", false);
