@@ -75,6 +75,17 @@ namespace GameTests
         }
 
         [Fact]
+        public void AHeroSaleTheServerRefusesKeepsTheHeroAndTheMedals()
+        {
+            AltarVillage("{\"HERO_SELL\":{\"error\":{\"soldHeroes\":\"INVALID\"}}}");
+            Run("click GridCursor/Attach kinomusualtar(Clone) #1", "click ContextWidget/Character_Henko", "frames 30", "click HeroPanel/sellToggle", "click heroGrid/Card000",
+                "click HeroPanel/ConfirmChangeHero", "click AlertPanel/okButton", "frames 5");
+            Assert.Contains("\"eventKey\":\"HERO_SELL\",\"EVENT_DATA\":{\"soldHeroes\":\"[2]\"}", Log);
+            Assert.Equal(2, GameController.instance.game.heroes.Count);
+            Assert.Equal(0, GameController.instance.game.medals);
+        }
+
+        [Fact]
         public void AltarHeroLevelsUp()
         {
             AltarVillage();

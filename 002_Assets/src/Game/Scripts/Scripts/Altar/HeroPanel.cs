@@ -590,7 +590,14 @@ public class HeroPanel : AnimatedPanel
                             UpdateCurrentCards();
                         }, (GameSparks.Api.Responses.LogEventResponse error) =>
                                                     {
-                            return;
+                            foreach (var card in listSelected)
+                            {
+                                Game.instance.heroes.Add(card.hero);
+                                heroes.Add(card.hero);
+                            }
+                            Game.instance.medals -= sellMedals;
+                            UpdateDisplay();
+                            AlertPanel.LocalizedShow("alertServerError", "alertServerErrorText", null);
                         }, true);
                     }
                 }, true, false);
